@@ -1,0 +1,1059 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Web;
+using System.Web.Services;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace ws_otomat_uygulama
+{
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+
+    public class ws_ikincil_velvero : System.Web.Services.WebService
+    {
+        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbbtc;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlCommand komut = new SqlCommand();
+        Fonksiyon db = new Fonksiyon();
+        string sorgu;
+
+        [WebMethod]
+        public string HelloWorld()
+        {
+            return "Hello World";
+        }
+
+        [WebMethod]
+        public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_login_model> get_verilerim = new List<get_ws_login_model>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int key_create = 0;
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_login_model { ws_adi = satir["adi"].ToString(), ws_soyadi = satir["soyadi"].ToString(), ws_p_id = satir["p_id"].ToString(), ws_y_id = satir["y_id"].ToString(), ws_bilgi_adi = satir["bilgi_adi"].ToString(), ws_gonder_update = satir["gonder_update"].ToString(), ws_c_grup_id = satir["c_grup_id"].ToString() });
+                    key_create = 1;
+                }
+
+                if (key_create == 1)
+                {
+                    string cn = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cn);
+                }
+                else
+                {
+                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    db.cmd_velvero(cp);
+
+                    string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                    db.cmd_velvero(cl);
+
+                    string cm = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cm);
+                }
+            }
+            catch (Exception hata)
+            {
+                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                db.cmd_velvero(cq);
+
+                string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                db.cmd_velvero(cg);
+
+                string co = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(co);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_login_model1> get_verilerim = new List<get_ws_login_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,ws_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int key_create = 0;
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_login_model1 { ws_ws_adi = satir["ws_adi"].ToString(), ws_adi = satir["adi"].ToString(), ws_soyadi = satir["soyadi"].ToString(), ws_p_id = satir["p_id"].ToString(), ws_y_id = satir["y_id"].ToString(), ws_bilgi_adi = satir["bilgi_adi"].ToString(), ws_gonder_update = satir["gonder_update"].ToString(), ws_c_grup_id = satir["c_grup_id"].ToString() });
+                    key_create = 1;
+                }
+
+                if (key_create == 1)
+                {
+                    string cn = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cn);
+                }
+                else
+                {
+                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    db.cmd_velvero(cp);
+
+                    string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                    db.cmd_velvero(cl);
+
+                    string cm = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cm);
+                }
+            }
+            catch (Exception hata)
+            {
+                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                db.cmd_velvero(cq);
+
+                string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                db.cmd_velvero(cg);
+
+                string co = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(co);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int key_create = 0;
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                    key_create = 1;
+                }
+
+                if (key_create == 1)
+                {
+                    string cn = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cn);
+                }
+                else
+                {
+                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    db.cmd_velvero(cp);
+
+                    string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                    db.cmd_velvero(cl);
+
+                    string cm = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_velvero(cm);
+                }
+            }
+            catch (Exception hata)
+            {
+                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                db.cmd_velvero(cq);
+
+                string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                db.cmd_velvero(cg);
+
+                string co = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(co);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,'','','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int key_create = 0;
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                    key_create = 1;
+                }
+
+                if (key_create == 1)
+                {
+                    string cn = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cn);
+                }
+                else
+                {
+                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    db.cmd_velvero(cp);
+
+                    string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                    db.cmd_velvero(cl);
+
+                    string cm = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_velvero(cm);
+                }
+            }
+            catch (Exception hata)
+            {
+                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                db.cmd_velvero(cq);
+
+                string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                db.cmd_velvero(cg);
+
+                string co = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(co);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,hotspot_durum,'','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int key_create = 0;
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                    key_create = 1;
+                }
+
+                if (key_create == 1)
+                {
+                    string cn = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_velvero(cn);
+                }
+                else
+                {
+                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    db.cmd_velvero(cp);
+
+                    string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                    db.cmd_velvero(cl);
+
+                    string cm = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_velvero(cm);
+                }
+            }
+            catch (Exception hata)
+            {
+                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                db.cmd_velvero(cq);
+
+                string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
+                db.cmd_velvero(cg);
+
+                string co = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(co);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu1(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
+            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            {
+                get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string set_ws_stok_hareket_ekle(string alan1, string alan2, string nereden, string cihaz_id, string dogrulama, string vsk, string p_id, string bugun, string busaat, string fiyat_degistimi)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\n\r\nBEGIN \r\nINSERT INTO cihaz_stok_hareket(cihaz_id,u_id,adet,p_id,tarih,saat,ilkgiris,sira,nereden,bas_tarih,bas_saat,har_tip) OUTPUT 'OK' {alan1} \r\nUPDATE cihaz_stok_hareket SET cihaz_stok_hareket.dol_u_satis_fiyat = isnull((select tl from urun_fiyat,firmalar,cihazlar where firmalar.f_id=cihazlar.f_id and firmalar.f_id=urun_fiyat.f_id and cihazlar.cihaz_id=cihaz_stok_hareket.cihaz_id and urun_fiyat.u_id=cihaz_stok_hareket.u_id),0),cihaz_stok_hareket.dol_u_alis_fiyat = isnull((select u_alis_fiyat from urunler where urunler.u_id=cihaz_stok_hareket.u_id),0) FROM cihaz_stok_hareket where dol_u_alis_fiyat is null  or dol_u_alis_fiyat is null\r\nupdate cihazlar set son_dol_zaman=convert(nvarchar(20),getdate(),104)+' '+convert(nvarchar(20),getdate(),108) where cihaz_id={cihaz_id}\r\n\r\nif      {nereden}=-1        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id=(select arac_id from cihazlar where cihaz_id={cihaz_id}) insert into log_cihaz_stok_hareket_cikisdepo values({cihaz_id},'{bugun}','{busaat}',{p_id},ISNULL((select arac_id from cihazlar where cihaz_id={cihaz_id}),0)) end\r\nelse if {nereden}=0         begin update cihaz_dolap set adet= case {alan2}  ELSE adet end where cihaz_id={cihaz_id} end\r\nelse if {nereden}=99999999  begin update personel_depo set adet= case {alan2}  ELSE adet end where p_id={p_id} end\r\nelse                        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id={nereden} end\r\n\r\nif      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,p_id={p_id},tarih='{bugun}',saat='{busaat}' where cihaz_id={cihaz_id} and durum=0 end\r\n\r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{nereden}", nereden);
+                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{bugun}", bugun);
+                sorgu = sorgu.Replace("{busaat}", busaat);
+                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string set_ws_stok_hareket_ekle_offline(string alan1, string alan2, string nereden, string cihaz_id, string dogrulama, string vsk, string p_id, string bugun, string busaat, string fiyat_degistimi)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\n\r\nBEGIN \r\nINSERT INTO cihaz_stok_hareket(cihaz_id,u_id,adet,p_id,tarih,saat,ilkgiris,sira,nereden,bas_tarih,bas_saat,har_tip,kay_tarih,kay_saat) OUTPUT 'OK' {alan1} \r\nUPDATE cihaz_stok_hareket SET cihaz_stok_hareket.dol_u_satis_fiyat = isnull((select tl from urun_fiyat,firmalar,cihazlar where firmalar.f_id=cihazlar.f_id and firmalar.f_id=urun_fiyat.f_id and cihazlar.cihaz_id=cihaz_stok_hareket.cihaz_id and urun_fiyat.u_id=cihaz_stok_hareket.u_id),0),cihaz_stok_hareket.dol_u_alis_fiyat = isnull((select u_alis_fiyat from urunler where urunler.u_id=cihaz_stok_hareket.u_id),0) FROM cihaz_stok_hareket where dol_u_alis_fiyat is null  or dol_u_alis_fiyat is null\r\nupdate cihazlar set son_dol_zaman=convert(nvarchar(20),getdate(),104)+' '+convert(nvarchar(20),getdate(),108) where cihaz_id={cihaz_id}\r\n\r\nif      {nereden}=-1        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id=(select arac_id from cihazlar where cihaz_id={cihaz_id}) insert into log_cihaz_stok_hareket_cikisdepo values({cihaz_id},'{bugun}','{busaat}',{p_id},ISNULL((select arac_id from cihazlar where cihaz_id={cihaz_id}),0)) end\r\nelse if {nereden}=0         begin update cihaz_dolap set adet= case {alan2}  ELSE adet end where cihaz_id={cihaz_id} end\r\nelse if {nereden}=99999999  begin update personel_depo set adet= case {alan2}  ELSE adet end where p_id={p_id} end\r\nelse                        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id={nereden} end\r\n\r\nif      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,p_id={p_id},tarih='{bugun}',saat='{busaat}' where cihaz_id={cihaz_id} and durum=0 end\r\n\r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{nereden}", nereden);
+                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{bugun}", bugun);
+                sorgu = sorgu.Replace("{busaat}", busaat);
+                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string set_ws_ekle(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string set_ws_ekle_paket(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string islem_ws_5(string alan1, string alan2, string alan3, string alan4, string alan5, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\n{alan1}\r\n{alan2}\r\n{alan3}\r\n{alan4}\r\n{alan5}\r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan4}", alan4.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan5}", alan5.Replace("/ust", "'"));
+
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','ÇOKLU İŞLEM(5)'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','ÇOKLU İŞLEM(5)'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string set_ws_guncelle(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string set_ws_guncelle_paket(string alan1, string alan2, string alan3, string alan4, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND";
+
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan4}", alan4.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string get_ws_sorgu2(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model2> get_verilerim = new List<get_ws_sorgu_model2>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model2 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString() });
+                }
+
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string get_ws_sorgu3(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model3> get_verilerim = new List<get_ws_sorgu_model3>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
+
+            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            {
+                get_verilerim.Add(new get_ws_sorgu_model3 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString() });
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu4(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model4> get_verilerim = new List<get_ws_sorgu_model4>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
+
+            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            {
+                get_verilerim.Add(new get_ws_sorgu_model4 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString() });
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu5(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model5> get_verilerim = new List<get_ws_sorgu_model5>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
+
+            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            {
+                get_verilerim.Add(new get_ws_sorgu_model5 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString() });
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu6(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model6> get_verilerim = new List<get_ws_sorgu_model6>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model6 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString() });
+                }
+
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+        [WebMethod]
+        public string set_ws_komut(string alan1, string alan2, string dogrulama, string vsk, string uye_id)
+        {
+            List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
+            get_verilerim.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='apphost01.example') \r\nBEGIN \r\nINSERT INTO telemetri_komut(cihaz_id,uye_id,telemetri_mac,ph_bilgi,tel_pass,komut,durum,kay_tarih) OUTPUT 'OK' VALUES ({cihaz_id},{uye_id},ISNULL((select vend_mac from cihazlar where cihazlar.cihaz_id={cihaz_id}),'HATA'),'{dogrulama}',ISNULL((select tel_pass from telemetri_ayar where cihaz_id={cihaz_id}),'HATA'),'{komut}',0,(select convert(nvarchar(20),getdate(),104)+' '+convert(nvarchar(20),getdate(),108))) \r\nEND";
+
+                sorgu = sorgu.Replace("{cihaz_id}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{komut}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{uye_id}", uye_id);
+                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
+                }
+
+                try
+                {
+                    WebRequest wrGETURL;
+                    wrGETURL = WebRequest.Create("https://app.remoteme.org/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    wrGETURL.Method = "GET";
+                    WebResponse response = wrGETURL.GetResponse();
+                }
+                catch (Exception hata)
+                {
+                    if (uye_id == "")
+                    { uye_id = "0"; }
+
+                    string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_velvero(cp);
+                }
+
+                if (uye_id == "")
+                { uye_id = "0"; }
+
+                string ck = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(ck);
+            }
+            catch (Exception hata)
+            {
+                if (uye_id == "")
+                { uye_id = "0"; }
+
+                string cq = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cq);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu7(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model7> get_verilerim = new List<get_ws_sorgu_model7>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3;
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model7 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString() });
+                }
+
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu8(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                }
+
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                string cp = "insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+        [WebMethod]
+        public string al_ws_sorgu8(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
+            try
+            {
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+        [WebMethod]
+        public string al_ws_sorgu19(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
+            try
+            {
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+        }
+
+
+
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu8(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'apphost01.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu8_maps(string alan1, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'apphost01.example') \r\n\r\nBEGIN\r\n\r\nupdate otomat_Satis set tarih=kay_tarih,saat=kay_Saat where isdate(tarih)=0\r\n\r\n" + alan1 + " END";
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu19_maps(string alan1, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'apphost01.example') \r\n\r\nBEGIN\r\n\r\nupdate otomat_Satis set tarih=kay_tarih,saat=kay_Saat where isdate(tarih)=0\r\n\r\n" + alan1 + " END";
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu19_maps_new(string alan1, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "CREATE TABLE #veri (oto_id int,u_id int,adet int)\r\nINSERT INTO #veri (oto_id,u_id,adet)\r\nSELECT\r\n    os.oto_id,\r\n    os.u_id,\r\n\tsum(os.adet)\r\nFROM\r\n    otomat_Satis_stok_recete os\r\nJOIN\r\n    cihazlar c ON os.oto_id = c.cihaz_id\r\nWHERE\r\n    convert(datetime,CONCAT(os.tarih, ' ', os.saat)) > convert(datetime,c.son_dol_zaman) and c.c_nsiz_id=1\r\n\tgroup by os.oto_id,os.u_id\r\n\r\n\r\nCREATE TABLE #veri_satis (oto_id int,u_id int,adet int)\r\nINSERT INTO #veri_satis (oto_id,u_id,adet)\r\nSELECT\r\n    os.oto_id,\r\n    os.u_id,\r\n\tcount(os.oto_id)\r\nFROM\r\n    otomat_Satis os\r\nJOIN\r\n    cihazlar c ON os.oto_id = c.cihaz_id\r\nWHERE\r\n    convert(datetime,CONCAT(os.kay_tarih, ' ', os.kay_saat)) > convert(datetime,c.son_dol_zaman) and c.c_nsiz_id=1\r\n\tgroup by os.oto_id,os.u_id\r\n\r\n\r\n\r\nCREATE TABLE #veri_sure (oto_id int,sure nvarchar(20))\r\nINSERT INTO #veri_sure (oto_id,sure)\r\nSELECT\r\n    os.oto_id,\r\n    datediff(minute,max(convert(datetime,os.kay_tarih+' '+os.kay_saat)),getdate())\r\nFROM\r\n    otomat_Satis os\r\nJOIN\r\n    cihazlar c ON os.oto_id = c.cihaz_id\r\nWHERE\r\n    c.c_nsiz_id=1\r\n\tgroup by os.oto_id\r\n\r\n\r\ndeclare @ilk_tarih nvarchar(20) \r\n   set @ilk_tarih=convert(nvarchar(20),dateadd(week,-2,getdate()),104)\r\n\r\nselect \r\nC1.cihaz_id as 'OT.NUM',\r\n(select f_Adi from firmalar,cihazlar where firmalar.f_id=cihazlar.f_id and cihazlar.cihaz_id=C1.cihaz_id) as 'FİRMA ADI',\r\nc_bolge_ad AS 'BÖLGE ADI',\r\n(select c_model_adi from cihaz_model where cihaz_model.c_model_id=C1.c_model_id) as 'MODEL ADI',\r\n(select c_tip_adi from cihaz_tip where cihaz_tip.c_tip_id=C1.c_tip_id) as 'CİHAZ TİP',\r\n\r\n(case when C1.c_nsiz_id=1 then \r\n(case when C1.c_tip_id=1 then\r\n(isnull(convert(decimal(18,2),(convert(decimal(18,4),isnull((select sum(spiral_tip) from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id and cihaz_depo.u_id=7),0))-convert(decimal(18,4),isnull((select sum(adet) from #veri_satis where #veri_satis.oto_id=C1.cihaz_id),0)))/nullif(convert(decimal(18,4),nullif((select sum(spiral_tip) from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id and cihaz_depo.u_id=7),1)),0)*100),0))\r\nelse\r\n(isnull(convert(decimal(18,2),(convert(decimal(18,4),isnull((select sum(spiral_tip) from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id),0))-convert(decimal(18,4),isnull((select sum(adet) from #veri_satis where #veri_satis.oto_id=C1.cihaz_id),0)))/nullif(convert(decimal(18,4),nullif((select sum(spiral_tip) from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id),1)),0)*100),0))\r\nend)\r\nelse\r\n0\r\nend)\r\nas 'STOK',\r\n\r\n(isnull((select sum(spiral_tip) from cihaz_depo where cihaz_depo.u_id=7 and cihaz_depo.cihaz_id=C1.cihaz_id),0)-isnull((select sum(adet) from #veri where #veri.u_id=7 and #veri.oto_id=C1.cihaz_id),0)) AS 'KALAN BARDAK',\r\n\r\n'0' as 'GÜN SONU TAHMİNİ SATIŞ (AD)',\r\n\r\n(select count(adet) from\r\n(select oto_id,CAST(SUBSTRING(convert(nvarchar(20),convert(datetime,kay_saat),108), 1, 2) AS nvarchar(20))+':00' as 'saat' ,\r\ncount(oto_id) as 'adet'\r\nfrom otomat_satis where \r\noto_id=C1.cihaz_id and convert(datetime,kay_tarih)>convert(datetime,@ilk_tarih) \r\ngroup by oto_id,CAST(SUBSTRING(convert(nvarchar(20),convert(datetime,kay_saat),108), 1, 2) AS nvarchar(20))) d) as 'Ç.SAATİ SAYISI',\r\n\r\n'10' AS 'KALAN SÜRE(GÜN)',\r\n\r\nSUBSTRING(C1.cihaz_konum, 1, CHARINDEX(',', C1.cihaz_konum) - 1) AS 'lat',\r\nSUBSTRING(C1.cihaz_konum, CHARINDEX(',', C1.cihaz_konum) + 1, LEN(C1.cihaz_konum)) AS 'lng',\r\n\r\n(select count(oto_id) from otomat_satis O2 where O2.oto_id=C1.cihaz_id and convert(nvarchar(20),convert(datetime,O2.kay_tarih),104)=convert(nvarchar(20),getdate(),104)) as 'bugunadet',\r\n\r\nCASE WHEN (case when C1.c_nsiz_id=1 then\r\n(case when (select top 1 T2.kay_tarih+' '+T2.kay_saat from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc) is null\r\nTHEN '' ELSE\r\nconvert(nvarchar(20),DATEDIFF(minute,(select top 1 T2.kay_tarih+' '+T2.kay_saat from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc),getdate())) END)\r\nelse '' end)<45 THEN \r\n(case when C1.c_nsiz_id=1 then (case when REPLACE((select top 1 T2.mdbdurum from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc),'İ','I') like '%AKTIF%'\r\nthen '(03) AKTIF'\r\nELSE\r\n(case when REPLACE((select top 1 T2.mdbdurum from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc),'İ','I') like '%PASIF%'\r\nthen '(02) PASIF' ELSE '(04) TANIMSIZ' end ) end) else '(04) TANIMSIZ' end )\r\nELSE\r\n'(01) BAĞLANTI YOK' END AS 'MDBDURUM',\r\ncase when C1.c_nsiz_id=1 then\r\n(case when (select top 1 T2.kay_tarih+' '+T2.kay_saat from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc) is null\r\nTHEN '' ELSE\r\nconvert(nvarchar(20),DATEDIFF(minute,(select top 1 T2.kay_tarih+' '+T2.kay_saat from telemetri_durum T2 where T2.cihaz_id=C1.cihaz_id order by convert(datetime,kay_tarih+' '+kay_saat) desc),getdate()))+' dk' END)\r\nelse '' end as 'BAGLANTI',\r\n(select sure+' dk' from #veri_sure where #veri_sure.oto_id=C1.cihaz_id) as 'SATIŞ',\r\n'','',''\r\nfrom \r\ncihazlar C1\r\nwhere \r\nc_nsiz_id=1 and C1.c_gizlimi=0 group by C1.son_dol_zaman,c_nsiz_id,cihaz_id,c_model_id,c_tip_id,cihaz_konum,c_bolge_ad\r\n\r\norder by 'MDBDURUM' asc\r\n\r\ndrop table #veri\r\ndrop table #veri_satis\r\ndrop table #veri_sure";
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                komut.Connection = baglanti;
+                komut.CommandText = ck;
+                komut.CommandTimeout = 600000;
+                baglanti.Open();
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                DataTable dt = new DataTable();
+                da.Fill(dt);
+                baglanti.Close();
+                
+                foreach (DataRow satir in dt.Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu19_maps_detay_new(string alan1, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "select \r\n(select u_adi from urunler where urunler.u_id=icecek_recete.u_id) as 'ÜRÜN ADI',\r\n(select u_birim_tip_adi from urunler,urun_birim_tip where urun_birim_tip.u_birim_tip_id=urunler.gr_tip and urunler.u_id=icecek_recete.u_id) as 'BİRİM',\r\nC1.son_dol_zaman as 'FULLEME ZAMANI',\r\n\r\n(isnull((select sum(spiral_tip) from cihaz_depo where cihaz_depo.u_id=icecek_recete.u_id and cihaz_depo.cihaz_id=C1.cihaz_id),0)-isnull((select sum(adet) from otomat_satis_stok_recete where otomat_satis_stok_recete.u_id=icecek_recete.u_id and otomat_satis_stok_recete.oto_id=C1.cihaz_id and convert(datetime,otomat_satis_stok_recete.tarih+' '+otomat_satis_stok_recete.saat) between convert(datetime,C1.son_dol_zaman) and getdate()),0)) AS 'KALANSTOK',\r\n\r\nisnull(convert(decimal(18,2),((select convert(decimal(18,2),sum(adet)) as '1 GÜNLÜK ADET' from\r\n(select \r\noto_id,\r\nCAST(SUBSTRING(convert(nvarchar(20),convert(datetime,saat),108), 1, 2) AS nvarchar(20))+':00' as 'saat' ,\r\ncount(oto_id) as 'adet'\r\nfrom otomat_satis_stok_recete where otomat_satis_stok_recete.u_id=icecek_recete.u_id and \r\noto_id=C1.cihaz_id and convert(datetime,tarih) between convert(nvarchar(20),dateadd(week,-2,getdate()),104) and dateadd(day,-1,getdate())\r\ngroup by oto_id,CAST(SUBSTRING(convert(nvarchar(20),convert(datetime,saat),108), 1, 2) AS nvarchar(20))) veri)\r\n/\r\n(select top 1 ROW_NUMBER() OVER(ORDER BY tarih ASC) AS rowNum from otomat_satis O2 where O2.oto_id=C1.cihaz_id and convert(datetime,O2.tarih) between convert(nvarchar(20),dateadd(week,-2,getdate()),104) and getdate() group by O2.tarih order by rowNum desc))),0) as 'GÜN SONU TAHMİNİ SATIŞ (AD)',\r\n\r\nisnull((select sum(adet) from otomat_satis_stok_recete where otomat_satis_stok_recete.oto_id=C1.cihaz_id and otomat_satis_stok_recete.u_id=icecek_recete.u_id and convert(datetime,otomat_satis_stok_recete.tarih)=convert(datetime,convert(nvarchar(20),getdate(),104))),0) as 'SATILAN',\r\n\r\nisnull(convert(decimal(18,2),(((isnull((select spiral_tip from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id and cihaz_depo.u_id=icecek_recete.u_id),0))\r\n-\r\nisnull((select sum(adet) from otomat_satis_stok_recete where otomat_satis_stok_recete.oto_id=C1.cihaz_id and otomat_satis_stok_recete.u_id=icecek_recete.u_id and convert(datetime,otomat_satis_stok_recete.tarih+' '+otomat_satis_stok_recete.saat) between convert(datetime,C1.son_dol_zaman) and getdate()),0))\r\n/\r\nnullif((select spiral_tip from cihaz_depo where cihaz_depo.cihaz_id=C1.cihaz_id and cihaz_depo.u_id=icecek_recete.u_id),0))*100),0) as 'doluluk',\r\n''\r\nfrom \r\ncihazlar C1,icecek_grup_tanim,icecek_recete\r\nwhere \r\nicecek_grup_tanim.ic_grup_id=icecek_recete.ic_grup_id and \r\nicecek_grup_tanim.sira=icecek_recete.sira and\r\nC1.ic_grup_id=icecek_grup_tanim.ic_grup_id and C1.cihaz_id=" + alan1 + " group by C1.son_dol_zaman,cihaz_id,icecek_recete.u_id order by 'ÜRÜN ADI' asc";
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                komut.Connection = baglanti;
+                komut.CommandText = ck;
+                komut.CommandTimeout = 600000;
+                baglanti.Open();
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                DataTable dt = new DataTable();
+                da.Fill(dt);
+                baglanti.Close();
+
+                foreach (DataRow satir in dt.Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu19_maps_detay_veri_new(string alan1, string alan2, string alan3, string alan4, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
+            get_verilerim.Clear();
+            try
+            {
+                string ck = "declare @bastarih nvarchar(20)\r\ndeclare @bittarih nvarchar(20)\r\ndeclare @bastarih2 nvarchar(20)\r\ndeclare @bittarih2 nvarchar(20)\r\n\r\nset @bastarih='{bastarih}'\r\nset @bittarih='{bittarih}'\r\nset @bastarih2='{bastarih2}'\r\nset @bittarih2='{bittarih2}'\r\n\r\ndelete from telemetri_durum_zaman_log\r\ninsert into telemetri_durum_zaman_log\r\nselect \r\ncihaz_id,\r\n(select convert(nvarchar(20),max(convert(datetime,c2.tarih+' '+c2.saat)),104)+' '+convert(nvarchar(20),max(convert(datetime,c2.tarih+' '+c2.saat)),108) from cihaz_stok_hareket c2 where C2.cihaz_id=cihazlar.cihaz_id) AS 'sondolzaman',\r\n(select convert(nvarchar(20),max(convert(datetime,otomat_satis.kay_tarih+' '+otomat_satis.kay_saat)),104)+' '+convert(nvarchar(20),max(convert(datetime,otomat_satis.kay_tarih+' '+otomat_satis.kay_saat)),108) from otomat_satis where otomat_satis.oto_id=cihazlar.cihaz_id)\tas 'sonsatzaman',\t\r\n(case when (select convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),104)+' '+convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),108) from telemetri_durum_log where telemetri_durum_log.cihaz_id=cihazlar.cihaz_id) is null then\r\n(select convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),104)+' '+convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),108) from telemetri_durum where telemetri_durum.cihaz_id=cihazlar.cihaz_id) else (select convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),104)+' '+convert(nvarchar(20),max(convert(datetime,kay_tarih+' '+kay_saat)),108) from telemetri_durum_log where telemetri_durum_log.cihaz_id=cihazlar.cihaz_id) end) as 'sondurumzaman'\r\n\r\nfrom cihazlar\r\nwhere cihazlar.cihaz_id in (select cihaz_id from cihazlar where cihazlar.c_nsiz_id=1) group by cihaz_id\r\n\r\nselect \r\ncihazlar.cihaz_id,\r\n\r\n\r\n'0' as 'rootadet',\r\n'0' as 'rootmaliyet',\r\n'0' as 'rootciro',\r\n'0' as 'satadet',\r\n'0' as 'satmaliyet',\r\n'0' as 'satciro',\r\nisnull ((select TOP 1 (case when mdbdurum like '%AKTİF%' or mdbdurum like '%AKTIF%' then 'OKUYUCU AKTİF' else 'OKUYUCU PASİF' end) from telemetri_durum_log where telemetri_durum_log.cihaz_id=cihazlar.cihaz_id and mdbdurum!='KONTROL' order by tel_durum_id desc),'VERİ YOK') as 'otomat_durum',\t\t\r\ndbo.CalculateTimeDifference(sondolzaman, getdate()) as 'dolgecsure',\r\ndbo.CalculateTimeDifference(sonsatzaman, getdate()) as 'satgecsure',\r\n(case when sondurumzaman is not null and datediff(minute,sondurumzaman, getdate())<45 then 'OK' else dbo.CalculateTimeDifference(sondurumzaman, getdate()) end) as 'durumgecsure',\r\nisnull(sondolzaman,'-') as 'sondolzaman',\r\nisnull(sondurumzaman,'-') as 'sondurumzaman',\r\n'0' as 'rootadet2',\r\n'0' as 'rootmaliyet2',\r\n'0' as 'rootciro2',\r\n'0' as 'satadet2',\r\n'0' as 'satmaliyet2',\r\n'0' as 'satciro2'\r\n\r\nfrom cihazlar,telemetri_durum_zaman_log\r\nwhere \r\ncihazlar.cihaz_id=telemetri_durum_zaman_log.cihaz_id and cihazlar.cihaz_id in (select cihaz_id from cihazlar where cihazlar.c_nsiz_id=1) \r\ngroup by cihazlar.cihaz_id,sondolzaman,sonsatzaman,sondurumzaman";
+                ck = ck.Replace("{bastarih}", alan1);
+                ck = ck.Replace("{bittarih}", alan2);
+                ck = ck.Replace("{bastarih2}", alan3);
+                ck = ck.Replace("{bittarih2}", alan4);
+                ck = ck.Replace("{dogrulama}", dogrulama);
+                ck = ck.Replace("{vsk}", vsk);
+
+                komut.Connection = baglanti;
+                komut.CommandText = ck;
+                komut.CommandTimeout = 600000;
+                baglanti.Open();
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                DataTable dt = new DataTable();
+                da.Fill(dt);
+                baglanti.Close();
+
+                foreach (DataRow satir in dt.Rows)
+                {
+                    get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
+                }
+
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ck.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_velvero(cp);
+            }
+            catch (Exception hata)
+            {
+                if (p_id == "")
+                { p_id = "0"; }
+
+                string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_velvero(cp);
+            }
+
+            return JsonConvert.SerializeObject(get_verilerim);
+
+        }
+
+    }
+
+}

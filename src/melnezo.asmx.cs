@@ -1,0 +1,829 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Web;
+using System.Web.Services;
+
+namespace ws_otomat_uygulama
+{
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+    //SOAP tipi 
+    public class melnezo : System.Web.Services.WebService
+    {
+        //test
+        [WebMethod]
+        public string HelloWorld()
+        {
+            return "Hello World";
+        }
+
+        //log tutma fonksiyonu
+        private string ara_code = "123";
+        private void log_ekle(string ek_sorgu, string query_tipi, string p_id)
+        {
+
+            komut.CommandText = "insert into log_webservis(query_icerik,query_tipi,p_id) values('" + (ek_sorgu.Replace("'", "/ust")) + "','" + query_tipi + "'," + p_id + ")";
+            komut.CommandTimeout = 6000;
+            baglanti.Open();
+            komut.ExecuteNonQuery();
+            baglanti.Close();
+        }
+
+        private void log_ekle2(string ek_sorgu, string query_kaynak, string query_tipi, string p_id, string session_key, string vsk, string tarih, string saat, string ip_adres, string host_name, string durum)
+        {
+            komut1.Connection = baglanti1;
+            komut1.CommandText = "insert into log_win_webservis(query_icerik,query_kaynak,query_tipi,p_id,session_key,vsk,tarih,saat,ip_adres,host_name,durum) values(@query_icerik,@query_kaynak,@query_tipi,@p_id,@session_key,@vsk,@tarih,@saat,@ip_adres,@host_name,@durum)";
+            komut1.Parameters.Clear();
+            komut1.Parameters.AddWithValue("@query_icerik", ek_sorgu.Replace("'", "/ust"));
+            komut1.Parameters.AddWithValue("@query_kaynak", query_kaynak ?? "");
+            komut1.Parameters.AddWithValue("@query_tipi", query_tipi ?? "");
+            komut1.Parameters.AddWithValue("@p_id", (object)p_id ?? DBNull.Value);
+            komut1.Parameters.AddWithValue("@session_key", session_key ?? "");
+            komut1.Parameters.AddWithValue("@vsk", vsk ?? "");
+            komut1.Parameters.AddWithValue("@tarih", tarih ?? "");
+            komut1.Parameters.AddWithValue("@saat", saat ?? "");
+            komut1.Parameters.AddWithValue("@ip_adres", ip_adres ?? "");
+            komut1.Parameters.AddWithValue("@host_name", host_name ?? "");
+            komut1.Parameters.AddWithValue("@durum", (object)durum ?? DBNull.Value);
+            komut.CommandTimeout = 6000;
+            baglanti1.Open();
+            komut1.ExecuteNonQuery();
+            baglanti1.Close();
+        }
+        //otomat için lisans yeni
+        [WebMethod]
+        public string lisans_yeni(string k_adi, string pass, string bil_id, string code)
+        {
+            string sonuc = "HATA";
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @k_adi nvarchar(50)
+declare @pass nvarchar(50)
+declare @bil_unq_id nvarchar(50)
+declare @code nvarchar(50)
+set @k_adi=@prm_k_adi
+set @pass=@prm_pass
+set @bil_unq_id=@prm_bil_unq_id
+set @code=@prm_code
+IF EXISTS(select 1 from personeller,bilgisayarlar where '{ara_code}'=@code and bil_unq_id=@bil_unq_id and k_adi=@k_adi and pass=@pass and y_id=1 and durum=1)
+BEGIN
+declare @newid uniqueidentifier
+set @newid=NEWID()
+insert into bilgisayarlar(yet_p_id,kay_tarih,kay_saat,lisans_key,durum) OUTPUT @newid values((select p_id from personeller where k_adi=@k_adi and pass=@pass),FORMAT(GetDate(), 'dd.MM.yyyy'),FORMAT(GetDate(), 'HH:mm:ss'),@newid,0)
+END
+ELSE
+BEGIN
+SELECT 'HATA'
+END
+";
+            komut.CommandTimeout = 6000;
+            komut.Parameters.AddWithValue("@prm_k_adi", k_adi ?? "");
+            komut.Parameters.AddWithValue("@prm_pass", pass ?? "");
+            komut.Parameters.AddWithValue("@prm_bil_unq_id", bil_id ?? "");
+            komut.CommandText = komut.CommandText.Replace("{ara_code}", ara_code);
+            komut.Parameters.AddWithValue("@prm_code", code ?? "");
+            baglanti.Open();
+            SqlDataReader dr = komut.ExecuteReader();
+            if (dr.Read())
+            {
+                sonuc = dr[0].ToString();
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN LİSANS YENİ", "3");
+            return sonuc;
+        }
+        //verilen bilgilere göre tüm lisansları listeler
+        
+
+        [WebMethod]
+        public DataTable lisans_listele(string k_adi, string pass, string bil_id, string code)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @k_adi nvarchar(50)
+declare @pass nvarchar(50)
+declare @bil_unq_id nvarchar(50)
+declare @code nvarchar(50)
+declare @ara_code nvarchar(50)
+set @k_adi=@prm_k_adi
+set @pass=@prm_pass
+set @bil_unq_id=@prm_bil_unq_id
+set @code=@prm_code
+set @ara_code='{ara_code}'
+IF EXISTS(select 1 from personeller,bilgisayarlar where @code=@ara_code and bil_unq_id=@bil_unq_id and k_adi=@k_adi and pass=@pass and y_id=1 and durum=1)
+BEGIN
+select (select adi+' '+soyadi from personeller where p_id=yet_p_id) as 'YETKİLİ',kay_tarih+' '+kay_saat as 'LİSANS KAYIT',lisans_key as 'LİSANS' from bilgisayarlar where durum=0
+END";
+            komut.Parameters.AddWithValue("@prm_k_adi", k_adi ?? "");
+            komut.Parameters.AddWithValue("@prm_pass", pass ?? "");
+            komut.Parameters.AddWithValue("@prm_bil_unq_id", bil_id ?? "");
+            komut.CommandText = komut.CommandText.Replace("{ara_code}", ara_code);
+            komut.Parameters.AddWithValue("@prm_code", code ?? "");
+            komut.CommandTimeout = 6000;
+            baglanti.Open();
+            SqlDataAdapter da = new SqlDataAdapter(komut);
+            DataTable dt = new DataTable();
+            da.Fill(dt);
+            baglanti.Close();
+            dt.TableName = "veri";
+            log_ekle(komut.CommandText.ToString(), "WİN LİSANS LİSTELE", "3");
+
+            return dt;
+        }
+        //bilg kayit
+        [WebMethod]
+        public string bil_kayit(string k_adi, string pass, string lisans_key, string bil_id)
+        {
+            string sonuc = "HATA";
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @k_adi nvarchar(50)
+declare @pass nvarchar(50)
+declare @bil_unq_id nvarchar(50)
+declare @code nvarchar(50)
+declare @lisans_key nvarchar(50)
+set @k_adi=@prm_k_adi
+set @pass=@prm_pass
+set @bil_unq_id=@prm_bil_unq_id
+set @lisans_key=@prm_lisans_key
+IF EXISTS(select 1 from personeller,bilgisayarlar where convert(nvarchar(150),lisans_key)=@lisans_key and k_adi=@k_adi and pass=@pass and durum=0)
+BEGIN
+
+IF EXISTS(select 1 from bilgisayarlar where bil_unq_id=@bil_unq_id and durum=1)
+BEGIN
+SELECT 'BU BILGISAYAR KAYDEDILMIS'
+END
+ELSE
+BEGIN
+update bilgisayarlar set bil_unq_id=@bil_unq_id,kul_p_id=(select p_id from personeller where k_adi=@k_adi and pass=@pass),durum=1 OUTPUT 'OK' where lisans_key=@lisans_key
+END
+
+END
+ELSE
+BEGIN
+SELECT 'HATA'
+END
+";
+            komut.Parameters.AddWithValue("@prm_k_adi", k_adi ?? "");
+            komut.Parameters.AddWithValue("@prm_pass", pass ?? "");
+            komut.Parameters.AddWithValue("@prm_lisans_key", lisans_key ?? "");
+            komut.Parameters.AddWithValue("@prm_bil_unq_id", bil_id ?? "");
+            baglanti.Open();
+            try
+            {
+                SqlDataReader dr = komut.ExecuteReader();
+                if (dr.Read())
+                {
+                    sonuc = dr[0].ToString();
+                }
+            }
+            catch (Exception)
+            {
+
+                sonuc = "HATA";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN BİLG KAYIT", "3");
+            return sonuc;
+        }
+        //session
+        [WebMethod]
+        //arayüzler için(winform,php web,wp appİpaketleme)
+        public string session_yeni(string k_adi, string pass, string bil_id)
+        {
+            string sonuc = "HATA";
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @k_adi nvarchar(50)
+declare @pass nvarchar(50)
+declare @bil_unq_id nvarchar(50)
+declare @newid uniqueidentifier
+set @newid=NEWID()
+set @k_adi=@prm_k_adi
+set @pass=@prm_pass
+set @bil_unq_id=@prm_bil_unq_id
+IF EXISTS(select 1 from personeller where k_adi=@k_adi and pass=@pass)
+BEGIN
+IF EXISTS(select 1 from bilgisayarlar where bil_unq_id=@bil_unq_id and durum=1)
+BEGIN
+update log_session set durum=1 where bil_unq_id=@bil_unq_id
+insert into log_session(session_key,p_id,bil_unq_id,ses_bas_tarih,ses_bas_saat,ses_bit_tarih,ses_bit_saat,durum) OUTPUT @newid values(@newid,(select p_id from personeller where k_adi=@k_adi and pass=@pass),@bil_unq_id,FORMAT(GetDate(), 'dd.MM.yyyy'),FORMAT(GetDate(), 'HH:mm:ss'),FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss'),0)
+END
+ELSE
+BEGIN
+update log_session set durum=1 where bil_unq_id=@bil_unq_id
+insert into bilgisayarlar(yet_p_id,kay_tarih,kay_saat,bil_unq_id,durum) values((select p_id from personeller where k_adi=@k_adi and pass=@pass),FORMAT(GetDate(), 'dd.MM.yyyy'),FORMAT(GetDate(), 'HH:mm:ss'),@bil_unq_id,1)
+insert into log_session(session_key,p_id,bil_unq_id,ses_bas_tarih,ses_bas_saat,ses_bit_tarih,ses_bit_saat,durum) OUTPUT @newid values(@newid,(select p_id from personeller where k_adi=@k_adi and pass=@pass),@bil_unq_id,FORMAT(GetDate(), 'dd.MM.yyyy'),FORMAT(GetDate(), 'HH:mm:ss'),FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss'),0)
+END
+END
+ELSE
+BEGIN
+SELECT 'HATA'
+END";
+            komut.Parameters.AddWithValue("@prm_k_adi", k_adi ?? "");
+            komut.Parameters.AddWithValue("@prm_pass", pass ?? "");
+            komut.Parameters.AddWithValue("@prm_bil_unq_id", bil_id ?? "");
+            komut.CommandTimeout = 6000;
+            baglanti.Open();
+            try
+            {
+                SqlDataReader dr = komut.ExecuteReader();
+                if (dr.Read())
+                {
+                    sonuc = dr[0].ToString();
+                }
+            }
+            catch (Exception)
+            {
+                sonuc = "HATA";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN YENİ SESSİON", "3");
+            return sonuc;
+        }
+
+        //sorgu
+        //arayüzler için(winform,php web,wp appİpaketleme)
+        [WebMethod]
+        public DataTable get_ws_sorgu(string alan1, string alan2, string alan3, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+select {alan1} from {alan2} where {alan3}
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN SORGU", "3");
+
+            return dt;
+        }
+
+        //sorgu
+        //ios android için
+        [WebMethod]
+        public DataTable get_ws_sorgu2(string alan1, string alan2, string alan3, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+select {alan1} from {alan2} where {alan3}
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandTimeout = 6000;
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+
+                log_ekle2(komut.CommandText.ToString(), kaynak, "SORGU", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+
+                
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "SORGU", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+
+        //insert
+        //arayüzler için
+        [WebMethod]
+        public DataTable set_ws_insert(string alan1, string alan2, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandTimeout = 6000;
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN İNSERT", "3");
+            return dt;
+        }
+
+        //insert, ios android için
+        [WebMethod]
+        public DataTable set_ws_insert2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+        
+        //kart update
+        [WebMethod]
+        public DataTable set_ws_cardUpdate(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+
+{alan1}
+
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+        //delete
+        //arayüzler için
+        [WebMethod]
+        public DataTable set_ws_delete(string alan1, string alan2, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN DELETE", "3");
+            return dt;
+        }
+
+        //delete, ios android için
+        [WebMethod]
+        public DataTable set_ws_delete2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "DELETE", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "DELETE", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+
+        //insert paket
+        //arayüzler için
+        [WebMethod]
+        public DataTable set_ws_insert_paket(string alan1, string alan2, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN İNSERT PAKET", "3");
+            return dt;
+        }
+
+        //insert paket, ios android için
+        [WebMethod]
+        public DataTable set_ws_insert_paket2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT PAKET", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "İNSERT PAKET", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+
+        //update
+        //arayüzler için
+        [WebMethod]
+        public DataTable set_ws_update(string alan1, string alan2, string alan3, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN UPDATE", "3");
+            return dt;
+        }
+
+        //update, ios android için
+        [WebMethod]
+        public DataTable set_ws_update2(string alan1, string alan2, string alan3, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "UPDATE", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "UPDATE", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+
+        //update paket
+        //arayüzler için
+        [WebMethod]
+        public DataTable set_ws_update_paket(string alan1, string alan2, string alan3, string alan4, string session_key)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+            }
+            baglanti.Close();
+            log_ekle(komut.CommandText.ToString(), "WİN UPDATE PAKET", "3");
+            return dt;
+        }
+
+        //update paket, ios android için
+        [WebMethod]
+        public DataTable set_ws_update_paket2(string alan1, string alan2, string alan3, string alan4, string session_key, string p_id, string kaynak, string vsk)
+        {
+            komut.Connection = baglanti;
+            komut.CommandText = @"declare @session_key nvarchar(50)
+set @session_key=@prm_session_key
+IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
+BEGIN
+update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
+update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+END
+ELSE
+BEGIN
+update log_session set durum=1 where session_key=@session_key
+select 'INVALID_SESSION' AS 'SONUC'
+END";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
+            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
+            komut.CommandTimeout = 6000;
+            DataTable dt = new DataTable();
+            baglanti.Open();
+            try
+            {
+                SqlDataAdapter da = new SqlDataAdapter(komut);
+                da.Fill(dt); dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "UPDATE PAKET", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "1");
+            }
+            catch (Exception)
+            {
+                dt.Columns.Add("SONUC", typeof(string));
+                dt.Rows.Add(new object[] { "HATA" });
+                dt.TableName = "veri";
+                log_ekle2(komut.CommandText.ToString(), kaynak, "UPDATE PAKET", p_id, session_key, vsk, System.DateTime.Now.ToString("dd.MM.yyyy"), System.DateTime.Now.ToString("HH:mm:ss"), System.Web.HttpContext.Current.Request.UserHostAddress, System.Net.Dns.GetHostName(), "0");
+            }
+            baglanti.Close();
+            return dt;
+        }
+
+        [WebMethod]
+        //zalvalio
+        public DataTable sorgu_zalvalio(string sorgu_, string apikey)
+        {
+            List<get_ws_login_model> gelen = new List<get_ws_login_model>();
+            gelen.Clear();
+            try
+            {
+                if (apikey == "YOUR_API_KEY")
+                {
+
+                    komut2.Connection = baglanti2;
+                    komut2.CommandText = sorgu_;
+
+                    DataTable dt = new DataTable();
+                    baglanti2.Open();
+                    try
+                    {
+                        SqlDataAdapter da = new SqlDataAdapter(komut2);
+                        da.Fill(dt); dt.TableName = "veri";
+                    }
+                    catch (Exception)
+                    {
+                        dt.Columns.Add("SONUC", typeof(string));
+                        dt.Rows.Add(new object[] { "HATA" });
+                        dt.TableName = "veri";
+                    }
+                    baglanti2.Close();
+
+                    return dt;
+                }
+                else
+                {
+                    return null;
+                }
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+        //temel
+        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlCommand komut = new SqlCommand();
+        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlCommand komut1 = new SqlCommand();
+        SqlConnection baglanti2 = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlCommand komut2 = new SqlCommand();
+    }
+}

@@ -1,0 +1,951 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Services;
+
+namespace ws_otomat_uygulama
+{
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+    public class vend_sales_ray : System.Web.Services.WebService
+    {
+        private Fonksiyon db = new Fonksiyon();
+
+        [WebMethod]
+        public string HelloWorld()
+        {
+            return "Hello World";
+        }
+
+		[WebMethod]
+		public byte[] DownloadFile(string mac, string pass, string vsk)
+		{
+			try
+			{
+				string sorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
+BEGIN
+
+
+select 
+
+(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}
+then 
+'UPDATE'
+else 
+'OK'
+end)
+
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}
+then 
+'UPDATE'
+else 
+'OK'
+end)
+)
+
+END
+ELSE
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}','UPDATE ERROR {mac}_{vsk}')
+select 'HATA'
+END";
+				sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+				sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu = sorgu.Replace("{mac}", mac);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{vsk}", vsk);
+				string sonuc = db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+
+				if(sonuc== "UPDATE")
+				{
+					//UPDATE
+					FileStream fs = null;
+					fs = File.Open("C:\\VELDEDEX\\AO_CASHLESS.ino.nodemcu.bin", FileMode.Open, FileAccess.Read);
+					byte[] btFile = new byte[fs.Length];
+					fs.Read(btFile, 0, Convert.ToInt32(fs.Length));
+					fs.Close();
+					return btFile;
+				}
+				else if (sonuc == "OK")
+				{
+					//UPDATE YOK
+					FileStream fs = null;
+					fs = File.Open("OK", FileMode.Open, FileAccess.Read);
+					byte[] btFile = new byte[fs.Length];
+					fs.Read(btFile, 0, Convert.ToInt32(fs.Length));
+					fs.Close();
+					return btFile;
+				}
+				else
+				{
+					//UPDATE ERROR
+					FileStream fs = null;
+					fs = File.Open("DENIED", FileMode.Open, FileAccess.Read);
+					byte[] btFile = new byte[fs.Length];
+					fs.Read(btFile, 0, Convert.ToInt32(fs.Length));
+					fs.Close();
+					return btFile;
+				}
+			}
+			catch (Exception)
+			{
+				//UPDATE ERROR
+				FileStream fs = null;
+				fs = File.Open("DENIED", FileMode.Open, FileAccess.Read);
+				byte[] btFile = new byte[fs.Length];
+				fs.Read(btFile, 0, Convert.ToInt32(fs.Length));
+				fs.Close();
+				return btFile;
+			}
+		}
+
+		[WebMethod]
+        public string record(string dev_id,string sales_id,string tarih,string saat,string sira,string tl)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' \r\n\r\n"+
+            "values('" + dev_id+"'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id from cihazlar where cihaz_id=" + dev_id + "),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira='" + sira + "'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id=" + dev_id + ") and sira=" + sira + "),0) end),'" + tarih+"','"+saat+"','"+sira+"',(convert(decimal(18,2),"+tl+")/100),(case when ISNULL((select c_tip_id from cihazlar where cihaz_id ="+dev_id+"),9)= 0 then ISNULL((select u_alis_fiyat from urunler where urunler.u_id= (select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira = '" + sira + "')),0)else (ISNULL((select SUM(CASE WHEN gr_tip = 2 THEN((u_alis_fiyat / gr_birim) * ihtiyac) ELSE(u_alis_fiyat * ihtiyac) END) from icecek, icecek_recete, urunler where urunler.u_id = icecek_recete.u_id and icecek.ic_id = icecek_recete.ic_id and icecek.ic_id = ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id = (select ic_grup_id from cihazlar where cihaz_id =" + dev_id + ") and sira = " + sira + "),0)),0)) end),'"+HttpContext.Current.Request.UserHostAddress+"','"+DateTime.Now.ToString("dd.MM.yyyy")+"','"+DateTime.Now.ToString("HH:mm:ss")+"')";
+
+                    db.cmd_veldedex(sorgu);
+					return "OK";
+			}
+			catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+
+		[WebMethod]
+		public string addSaleP(string dev_id, string pass, string veri)
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
+				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
+BEGIN
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}
+
+
+END
+ELSE
+BEGIN
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')
+select 'BHATA'
+END";
+
+
+
+				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{dev_id}", dev_id);
+				sorgu = sorgu.Replace("{veri}", veri.Replace("/ust", "'"));
+				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
+				sorgu = sorgu.Replace("/ust", "'");
+				sorgu = sorgu.Replace("{veri1}", veri);
+				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
+				sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+
+
+				sorgu1 = sorgu1.Replace("{cihaz_id}", dev_id);
+				sorgu1 = sorgu1.Replace("{pass}", pass);
+				sorgu1 = sorgu1.Replace("{dev_id}", dev_id);
+				sorgu1 = sorgu1.Replace("{veri}", veri.Replace("/ust", "'"));
+				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
+				sorgu1 = sorgu1.Replace("/ust", "'");
+				sorgu1 = sorgu1.Replace("{veri1}", veri);
+				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
+				sorgu1 = sorgu1.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu1 = sorgu1.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu1 = sorgu1.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+
+
+
+
+
+				string sonuc1 = db.GetDataTable_ray(sorgu1).Rows[0][0].ToString();
+				string sonuc = db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+
+				return sonuc;
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+		[WebMethod]
+		public string addSaleP_m(string mac_adres,string dev_id, string pass, string veri)
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
+				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
+BEGIN
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')
+insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}
+
+END
+ELSE
+BEGIN
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')
+select 'BHATA'
+END";
+
+
+
+				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{dev_id}", dev_id);
+				sorgu = sorgu.Replace("{veri}", veri.Replace("/ust", "'"));
+				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
+				sorgu = sorgu.Replace("/ust", "'");
+				sorgu = sorgu.Replace("{veri1}", veri);
+				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
+				sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+				sorgu = sorgu.Replace("{mac_adres}", mac_adres);
+
+				sorgu1 = sorgu1.Replace("{cihaz_id}", dev_id);
+				sorgu1 = sorgu1.Replace("{pass}", pass);
+				sorgu1 = sorgu1.Replace("{dev_id}", dev_id);
+				sorgu1 = sorgu1.Replace("{veri}", veri.Replace("/ust", "'"));
+				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
+				sorgu1 = sorgu1.Replace("/ust", "'");
+				sorgu1 = sorgu1.Replace("{veri1}", veri);
+				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
+				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
+				sorgu1 = sorgu1.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu1 = sorgu1.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu1 = sorgu1.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+				sorgu1 = sorgu1.Replace("{mac_adres}", mac_adres);
+
+
+
+
+
+				string sonuc1 = db.GetDataTable_ray(sorgu1).Rows[0][0].ToString();
+				string sonuc = db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+
+				return sonuc;
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+
+		[WebMethod]
+		public string addSale(string cardId, string saleType , string dev_id, string pass, string sales_id,string tarih,string saat,string sira,string tl)
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
+BEGIN
+insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
+
+(case when 
+ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 
+then ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)
+else (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))
+end),
+'{ip_adres}','{kay_tarih}','{kay_saat}','YOK')
+END
+ELSE
+BEGIN
+insert into otomat_satis_log values('insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
+select 'BHATA'
+END";
+
+
+
+				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{dev_id}", dev_id);
+				sorgu = sorgu.Replace("{sales_id}", sales_id);
+				sorgu = sorgu.Replace("{saleType}", saleType);
+				sorgu = sorgu.Replace("{cardId}", cardId);
+				sorgu = sorgu.Replace("{sira}", sira);
+				sorgu = sorgu.Replace("{tarih}", tarih);
+				sorgu = sorgu.Replace("{saat}", saat);
+				sorgu = sorgu.Replace("{tl}","(convert(decimal(18, 2), "+tl+") / 100)");
+				sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+
+				string sonuc = db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+
+				return sonuc;
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+		[WebMethod]
+		public string addSale_m(string mac_adres, string cardId, string saleType, string dev_id, string pass, string sales_id, string tarih, string saat, string sira, string tl) //satış mac li
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
+BEGIN
+insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
+
+(case when 
+ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 
+then ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)
+else (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))
+end),
+'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')
+END
+ELSE
+BEGIN
+insert into otomat_satis_log values('insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')
+select 'BHATA'
+END";
+
+
+
+				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{dev_id}", dev_id);
+				sorgu = sorgu.Replace("{sales_id}", sales_id);
+				sorgu = sorgu.Replace("{saleType}", saleType);
+				sorgu = sorgu.Replace("{cardId}", cardId);
+				sorgu = sorgu.Replace("{sira}", sira);
+				sorgu = sorgu.Replace("{tarih}", tarih);
+				sorgu = sorgu.Replace("{saat}", saat);
+				sorgu = sorgu.Replace("{tl}", "(convert(decimal(18, 2), " + tl + ") / 100)");
+				sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+				sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+				sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+				sorgu = sorgu.Replace("{mac_adres}", mac_adres);
+
+				string sonuc = db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+
+				return sonuc;
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+
+		[WebMethod]
+        public string record_json(string dev_id, string sales_id, string tarih, string saat, string sira, string tl)
+        {
+            List<get_ws_sorgu_model1> sorguSonuc = new List<get_ws_sorgu_model1>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = "insert into otomat_satis OUTPUT 'OK' " +
+            "values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','"+DateTime.Now.ToString("dd.MM.yyyy")+"','"+DateTime.Now.ToString("HH:mm:ss")+"')";
+
+				int sonuc = 0;
+				foreach (System.Data.DataRow row in db.GetDataTable_ray(sorgu).Rows)
+				{
+					sorguSonuc.Add(new get_ws_sorgu_model1()
+					{
+						veri1 = row[0].ToString()
+					});
+					sonuc = 1;
+				}
+
+				if (sonuc == 1)
+				{
+					db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				}
+				else
+				{
+					db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				}
+			}
+            catch (Exception)
+            {
+                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+                
+            }
+
+            string teste = string.Empty;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(sorguSonuc);
+
+        }
+
+
+        [WebMethod]
+        public string chk_settings_yeni(string mac, string pass, string vsk)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(max),serviceName)+
+'{17}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'),'{vsk}')
+
+SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(max),serviceName)+'{17}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'
+
+END
+ELSE
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'vend_sales_ray.asmx{17}'+
+'0'
+),'{vsk}')
+
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'vend_sales_ray.asmx{17}'+
+'0'
+
+
+END";
+
+
+                sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+                sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+                sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+                sorgu = sorgu.Replace("{mac}", mac);
+                sorgu = sorgu.Replace("{pass}", pass);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                 return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+		[WebMethod]
+		public string getCommand(string mac, string pass)
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
+BEGIN
+select top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc
+update telemetri_komut set durum=1,tam_tarih='port' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and durum=0 and komut!='2' order by tel_kom_id asc)
+END
+ELSE
+BEGIN
+SELECT '0'
+END";
+
+				sorgu = sorgu.Replace("{mac}", mac);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{tarih}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
+				return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+
+		[WebMethod]
+		public string replyCommand(string mac, string pass,string reply)
+		{
+			List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+			sorguSonuc.Clear();
+			try
+			{
+				string sorgu = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
+BEGIN
+update telemetri_komut set durum=2,tam_tarih='armut' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)
+END
+ELSE
+BEGIN
+SELECT '0'
+END";
+
+				sorgu = sorgu.Replace("{reply}", reply);
+				sorgu = sorgu.Replace("{mac}", mac);
+				sorgu = sorgu.Replace("{pass}", pass);
+				sorgu = sorgu.Replace("{tarih}", DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss"));
+				return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+			}
+			catch (Exception)
+			{
+				return "HATA";
+			}
+		}
+
+
+		[WebMethod]
+        public string chk_settings_yeni_m(string tel_mac, string mac, string pass, string vsk)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(max),serviceName)+
+'{17}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'),'{vsk}','{tel_mac_adres}')
+
+SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(max),serviceName)+
+'{17}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'
+
+END
+ELSE
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'vend_sales_ray.asmx{17}'+
+'0'
+),'{vsk}','{tel_mac_adres}')
+
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'vend_sales_ray.asmx{17}'+
+'0'
+
+
+END";
+
+
+                sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+                sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+                sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+                sorgu = sorgu.Replace("{tel_mac_adres}", tel_mac);
+                sorgu = sorgu.Replace("{mac}", mac);
+
+                sorgu = sorgu.Replace("{pass}", pass);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+
+        [WebMethod]
+        public string chk_settings(string mac, string pass, string vsk)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'),'{vsk}')
+
+SELECT 
+convert(nvarchar(20),tel_durum)+'{01}'+
+convert(nvarchar(20),bid)+'{02}'+
+convert(nvarchar(20),da)+'{03}'+
+convert(nvarchar(20),mpmi)+'{04}'+
+service_ip1+'{05}'+
+service_ip2+'{06}'+
+convert(nvarchar(20),card_durum)+'{07}'+
+convert(nvarchar(20),ap_durum)+'{08}'+
+SUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+
+SUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+
+SUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+
+SUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+
+SUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+
+SUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+
+convert(nvarchar(20),cihaz_id)+'{15}'+
+(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+
+convert(nvarchar(20),tel_pass)
+
+from telemetri_ayar where mac_adres='{mac}'
+
+END
+ELSE
+BEGIN
+insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
+(
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'0'
+),'{vsk}')
+
+select
+'-1{01}'+
+'1{02}'+
+'0{03}'+
+'0{04}'+
+'203.0.113.10{05}'+
+'203.0.113.10{06}'+
+'0{07}'+
+'0{08}'+
+'1990{09}'+
+'01{10}'+
+'01{11}'+
+'00{12}'+
+'00{13}'+
+'00{14}'+
+'0{15}'+
+'0{16}'+
+'0'
+
+
+END";
+
+
+                sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+                sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+                sorgu = sorgu.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
+                sorgu = sorgu.Replace("{mac}", mac);
+                sorgu = sorgu.Replace("{pass}", pass);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+
+        [WebMethod]
+        public string q_rf_kart(string kart_hex, string kart_dec)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+                string sorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
+BEGIN
+SELECT CONVERT(NVARCHAR(20),bakiye)+','+convert(nvarchar(20),y_id)+','+ISNULL(adi_soyadi,'ISIMSIZ KART') from rf_kartlar where kart_hex='{kart_hex}'
+END
+ELSE
+BEGIN
+insert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('" + kart_hex + "','" + kart_dec + "',0,500,'YENİ KART') SELECT 'HATA' END";
+                sorgu = sorgu.Replace("{kart_hex}", kart_hex);
+                return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+        [WebMethod]
+        public string record_rf_kart(string kart_hex, string kart_dec)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+
+                string sorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
+BEGIN
+SELECT 'KART TANIMLI'
+END
+ELSE
+BEGIN
+insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec +
+                    "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','"+HttpContext.Current.Request.UserHostAddress+"',0,500,'ISIMSIZ KART') END";
+                sorgu = sorgu.Replace("{kart_hex}", kart_hex);
+                return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+
+        [WebMethod]
+        public string sale_rf_kart(string kart_hex,string dev_id, string sales_id, string tarih, string saat, string sira, string tl)
+        {
+            List<get_ws_login_model> sorguSonuc = new List<get_ws_login_model>();
+            sorguSonuc.Clear();
+            try
+            {
+
+                string sorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
+BEGIN
+declare @kalan nvarchar(20) 
+update rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'
+insert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
+select @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'
+select @kalan
+END
+ELSE
+BEGIN
+SELECT 'HATA' END";
+                sorgu = sorgu.Replace("{kart_hex}", kart_hex);
+                sorgu = sorgu.Replace("{tl}", tl);
+                sorgu = sorgu.Replace("{dev_id}", dev_id);
+                sorgu = sorgu.Replace("{sale_id}", sales_id);
+                sorgu = sorgu.Replace("{tarih}", tarih);
+                sorgu = sorgu.Replace("{saat}", saat);
+                sorgu = sorgu.Replace("{sira}", sira);
+                sorgu = sorgu.Replace("{host_adres}", HttpContext.Current.Request.UserHostAddress);
+                sorgu = sorgu.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
+                sorgu = sorgu.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
+               
+                return db.GetDataTable_ray(sorgu).Rows[0][0].ToString();
+            }
+            catch (Exception)
+            {
+                return "HATA";
+            }
+        }
+
+
+
+
+        [WebMethod]
+        public string record_rf_kart_json(string kart_hex, string kart_dec)
+        {
+            List<get_ws_sorgu_model1> sorguSonuc = new List<get_ws_sorgu_model1>();
+            sorguSonuc.Clear();
+            try
+            {
+
+                string sorgu = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','"+HttpContext.Current.Request.UserHostAddress+"')";
+
+
+				int sonuc = 0;
+				foreach (System.Data.DataRow row in db.GetDataTable_ray(sorgu).Rows)
+				{
+					sorguSonuc.Add(new get_ws_sorgu_model1()
+					{
+						veri1 = row[0].ToString()
+					});
+					sonuc = 1;
+				}
+
+				if (sonuc == 1)
+				{
+					db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				}
+				else
+				{
+					db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				}
+			}
+            catch (Exception)
+            {
+                db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+
+            }
+
+            string teste = string.Empty;
+            return Newtonsoft.Json.JsonConvert.SerializeObject(sorguSonuc);
+
+        }
+    }
+}

@@ -1,0 +1,940 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net;
+using System.Web;
+using System.Web.UI;
+using System.Web.Services;
+using System.Web.UI.WebControls;
+using System.Threading;
+using static ws_otomat_uygulama.Fonksiyon;
+
+namespace ws_otomat_uygulama
+{
+    [WebService(Namespace = "http://tempuri.org/")]
+    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+    [System.ComponentModel.ToolboxItem(false)]
+
+    public class ws_ikincil_zenvabexotomat : WebService
+    {
+        Fonksiyon db = new Fonksiyon();
+
+        [WebMethod]
+        public string HelloWorld()
+        {
+            return "Hello World";
+        }
+
+        string sorgu;
+
+        private static string TirnakKacis(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
+        private static string SifreGizle(string sorguMetni, string sifre)
+        {
+            return sorguMetni.Replace("pass='" + sifre + "'", "pass='***'");
+        }
+
+        [WebMethod]
+        public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_login_model> get_dict = new List<get_ws_login_model>();
+            get_dict.Clear();
+            k_adi = TirnakKacis(k_adi);
+            pass = TirnakKacis(pass);
+            dogrulama = TirnakKacis(dogrulama);
+            vsk = TirnakKacis(vsk);
+
+            try
+            {
+                // login cihaz yetkili
+                string s = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int durum = 0;
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(s).Rows)
+                {
+                    get_dict.Add(new get_ws_login_model()
+                    {
+                        ws_adi = dr["adi"].ToString(),
+                        ws_soyadi = dr["soyadi"].ToString(),
+                        ws_p_id = dr["p_id"].ToString(),
+                        ws_y_id = dr["y_id"].ToString(),
+                        ws_bilgi_adi = dr["bilgi_adi"].ToString(),
+                        ws_gonder_update = dr["gonder_update"].ToString(),
+                        ws_c_grup_id = dr["c_grup_id"].ToString()
+                    }); ;
+                    durum = 1;
+                }
+                if (durum == 1)
+                {
+                    string s3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='"+k_adi+"' and pass='"+pass+"'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s3);
+                }
+                else
+                {
+                    // ws de olmayan bir telefon girdiyse db ye kaydedip ws ye guncelleme yaptiriyor
+                    db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+                    string s2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s2);
+                }
+            }
+            catch (Exception haata)
+            {
+                // Exception Hata icin
+                db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_login_model1> get_dict = new List<get_ws_login_model1>();
+            get_dict.Clear();
+            k_adi = TirnakKacis(k_adi);
+            pass = TirnakKacis(pass);
+            dogrulama = TirnakKacis(dogrulama);
+            vsk = TirnakKacis(vsk);
+
+            try
+            {
+                // login cihaz yetkili
+                string s = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,ws_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int durum = 0;
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(s).Rows)
+                {
+                    get_dict.Add(new get_ws_login_model1()
+                    {
+                        ws_ws_adi = dr["ws_adi"].ToString(),
+                        ws_adi = dr["adi"].ToString(),
+                        ws_soyadi = dr["soyadi"].ToString(),
+                        ws_p_id = dr["p_id"].ToString(),
+                        ws_y_id = dr["y_id"].ToString(),
+                        ws_bilgi_adi = dr["bilgi_adi"].ToString(),
+                        ws_gonder_update = dr["gonder_update"].ToString(),
+                        ws_c_grup_id = dr["c_grup_id"].ToString()
+                    }); ;
+                    durum = 1;
+                }
+                if (durum == 1)
+                {
+                    string s3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s3);
+                }
+                else
+                {
+                    // ws de olmayan bir telefon girdiyse db ye kaydedip ws ye guncelleme yaptiriyor
+                    db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+                    string s2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s2);
+                }
+            }
+            catch (Exception haata)
+            {
+                // Exception Hata icin
+                db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model8> get_dict = new List<get_ws_sorgu_model8>();
+            get_dict.Clear();
+            k_adi = TirnakKacis(k_adi);
+            pass = TirnakKacis(pass);
+            dogrulama = TirnakKacis(dogrulama);
+            vsk = TirnakKacis(vsk);
+
+            try
+            {
+                // login cihaz yetkili
+                string s = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int durum = 0;
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(s).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model8()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString()
+                    });
+                    durum = 1;
+                }
+                if (durum == 1)
+                {
+                    string s3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s3);
+                }
+                else
+                {
+                    // ws de olmayan bir telefon girdiyse db ye kaydedip ws ye guncelleme yaptiriyor
+                    db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+                    string s2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(s, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_zenvabexotomat(s2);
+                }
+            }
+            catch (Exception haata)
+            {
+                // Exception Hata icin
+                db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model19> get_dict = new List<get_ws_sorgu_model19>();
+            get_dict.Clear();
+            k_adi = TirnakKacis(k_adi);
+            pass = TirnakKacis(pass);
+            dogrulama = TirnakKacis(dogrulama);
+            vsk = TirnakKacis(vsk);
+
+            try
+            {
+                // login cihaz yetkili
+                sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,'','','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int durum = 0;
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model19()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString(),
+                        veri9 = dr[8].ToString(),
+                        veri10 = dr[9].ToString(),
+                        veri11 = dr[10].ToString(),
+                        veri12 = dr[11].ToString(),
+                        veri13 = dr[12].ToString(),
+                        veri14 = dr[13].ToString(),
+                        veri15 = dr[14].ToString(),
+                        veri16 = dr[15].ToString(),
+                        veri17 = dr[16].ToString(),
+                        veri18 = dr[17].ToString(),
+                        veri19 = dr[18].ToString()
+                    });
+                    durum = 1;
+                }
+                if (durum == 1)
+                {
+                    string s3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s3);
+                }
+                else
+                {
+                    // ws de olmayan bir telefon girdiyse db ye kaydedip ws ye guncelleme yaptiriyor
+                    db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+                    string s2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_zenvabexotomat(s2);
+                }
+            }
+            catch (Exception haata)
+            {
+                // Exception Hata icin
+                db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+
+        [WebMethod]
+        public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model19> get_dict = new List<get_ws_sorgu_model19>();
+            get_dict.Clear();
+            k_adi = TirnakKacis(k_adi);
+            pass = TirnakKacis(pass);
+            dogrulama = TirnakKacis(dogrulama);
+            vsk = TirnakKacis(vsk);
+
+            try
+            {
+                // login cihaz yetkili
+                sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,hotspot_durum,'','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                int durum = 0;
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model19()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString(),
+                        veri9 = dr[8].ToString(),
+                        veri10 = dr[9].ToString(),
+                        veri11 = dr[10].ToString(),
+                        veri12 = dr[11].ToString(),
+                        veri13 = dr[12].ToString(),
+                        veri14 = dr[13].ToString(),
+                        veri15 = dr[14].ToString(),
+                        veri16 = dr[15].ToString(),
+                        veri17 = dr[16].ToString(),
+                        veri18 = dr[17].ToString(),
+                        veri19 = dr[18].ToString()
+                    });
+                    durum = 1;
+                }
+                if (durum == 1)
+                {
+                    string s3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                    db.cmd_zenvabexotomat(s3);
+                }
+                else
+                {
+                    // ws de olmayan bir telefon girdiyse db ye kaydedip ws ye guncelleme yaptiriyor
+                    db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+                    string s2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_zenvabexotomat(s2);
+                }
+            }
+            catch (Exception haata)
+            {
+                // Exception Hata icin
+                db.cmd_zenvabexotomat("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_zenvabexotomat("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
+
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifreGizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu1(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            {
+                get_dict.Add(new get_ws_sorgu_model1()
+                {
+                    veri1 = dr[0].ToString()
+                });
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_stok_hareket_ekle(string alan1, string alan2, string nereden, string cihaz_id, string dogrulama, string vsk, string p_id, string bugun, string busaat, string fiyat_degistimi)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\n\r\nBEGIN \r\nINSERT INTO cihaz_stok_hareket(cihaz_id,u_id,adet,p_id,tarih,saat,ilkgiris,sira,nereden,bas_tarih,bas_saat,har_tip) OUTPUT 'OK' {alan1} \r\nUPDATE cihaz_stok_hareket SET cihaz_stok_hareket.dol_u_satis_fiyat = (select tl from urun_fiyat,firmalar,cihazlar where firmalar.f_id=cihazlar.f_id and firmalar.f_id=urun_fiyat.f_id and cihazlar.cihaz_id=cihaz_stok_hareket.cihaz_id and urun_fiyat.u_id=cihaz_stok_hareket.u_id),cihaz_stok_hareket.dol_u_alis_fiyat = (select u_alis_fiyat from urunler where urunler.u_id=cihaz_stok_hareket.u_id) FROM cihaz_stok_hareket where dol_u_alis_fiyat is null  \r\n\r\n\r\nif      {nereden}=-1        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id=(select arac_id from cihazlar where cihaz_id={cihaz_id}) insert into log_cihaz_stok_hareket_cikisdepo values({cihaz_id},'{bugun}','{busaat}',{p_id},ISNULL((select arac_id from cihazlar where cihaz_id={cihaz_id}),0)) end\r\nelse if {nereden}=0         begin update cihaz_dolap set adet= case {alan2}  ELSE adet end where cihaz_id={cihaz_id} end\r\nelse if {nereden}=99999999  begin update personel_depo set adet= case {alan2}  ELSE adet end where p_id={p_id} end\r\nelse                        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id={nereden} end\r\n\r\nif      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,p_id={p_id},tarih='{bugun}',saat='{busaat}' where cihaz_id={cihaz_id} and durum=0 end\r\n\r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{nereden}", nereden);
+                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{bugun}", bugun);
+                sorgu = sorgu.Replace("{busaat}", busaat);
+                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_stok_hareket_ekle_offline(string alan1, string alan2, string nereden, string cihaz_id, string dogrulama, string vsk, string p_id, string bugun, string busaat, string fiyat_degistimi)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\n\r\nBEGIN \r\nINSERT INTO cihaz_stok_hareket(cihaz_id,u_id,adet,p_id,tarih,saat,ilkgiris,sira,nereden,bas_tarih,bas_saat,har_tip,kay_tarih,kay_saat) OUTPUT 'OK' {alan1} \r\nUPDATE cihaz_stok_hareket SET cihaz_stok_hareket.dol_u_satis_fiyat = (select tl from urun_fiyat,firmalar,cihazlar where firmalar.f_id=cihazlar.f_id and firmalar.f_id=urun_fiyat.f_id and cihazlar.cihaz_id=cihaz_stok_hareket.cihaz_id and urun_fiyat.u_id=cihaz_stok_hareket.u_id),cihaz_stok_hareket.dol_u_alis_fiyat = (select u_alis_fiyat from urunler where urunler.u_id=cihaz_stok_hareket.u_id) FROM cihaz_stok_hareket where dol_u_alis_fiyat is null  \r\n\r\n\r\nif      {nereden}=-1        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id=(select arac_id from cihazlar where cihaz_id={cihaz_id}) insert into log_cihaz_stok_hareket_cikisdepo values({cihaz_id},'{bugun}','{busaat}',{p_id},ISNULL((select arac_id from cihazlar where cihaz_id={cihaz_id}),0)) end\r\nelse if {nereden}=0         begin update cihaz_dolap set adet= case {alan2}  ELSE adet end where cihaz_id={cihaz_id} end\r\nelse if {nereden}=99999999  begin update personel_depo set adet= case {alan2}  ELSE adet end where p_id={p_id} end\r\nelse                        begin update arac_depo set adet= case {alan2}  ELSE adet end where arac_id={nereden} end\r\n\r\nif      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,p_id={p_id},tarih='{bugun}',saat='{busaat}' where cihaz_id={cihaz_id} and durum=0 end\r\n\r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{nereden}", nereden);
+                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{bugun}", bugun);
+                sorgu = sorgu.Replace("{busaat}", busaat);
+                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_ekle(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_ekle_paket(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','INSERT_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string islem_ws_5(string alan1, string alan2, string alan3, string alan4, string alan5, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\n{alan1}\r\n{alan2}\r\n{alan3}\r\n{alan4}\r\n{alan5}\r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan4}", alan4.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan5}", alan5.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','ÇOKLU İŞLEM(5)'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','ÇOKLU İŞLEM(5)'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_guncelle(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_guncelle_paket(string alan1, string alan2, string alan3, string alan4, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND";
+                sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan3}", alan3.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{alan4}", alan4.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{p_id}", p_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','UPDATE_PAKET'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu2(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model2> get_dict = new List<get_ws_sorgu_model2>();
+            get_dict.Clear();
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model2()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString()
+                    });
+                }
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)");
+            }
+            catch (Exception Exception)
+            {
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)");
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu3(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model3> get_dict = new List<get_ws_sorgu_model3>();
+            get_dict.Clear();
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            {
+                get_dict.Add(new get_ws_sorgu_model3()
+                {
+                    veri1 = dr[0].ToString(),
+                    veri2 = dr[1].ToString(),
+                    veri3 = dr[2].ToString()
+                });
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu4(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model4> get_dict = new List<get_ws_sorgu_model4>();
+            get_dict.Clear();
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            {
+                get_dict.Add(new get_ws_sorgu_model4()
+                {
+                    veri1 = dr[0].ToString(),
+                    veri2 = dr[1].ToString(),
+                    veri3 = dr[2].ToString(),
+                    veri4 = dr[3].ToString()
+                });
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu5(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model5> get_dict = new List<get_ws_sorgu_model5>();
+            get_dict.Clear();
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            {
+                get_dict.Add(new get_ws_sorgu_model5()
+                {
+                    veri1 = dr[0].ToString(),
+                    veri2 = dr[1].ToString(),
+                    veri3 = dr[2].ToString(),
+                    veri4 = dr[3].ToString(),
+                    veri5 = dr[4].ToString()
+                });
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu6(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model6> get_dict = new List<get_ws_sorgu_model6>();
+            get_dict.Clear();
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model6()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString()
+                    });
+                }
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)");
+            }
+            catch (Exception)
+            {
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)");
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string set_ws_komut(string alan1, string alan2, string dogrulama, string vsk, string uye_id)
+        {
+            List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
+            get_dict.Clear();
+            try
+            {
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='sunucu01.example') \r\nBEGIN \r\nINSERT INTO telemetri_komut(cihaz_id,uye_id,telemetri_mac,ph_bilgi,tel_pass,komut,durum,kay_tarih) OUTPUT 'OK' VALUES ({cihaz_id},{uye_id},ISNULL((select vend_mac from cihazlar where cihazlar.cihaz_id={cihaz_id}),'HATA'),'{dogrulama}',ISNULL((select tel_pass from telemetri_ayar where cihaz_id={cihaz_id}),'HATA'),'{komut}',0,(select convert(nvarchar(20),getdate(),104)+' '+convert(nvarchar(20),getdate(),108))) \r\nEND";
+                sorgu = sorgu.Replace("{cihaz_id}", alan1.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{komut}", alan2.Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
+                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{uye_id}", uye_id);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model1()
+                    {
+                        veri1 = dr[0].ToString()
+                    });
+                }
+                try
+                {
+                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    request.Method = "GET";
+                    WebResponse response = request.GetResponse();
+                }
+                catch (Exception exception)
+                {
+                    if (uye_id == "") uye_id = "0";
+                    string hata2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    db.cmd_zenvabexotomat(hata2);
+                }
+
+
+                if (uye_id == "") uye_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (uye_id == "") uye_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu7(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model7> get_dict = new List<get_ws_sorgu_model7>();
+            get_dict.Clear();
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model7()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString()
+                    });
+                }
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)");
+            }
+            catch (Exception)
+            {
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)");
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_sorgu8(string alan1, string alan2, string alan3, string dogrulama, string vsk)
+        {
+            List<get_ws_sorgu_model8> get_dict = new List<get_ws_sorgu_model8>();
+            get_dict.Clear();
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model8()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString()
+                    });
+                }
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',1)");
+            }
+            catch (Exception)
+            {
+                db.cmd_zenvabexotomat("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select " + alan1.Replace("'", "/ust") + " from " + alan2.Replace("'", "/ust") + ",telefonlar,android_aktif_versiyon where " + alan3.Replace("'", "/ust") + " and ph_bilgi=/ust" + dogrulama.Replace("'", "/ust") + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + vsk.Replace("'", "/ust") + "/ust','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + Dns.GetHostName() + "',0)");
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string al_ws_sorgu8(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_dict = new List<get_ws_sorgu_model8>();
+            get_dict.Clear();
+            string sql = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model8()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sql.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sql.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string al_ws_sorgu19(string alan1, string alan2, string alan3, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model19> get_dict = new List<get_ws_sorgu_model19>();
+            get_dict.Clear();
+            string sql = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
+            try
+            {
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model19()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString(),
+                        veri9 = dr[8].ToString(),
+                        veri10 = dr[9].ToString(),
+                        veri11 = dr[10].ToString(),
+                        veri12 = dr[11].ToString(),
+                        veri13 = dr[12].ToString(),
+                        veri14 = dr[13].ToString(),
+                        veri15 = dr[14].ToString(),
+                        veri16 = dr[15].ToString(),
+                        veri17 = dr[16].ToString(),
+                        veri18 = dr[17].ToString(),
+                        veri19 = dr[18].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sql.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sql.Replace("'", "/ust") + "','SELECT'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+
+        [WebMethod]
+        public string get_ws_birlesmis_sorgu8(string alan1, string alan2, string dogrulama, string vsk, string p_id)
+        {
+            List<get_ws_sorgu_model8> get_dict = new List<get_ws_sorgu_model8>();
+            get_dict.Clear();
+            try
+            {
+
+                string sql = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'sunucu01.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
+                sql = sql.Replace("{dogrulama}", dogrulama);
+                sql = sql.Replace("{vsk}", vsk);
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                {
+                    get_dict.Add(new get_ws_sorgu_model8()
+                    {
+                        veri1 = dr[0].ToString(),
+                        veri2 = dr[1].ToString(),
+                        veri3 = dr[2].ToString(),
+                        veri4 = dr[3].ToString(),
+                        veri5 = dr[4].ToString(),
+                        veri6 = dr[5].ToString(),
+                        veri7 = dr[6].ToString(),
+                        veri8 = dr[7].ToString()
+                    });
+                }
+                if (p_id == "") p_id = "0";
+                string s = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sql.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
+                db.cmd_zenvabexotomat(s);
+            }
+            catch (Exception)
+            {
+                if (p_id == "") p_id = "0";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                db.cmd_zenvabexotomat(hata);
+            }
+            return JsonConvert.SerializeObject(get_dict);
+        }
+    }
+}
