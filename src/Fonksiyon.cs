@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Web;
 using System.Data.SqlClient;
 using System.Data;
@@ -14,95 +15,95 @@ namespace ws_otomat_uygulama
 
         public SqlConnection baglan()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.10;Database =dbmacgalotomat; User Id=sa; Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_veldedex()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_pelletra()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db1.example\\SQLSERVER2012;Database=dbpelletra;User Id=dbuser01;Password=<password2>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_pelletra"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_veldedex_yeni()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_projet()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbprojetotomat;User Id=dbuser02;Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_projet"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_brarator()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbbrarator;User Id=dbuser03;Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_brarator"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_temassiz()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbtemassiz;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_temassiz"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_velvero()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbbtc;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_velvero"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_zalnemex()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbzalnemex;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalnemex"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_testdb()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.30;Initial Catalog=MSSQLSERVER2019;Database=testdb;User Id=sa;Password=<password3>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_testdb"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_allatro()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.40;Database=dballatro;User Id=dbuser04;Password=<password4>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
             cn.Open();
             return cn;
         }
         public SqlConnection baglan_galretor()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbzingirotomat;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_galretor"].ConnectionString);
             cn.Open();
             return cn;
         }
         public SqlConnection baglan_zalvera()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db1.example\\SQLSERVER2012;Database=dbzalvera;User Id=dbuser05;Password=<password1>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalvera"].ConnectionString);
             cn.Open();
             return cn;
         }
         public SqlConnection baglan_demo()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbdemootomat1;User Id=dbuser06;Password=<password2>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
             cn.Open();
             return cn;
 
@@ -112,41 +113,41 @@ namespace ws_otomat_uygulama
         public SqlConnection baglan_mola()
         {
             SqlConnection cn = new
-                 SqlConnection("Server=203.0.113.20;Database=dbjalnozoyeni;User Id=sa;Password=<password3>;Connection Timeout=36000");
+                 SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalnozo"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_esc()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbescotomat;User Id=dbuser07;Password=<password5>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_esc"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_bk()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbbkotomat_yeni;User Id=dbuser08;Password=<password6>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_bk"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_privanix()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=db_privanix;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_ray()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbrayotomat_yeni1;User Id=dbuser09;Password=<password7>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_ray"].ConnectionString);
             cn.Open();
             return cn;
         }
         public SqlConnection baglan_efe()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbefeotomat;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_efe"].ConnectionString);
             cn.Open();
             return cn;
         }
@@ -154,7 +155,7 @@ namespace ws_otomat_uygulama
 
         public SqlConnection baglan_soldatro()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbsoldatro;User Id=sa;Password=<password3>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_soldatro"].ConnectionString);
             cn.Open();
             return cn;
         }
@@ -162,69 +163,69 @@ namespace ws_otomat_uygulama
 
         public SqlConnection baglan_zenvabexotomat()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.30,1433;Database=dbzenvabexotomat;User Id=sa;Password=<password3>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zenvabexotomat"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_efe_()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbefeotomat;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_efe"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_calrirel()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbcalrirel;User Id=dbuser10;Password=<password8>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
             cn.Open();
             return cn;
         }
         public SqlConnection baglan_jalviro()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbjalviro;User Id=dbuser11;Password=<password9>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalviro"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_norlano()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbnorlano;User Id=dbuser12;Password=<password10>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_norlano"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_elnonor()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbbrnotomat;User Id=dbuser13;Password=<password11>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_elnonor"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_ness()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbnessotomat;User Id=dbuser14;Password=<password11>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_ness"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_kantin()
         {
-            SqlConnection cn = new SqlConnection("Server=203.0.113.20;Database=dbkantinotomat_yeni;User Id=sa;Password=<password3>;Connection Timeout=36000");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_kantin"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_arti()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbartiotomat_yeni;User Id=dbuser15;Password=<password12>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_arti"].ConnectionString);
             cn.Open();
             return cn;
         }
 
         public SqlConnection baglan_arti_eski()
         {
-            SqlConnection cn = new SqlConnection("Data Source =db2.example\\MSSQLSERVER2012;Database=dbartiotomat;User Id=dbuser15;Password=<password12>;");
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_arti_eski"].ConnectionString);
             cn.Open();
             return cn;
         }

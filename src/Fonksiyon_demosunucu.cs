@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -13,7 +14,7 @@ namespace ws_otomat_uygulama
         public SqlConnection baglan()
         {
             SqlConnection baglanti = new SqlConnection
-            ("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=YOUR_DB_PASSWORD;");
+            (ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
             baglanti.Open();
             return baglanti;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -25,9 +26,9 @@ namespace ws_otomat_uygulama
         }
 
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbbtc;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_velvero"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbbtc;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_velvero"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -19,10 +20,10 @@ namespace ws_otomat_uygulama
     public class ws_birincil_projet : System.Web.Services.WebService
     {
 
-        SqlConnection baglanti = new SqlConnection("Data Source =db-server.example\\MSSQLSERVER2012;Database=dbgardabex;User Id=usgardabex;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_gardabex"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =db-server.example\\MSSQLSERVER2012;Database=dbgardabex;User Id=usgardabex;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_gardabex"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         String ara_code = "123";

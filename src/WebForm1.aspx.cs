@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace ws_otomat_uygulama
 
     public class ws_ikincil_velvero : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbbtc;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_velvero"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         Fonksiyon db = new Fonksiyon();
         string sorgu;
@@ -665,7 +666,7 @@ namespace ws_otomat_uygulama
                 try
                 {
                     WebRequest wrGETURL;
-                    wrGETURL = WebRequest.Create("https://app.remoteme.org/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    wrGETURL = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     wrGETURL.Method = "GET";
                     WebResponse response = wrGETURL.GetResponse();
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Net;
@@ -22,7 +23,7 @@ namespace ws_otomat_uygulama
 
           public string GetLocationInfo()
           {
-               var url = "https://ipinfo.io/" + HttpContext.Current.Request.UserHostAddress.ToString() + "/json";
+               var url = ConfigurationManager.AppSettings["ipinfo_url"] + "/" + HttpContext.Current.Request.UserHostAddress.ToString() + "/json";
                using (WebClient client = new WebClient())
                {
                     var json = client.DownloadString(url);
@@ -149,7 +150,7 @@ END";
             
             try
             {
-                string url = "http://api.nfcpay.io/api/v1/vending/register";
+                string url = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/register";
 
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 
@@ -195,7 +196,7 @@ END";
 
             try
             {
-                string url = "http://api.nfcpay.io/api/v1/vending/login";
+                string url = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/login";
 
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 
@@ -241,7 +242,7 @@ END";
             
             try
             {
-                string url = "http://api.nfcpay.io/api/v1/vending/charge";
+                string url = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/charge";
 
                 httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.ComponentModel;
 using System.Data.SqlClient;
@@ -20,10 +21,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_zalvera : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =sqlhost.example\\SQLSERVER2012;Database=dbzalvera;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalvera"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =sqlhost.example\\SQLSERVER2012;Database=dbzalvera;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalvera"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "<ara-code>";
         [WebMethod]

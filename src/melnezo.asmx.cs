@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -819,11 +820,11 @@ END";
             }
         }
         //temel
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_melnezo"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_melnezo"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
-        SqlConnection baglanti2 = new SqlConnection("Server=203.0.113.10;Database=app_db;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti2 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_melnezo"].ConnectionString);
         SqlCommand komut2 = new SqlCommand();
     }
 }

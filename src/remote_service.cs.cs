@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -18,7 +19,7 @@ namespace ws_otomat_uygulama
     public class remoteService : System.Web.Services.WebService
     {
         int butonn = 0;
-        SqlConnection baglanti = new SqlConnection(@"Data Source =sqlhost.example\MSSQLSERVER2012;Database=dbprojetotomat;User Id=usprojetotomat;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_projet"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         Fonksiyon db = new Fonksiyon();
 

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -15,7 +16,7 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class uyelik : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection(@"Server=203.0.113.20;Database=dbmacgalotomat;User Id=usrmacgalotomat;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
 
         SqlCommand komut = new SqlCommand();
         Fonksiyon db = new Fonksiyon();

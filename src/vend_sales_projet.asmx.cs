@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
-using static ws_otomat_uygulama.wscari_fonk;
 using System.IO;
 using System.Net.Sockets;
 

@@ -29,23 +29,23 @@ namespace ws_otomat_uygulama
             GetInfoList.Clear();
             try
             {
-                string devToken = TKI_recordDev(mac);
+                string devToken = OBTETRA_recordDev(mac);
                 string authToken = "";
                 if (mac == "84:cc:a8:af:d5:00")
                 {
-                    authToken = TKI_recordAuth(devToken, vsk, "kahve1", "PASSWORD_PLACEHOLDER");
+                    authToken = OBTETRA_recordAuth(devToken, vsk, "kahve1", "PASSWORD_PLACEHOLDER");
                 }
                 else if (mac == "cc:50:e3:c6:cd:03")
                 {
-                    authToken = TKI_recordAuth(devToken, vsk, "kahve2", "PASSWORD_PLACEHOLDER");
+                    authToken = OBTETRA_recordAuth(devToken, vsk, "kahve2", "PASSWORD_PLACEHOLDER");
                 }
                 else if (mac == "2c:f4:32:3c:bf:b6")
                 {
-                    authToken = TKI_recordAuth(devToken, vsk, "yiyecek1", "PASSWORD_PLACEHOLDER");
+                    authToken = OBTETRA_recordAuth(devToken, vsk, "yiyecek1", "PASSWORD_PLACEHOLDER");
                 }
                 else if (mac == "5c:cf:7f:ac:c9:6a")
                 {
-                    authToken = TKI_recordAuth(devToken, vsk, "yiyecek2", "PASSWORD_PLACEHOLDER");
+                    authToken = OBTETRA_recordAuth(devToken, vsk, "yiyecek2", "PASSWORD_PLACEHOLDER");
                 }
                 else
                 {

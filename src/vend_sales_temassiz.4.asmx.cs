@@ -12,10 +12,7 @@ namespace ws_otomat_uygulama
     /// <summary>
     /// vend_sales_temassiz için özet açıklama
     /// </summary>
-    [WebService(Namespace = "http://tempuri.org/")]
-    [WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
-    [System.ComponentModel.ToolboxItem(false)]
-    public class vend_sales_temassiz : System.Web.Services.WebService
+    public partial class vend_sales_temassiz : System.Web.Services.WebService
     {
         Fonksiyon db = new Fonksiyon();
 

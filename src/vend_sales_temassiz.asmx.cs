@@ -2,13 +2,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Web;
 using System.Web.Services;
-using ws_otomat_uygulama.Models;
 
 namespace ws_otomat_uygulama
 {
@@ -133,7 +133,7 @@ END";
             jsonAR.Clear();
             try
             {
-                string URI = "http://api.nfcpay.io/api/v1/vending/register";
+                string URI = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/register";
                 httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(URI);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Headers.Add("client: YOUR_CLIENT_ID");
@@ -180,7 +180,7 @@ END";
             jsonAR.Clear();
             try
             {
-                string URI = "http://api.nfcpay.io/api/v1/vending/login";
+                string URI = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/login";
                 httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(URI);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Headers.Add("client: YOUR_CLIENT_ID");
@@ -229,7 +229,7 @@ END";
             jsonAR.Clear();
             try
             {
-                string URI = "http://api.nfcpay.io/api/v1/vending/charge";
+                string URI = ConfigurationManager.AppSettings["odeme_url"] + "/api/v1/vending/charge";
                 httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(URI);
                 httpWebRequest.ContentType = "application/json";
                 httpWebRequest.Headers.Add("client: YOUR_CLIENT_ID");

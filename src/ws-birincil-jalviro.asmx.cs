@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -21,12 +22,12 @@ namespace ws_otomat_uygulama
             return "Hello World";
         }
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbjalviro;User Id=app_user;Password=<DB_PASSWORD>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalviro"].ConnectionString);
 
         SqlCommand komut = new SqlCommand();
 
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbjalviro;User Id=app_user;Password=<DB_PASSWORD>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalviro"].ConnectionString);
 
         SqlCommand komut1 = new SqlCommand();
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -14,9 +15,9 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_privanix : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=db_privanix;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=db_privanix;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123";
         [WebMethod]

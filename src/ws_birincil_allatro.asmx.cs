@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -14,9 +15,9 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_allatro : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =sqlserver.example\\SQLSERVER2012;Database=dballatro;User Id=app_user;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Data Source =sqlserver.example\\SQLSERVER2012;Database=dballatro;User Id=app_user;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123";
 

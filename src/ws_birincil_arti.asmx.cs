@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -18,10 +19,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_arti : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =db-server.example\\MSSQLSERVER2012;Database=dbartiotomat_yeni;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_arti"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =db-server.example\\MSSQLSERVER2012;Database=dbartiotomat_yeni;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_arti"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -14,11 +15,11 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_bk : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=<database>;User Id=<user>;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_bk"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=<database>;User Id=<user>;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_bk"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "<ws_code>";
 

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -15,10 +16,10 @@ namespace ws_otomat_uygulama
     public class ws_birincil_calrirel : System.Web.Services.WebService
 
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbcalrirel;User Id=uscalrirel;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbcalrirel;User Id=uscalrirel;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

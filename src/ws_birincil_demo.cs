@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -12,10 +13,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_demo : System.Web.Services.WebService {
 
-        private SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbdemootomat1;User Id=usdemo;Password=<DB_PASSWORD>;");
+        private SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
         private SqlCommand komut = new SqlCommand();
 
-        private SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbdemootomat1;User Id=usdemo;Password=<DB_PASSWORD>;");
+        private SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
         private SqlCommand komut1 = new SqlCommand();
 
         private string ara_code = "123";

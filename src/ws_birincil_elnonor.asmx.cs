@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -15,9 +16,9 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_elnonor : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbbrnotomat;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_elnonor"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbbrnotomat;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_elnonor"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123";
 

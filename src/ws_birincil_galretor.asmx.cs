@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using System;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Data;
 using System.Linq;
@@ -18,10 +19,10 @@ namespace ws_otomat_uygulama
     public class ws_birincil_galretor : System.Web.Services.WebService
     {
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbzingirotomat;User Id=sa;Password=<password>;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_galretor"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbzingirotomat;User Id=sa;Password=<password>;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_galretor"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -24,10 +25,10 @@ namespace ws_otomat_uygulama
             return "Hello World";
         }
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbjalnozoyeni;User Id=sa;Password=YOUR_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalnozo"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbjalnozoyeni;User Id=sa;Password=YOUR_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalnozo"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
 

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -26,7 +27,7 @@ namespace ws_otomat_uygulama
         }
 
         // **************************************************************************
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbkantinotomat_yeni;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_kantin"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
         void log_ekle(String ek_sorgu, String query_tipi, String p_id)
@@ -42,7 +43,7 @@ namespace ws_otomat_uygulama
 
         // **************************************************************************
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbkantinotomat_yeni;User Id=sa;Password=YOUR_DB_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_kantin"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         void log_ekle2(String ek_sorgu, String query_kaynak, String query_tipi, String p_id, String session_key, String vsk, String tarih, String saat, String ip_adres, String host_name, String durum)

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -13,10 +14,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_norlano : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =sql-server.example\\MSSQLSERVER2012;Database=dbnorlano;User Id=<user>;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_norlano"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =sql-server.example\\MSSQLSERVER2012;Database=dbnorlano;User Id=<user>;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_norlano"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Web.Services;
 using System.Net;
@@ -20,10 +21,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_pelletra : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =dbserver.example\\SQLSERVER2012;Database=dbpelletra;User Id=app_user;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_pelletra"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =dbserver.example\\SQLSERVER2012;Database=dbpelletra;User Id=app_user;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_pelletra"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -18,10 +19,10 @@ namespace ws_otomat_uygulama
             return "Hello World";
         }
 
-        SqlConnection baglanti = new SqlConnection(@"Server=203.0.113.10;Database=dbralrevio;User Id=<db_user>;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_ralrevio"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         //WİN LOG
-        SqlConnection baglanti1 = new SqlConnection(@"Server=203.0.113.10;Database=dbralrevio;User Id=<db_user>;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_ralrevio"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         private string ara_code = "123";
         //log_ekle kodu

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -9,7 +10,6 @@ using System.Web;
 using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using ws_otomat_uygulama.database;
 
 namespace ws_otomat_uygulama
 {
@@ -23,7 +23,7 @@ namespace ws_otomat_uygulama
         {
             return "Hello World";
         }
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbtemassiz;User Id=sa;Password={db_password};Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_temassiz"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
         [WebMethod]
@@ -73,7 +73,7 @@ namespace ws_otomat_uygulama
             baglanti.Close();
         }
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbtemassiz;User Id=sa;Password={db_password};Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_temassiz"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123";
 

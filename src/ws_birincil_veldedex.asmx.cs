@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -29,11 +30,11 @@ namespace ws_otomat_uygulama
     public class ws_birincil_veldedex : System.Web.Services.WebService
     {
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<DB_PASSWORD>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
 
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<DB_PASSWORD>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
 
         SqlCommand komut1 = new SqlCommand();
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -22,10 +23,10 @@ namespace ws_otomat_uygulama
             return "Hello World";
         }
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
         SqlCommand komut=new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbmacgalotomat;User Id=sa;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "<access-code>";

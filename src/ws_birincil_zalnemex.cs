@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -15,10 +16,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_zalnemex : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection(@"Server=203.0.113.10;Database=dbzalnemex;User Id=sa;Password=DB_PASSWORD_PLACEHOLDER;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalnemex"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection(@"Server=203.0.113.10;Database=dbzalnemex;User Id=sa;Password=DB_PASSWORD_PLACEHOLDER;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalnemex"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123"; //Lisans sorgulama için kullanılan ara code. kime gönderilirse gönderilsin aynı code üzerinden çalışır.
 

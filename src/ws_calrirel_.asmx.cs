@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -24,9 +25,9 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_calrirel : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbcalrirel;User Id=uscalrirel;Password=<password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
         SqlCommand komut = new SqlCommand();
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=dbcalrirel;User Id=uscalrirel;Password=<password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
         string ara_code = "123";
         string sorgu;

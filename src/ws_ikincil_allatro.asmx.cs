@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -22,7 +23,7 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_ikincil_allatro : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dballatro;User Id=usrallatro;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         Fonksiyon db = new Fonksiyon();
         string sorgu;
@@ -1180,7 +1181,7 @@ namespace ws_otomat_uygulama
 
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     // Get the response.
                     WebResponse response = request.GetResponse();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -231,7 +232,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
             try
             {
-                WebRequest webRequest = WebRequest.Create("https://app.remoteme.org/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/"+alan2+"/");
+                WebRequest webRequest = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/"+alan2+"/");
                 webRequest.Method = "GET";
                 WebResponse webResponse = webRequest.GetResponse();
             }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -18,7 +19,7 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_ikincil_calrirel : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbcalrirel;User Id=DB_USER_PLACEHOLDER;Password=DB_PASSWORD_PLACEHOLDER;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_calrirel"].ConnectionString);
         Fonksiyon db = new Fonksiyon();
         string sorgu;
         SqlCommand komut = new SqlCommand();
@@ -802,7 +803,7 @@ END";
                                 string slogsorgu0 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 1'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                                 db.cmd_calrirel(slogsorgu0);
 
-                                var serRequest = System.Net.WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/" + alan2 + "/");
+                                var serRequest = System.Net.WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/" + alan2 + "/");
                                 serRequest.Method = "GET";
                                 var serResponse = serRequest.GetResponse();
                                 serResponse.Close();
@@ -828,7 +829,7 @@ END";
                 {
                     try
                     {
-                        var serRequest = System.Net.WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                        var serRequest = System.Net.WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                         serRequest.Method = "GET";
                         var serResponse = serRequest.GetResponse();
                         serResponse.Close();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_ikincil_cyvelio : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbjalnozoyeni;User Id=sa;Password=<password>;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_jalnozo"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
         Fonksiyon db = new Fonksiyon();
@@ -965,7 +966,7 @@ namespace ws_otomat_uygulama
 
                 try//EĞER İNTERNET DURUMUNDA HATA OLUŞURSA BU TRY YAPISI KULLANILIYOR
                 {
-                    WebRequest webRequest1 = WebRequest.Create("https://app.remoteme.org/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest webRequest1 = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     webRequest1.Method = "GET";
                     WebResponse webResponse1 = webRequest1.GetResponse();
                 }

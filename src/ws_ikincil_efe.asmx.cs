@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -825,7 +826,7 @@ END";
                 }
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
                     response.Close();

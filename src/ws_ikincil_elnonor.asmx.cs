@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -803,7 +804,7 @@ namespace ws_otomat_uygulama
                 }
                 try
                 {
-                    System.Net.WebRequest req = System.Net.WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    System.Net.WebRequest req = System.Net.WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     req.Method = "GET";
                     System.Net.WebResponse webResponse = req.GetResponse();
                     webResponse.Close();

@@ -5,12 +5,10 @@ using System.Web.Services;
 using System.Data.SqlClient;
 using System.Data;
 using Newtonsoft.Json;
-using ws_otomat_uygulama.Models;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Collections.Generic;
-using ws_otomat_uygulama.Entities;
 
 namespace ws_otomat_uygulama
 {

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO;
@@ -19,7 +20,7 @@ namespace ws_otomat_uygulama
     public class ws_ikincil_norlano : System.Web.Services.WebService
     {
         Fonksiyon db = new Fonksiyon();
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbnorlano;User Id=usnorlano;Password=PASSWORD_PLACEHOLDER;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_norlano"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
         string sorgu = "";
@@ -739,7 +740,7 @@ namespace ws_otomat_uygulama
                             {
                                 string cmd = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 1'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
                                 db.cmd_norlano(cmd);
-                                var requst = WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                                var requst = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                                 requst.Method = "GET";
                                 var response = requst.GetResponse();
                             }
@@ -764,7 +765,7 @@ namespace ws_otomat_uygulama
                 {
                     try
                     {
-                        var requst = WebRequest.Create("https://app.remoteme.org/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                        var requst = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                         requst.Method = "GET";
                         var response = requst.GetResponse();
                     }

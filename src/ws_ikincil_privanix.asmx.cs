@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Security.Cryptography;
@@ -26,10 +27,10 @@ namespace ws_otomat_uygulama
     public class ws_ikincil_privanix : System.Web.Services.WebService
     {
         Fonksiyon db = new Fonksiyon();
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=db_privanix;User Id=sa;Password=YOUR_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Server=203.0.113.10;Database=db_privanix;User Id=sa;Password=YOUR_PASSWORD;Connection Timeout=36000");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         private string sorgu;
@@ -436,7 +437,7 @@ namespace ws_otomat_uygulama
             {
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/YOUR_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/"+alan2+"/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/YOUR_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/"+alan2+"/");
                     request.Method = "GET";
                     WebResponse yanit = request.GetResponse();
                 }

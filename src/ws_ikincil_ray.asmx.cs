@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Web;
@@ -18,7 +19,7 @@ namespace ws_otomat_uygulama
     public class ws_ikincil_ray : System.Web.Services.WebService
     {
 
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbray;User Id=YOUR_DB_USER;Password=YOUR_DB_PASSWORD;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_dbray"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
         Fonksiyon db = new Fonksiyon();
@@ -626,7 +627,7 @@ namespace ws_otomat_uygulama
 
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
                 }

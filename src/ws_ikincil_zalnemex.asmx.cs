@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Configuration;
 using System.Data;
 using System.Linq;
 using System.Web;
@@ -12,7 +13,6 @@ using Newtonsoft.Json;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.IO;
-using ws_otomat_uygulama.Models;
 using System.Threading;
 
 namespace ws_otomat_uygulama
@@ -22,7 +22,7 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_ikincil_zalnemex : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Server=203.0.113.10;Database=dbzalnemex;User Id=sa;Password=<password>;Connection Timeout=36000");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zalnemex"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         Fonksiyon db = new Fonksiyon();
         private string sorgu;
@@ -787,7 +787,7 @@ namespace ws_otomat_uygulama
 
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/~<api-token>/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~<api-token>/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
                 }

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
@@ -734,7 +735,7 @@ namespace ws_otomat_uygulama
                 }
                 try
                 {
-                    WebRequest request = WebRequest.Create("https://app.remoteme.org/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
+                    WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
                 }

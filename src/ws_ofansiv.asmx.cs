@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Linq;
 using System.Web;
 using System.Web.Services;
@@ -23,10 +24,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_brarator : System.Web.Services.WebService
     {
-        SqlConnection baglanti = new SqlConnection("Data Source =dbserver.example\\MSSQLSERVER2012;Database=dbbrarator;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_brarator"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
-        SqlConnection baglanti1 = new SqlConnection("Data Source =dbserver.example\\MSSQLSERVER2012;Database=dbbrarator;User Id=<db-user>;Password=<db-password>;");
+        SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_brarator"].ConnectionString);
         SqlCommand komut1 = new SqlCommand();
 
         string ara_code = "123";

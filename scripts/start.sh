@@ -1,0 +1,55 @@
+#!/usr/bin/env bash
+# Starts the stand-ins and the web host in the background; writes their pids and logs to $RUN_DIR.
+# Settings (environment): HTTP_PORT (8080), FASTCGI_PORT (9000), SQL_PORT (1433), SQL_DATA (run/sqldata),
+# OUTSIDE_PORTS: payment, remote variable and location stand-ins on 5081, 5082, 5083.
+set -euo pipefail
+ROOT=$(cd "$(dirname "$0")/.." && pwd)
+HTTP_PORT=${HTTP_PORT:-8080}
+FASTCGI_PORT=${FASTCGI_PORT:-9000}
+RUN_DIR=${RUN_DIR:-$ROOT/run}
+mkdir -p "$RUN_DIR"
+export MONO_IOMAP=all
+
+wait_port() { # port, name
+  for _ in $(seq 1 120); do
+    (echo > /dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0
+    sleep 0.5
+  done
+  echo "$2 did not open port $1" >&2; return 1
+}
+
+cat > "$RUN_DIR/nginx.conf" <<CONF
+worker_processes 1;
+daemon off;
+pid $RUN_DIR/nginx.pid;
+error_log $RUN_DIR/nginx-error.log;
+events { worker_connections 256; }
+http {
+  access_log $RUN_DIR/nginx-access.log;
+  client_body_temp_path $RUN_DIR/nginx-body;
+  fastcgi_temp_path $RUN_DIR/nginx-fastcgi;
+  proxy_temp_path $RUN_DIR/nginx-proxy;
+  uwsgi_temp_path $RUN_DIR/nginx-uwsgi;
+  scgi_temp_path $RUN_DIR/nginx-scgi;
+  fastcgi_read_timeout 600s;
+  server {
+    listen 127.0.0.1:$HTTP_PORT;
+    root $ROOT/src;
+    location / {
+      fastcgi_pass 127.0.0.1:$FASTCGI_PORT;
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+      fastcgi_param PATH_INFO "";
+    }
+  }
+}
+CONF
+
+(cd "$ROOT/src" && exec fastcgi-mono-server4 /applications=/:"$ROOT/src" /socket=tcp:127.0.0.1:$FASTCGI_PORT \
+  > "$RUN_DIR/fastcgi.log" 2>&1) &
+echo $! > "$RUN_DIR/fastcgi.pid"
+nginx -c "$RUN_DIR/nginx.conf" > "$RUN_DIR/nginx.log" 2>&1 &
+echo $! > "$RUN_DIR/nginx.run.pid"
+wait_port "$FASTCGI_PORT" fastcgi-mono-server4
+wait_port "$HTTP_PORT" nginx
+echo "host on http://127.0.0.1:$HTTP_PORT (logs in $RUN_DIR)"

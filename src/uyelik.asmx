@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="uyelik.cs" Class="ws_otomat_uygulama.uyelik" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="venDService.asmx.cs" Class="ws_otomat_uygulama.venDService" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="vend_sales_norlano.asmx.cs" Class="ws_otomat_uygulama.vend_sales_norlano" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="ws_birincil_temassiz.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_temassiz" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="ws_ikincil_zenvabexotomat.asmx.cs" Class="ws_otomat_uygulama.ws_ikincil_zenvabexotomat" %>
