@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts the stand-ins and the web host in the background; writes their pids and logs to $RUN_DIR.
 # Settings (environment): HTTP_PORT (8080), FASTCGI_PORT (9000), SQL_PORT (1433), SQL_DATA (run/sqldata),
-# OUTSIDE_PORTS: payment, remote variable and location stand-ins on 5081, 5082, 5083.
+# PAYMENT_PORT (5081), REMOTEME_PORT (5082), IPINFO_PORT (5083): the outside services' stand-in.
 set -euo pipefail
 ROOT=$(cd "$(dirname "$0")/.." && pwd)
 HTTP_PORT=${HTTP_PORT:-8080}
@@ -17,6 +17,21 @@ wait_port() { # port, name
   done
   echo "$2 did not open port $1" >&2; return 1
 }
+
+# the SQL Server stand-in: TDS on 127.0.0.1, one SQLite file per database in SQL_DATA
+SQL_PORT=${SQL_PORT:-1433}
+SQL_DATA=${SQL_DATA:-$RUN_DIR/sqldata}
+mkdir -p "$SQL_DATA"
+dotnet "$ROOT/stubs/sqlserver/bin/out/sqlserver.dll" --port "$SQL_PORT" --data "$SQL_DATA" \
+  --schema "$ROOT/src/App_Data/schema.sql" > "$RUN_DIR/sqlserver.log" 2> "$RUN_DIR/sqlserver.err" &
+echo $! > "$RUN_DIR/sqlserver.pid"
+wait_port "$SQL_PORT" "SQL Server stand-in"
+
+# the outside services' stand-in: payment, remote variable, IP location (src/Web.config points at them)
+dotnet "$ROOT/stubs/outside/bin/out/outside.dll" --payment_port=${PAYMENT_PORT:-5081} \
+  --remoteme_port=${REMOTEME_PORT:-5082} --ipinfo_port=${IPINFO_PORT:-5083} > "$RUN_DIR/outside.log" 2>&1 &
+echo $! > "$RUN_DIR/outside.pid"
+wait_port "${PAYMENT_PORT:-5081}" "outside stand-in"
 
 cat > "$RUN_DIR/nginx.conf" <<CONF
 worker_processes 1;

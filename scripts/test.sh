@@ -10,6 +10,7 @@ fi
 scripts/build.sh
 export RUN_DIR=${RUN_DIR:-$ROOT/run}
 trap 'scripts/stop.sh' EXIT
+rm -rf "$RUN_DIR/sqldata"   # every run starts from empty databases made from src/App_Data/schema.sql
 scripts/start.sh
 status=0
 dotnet test tests/tests.csproj 2>&1 | tee "$RUN_DIR/test.log" || status=$?

@@ -17,14 +17,26 @@ public static class Host
         return (r.StatusCode, await r.Content.ReadAsStringAsync());
     }
 
-    /// <summary>Posts form fields to a web method; returns the text of its answer (the XML element's value).</summary>
-    public static async Task<string> Call(string service, string method, params (string Name, string Value)[] fields)
+    static async Task<XElement> Post(string service, string method, (string Name, string Value)[] fields)
     {
         using var body = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)));
         using var r = await Http.PostAsync($"{Url}/{service}.asmx/{method}", body);
         var text = await r.Content.ReadAsStringAsync();
         Assert.True(r.IsSuccessStatusCode, $"{service}.{method}: HTTP {(int)r.StatusCode}\n{text}");
-        return XDocument.Parse(text).Root!.Value;
+        return XDocument.Parse(text).Root!;
+    }
+
+    /// <summary>Posts form fields to a web method; returns the text of its answer (the XML element's value).</summary>
+    public static async Task<string> Call(string service, string method, params (string Name, string Value)[] fields) =>
+        (await Post(service, method, fields)).Value;
+
+    /// <summary>Posts form fields to a web method that answers a DataTable; returns its rows, column name to text.</summary>
+    public static async Task<List<Dictionary<string, string>>> Table(string service, string method, params (string Name, string Value)[] fields)
+    {
+        var diffgram = (await Post(service, method, fields)).Elements().FirstOrDefault(e => e.Name.LocalName == "diffgram");
+        return (diffgram?.Elements().FirstOrDefault()?.Elements() ?? [])
+            .Select(row => row.Elements().ToDictionary(c => System.Xml.XmlConvert.DecodeName(c.Name.LocalName), c => c.Value))
+            .ToList();
     }
 
     /// <summary>The web methods that src/ declares for each WebService class, partial classes joined.</summary>
