@@ -8,7 +8,8 @@ public class SessionTests
     [InlineData("ws_birincil_temassiz", "dbtemassiz")]
     public async Task A_session_key_opens_the_guarded_query(string service, string database)
     {
-        Db.Exec(database, $@"insert into personeller(p_id,adi,soyadi,k_adi,pass,y_id) values(71,'Ayse','Kaya','ses_{service}','gizli',1);
+        Db.Exec(database, $@"delete from personeller where p_id in (71,72); delete from bilgisayarlar where bil_unq_id='pc-{service}';
+            insert into personeller(p_id,adi,soyadi,k_adi,pass,y_id) values(71,'Ayse','Kaya','ses_{service}','gizli',1);
             insert into personeller(p_id,adi,soyadi,k_adi,pass,y_id) values(72,'Ali','Demir','ses2_{service}','gizli',2);
             insert into bilgisayarlar(yet_p_id,kay_tarih,kay_saat,bil_unq_id,durum) values(71,'01.12.2026','10:00:00','pc-{service}',1)");
 
