@@ -213,14 +213,14 @@ END";
 
 				string lsql3 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
-insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}
 
 
 END
 ELSE
 BEGIN
-insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 select 'BHATA'
 END";
 
@@ -931,7 +931,7 @@ update otomat_satis set sat_u_fiyat=0.35 where  oto_id in (select cihaz_id from 
 
 update log_bakiye_sorgu set durum=1 where log_bakiye_sorgu.cardhex=(select cardhex from uyeler where uyeler.uye_id={cardId}) 
 
-update uyeler set bakiye=bakiye-(case when (select c_tip_id from cihazlar where cihaz_id={dev_id})=1 then {tl}-({tl}*0.1) else (case when sira>39 and sira<50 then {tl}-({tl}*0.2) else {tl}) end) where uye_id={cardId}
+update uyeler set bakiye=bakiye-(case when (select c_tip_id from cihazlar where cihaz_id={dev_id})=1 then {tl}-({tl}*0.1) else (case when {sira}>39 and {sira}<50 then {tl}-({tl}*0.2) else {tl} end) end) where uye_id={cardId}
 
 update uyeler set bakiye=0 where bakiye<0
 
@@ -989,7 +989,7 @@ END";
 				sira = SqlText(sira);
 				tl = SqlNumber(tl);
 
-				string lsql = "insert into otomat_satis OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
+				string lsql = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
 				int a = 0;
                 foreach (DataRow dr in db.GetDataTable_allatro(lsql).Rows)
                 {
@@ -1001,17 +1001,17 @@ END";
                 }
 				if (a==1)
 				{
-					db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+					db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
 				}
 				else
 				{
-					db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+					db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
 				}
 
 			}
             catch (Exception)
             {
-				db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
             string jsonString = string.Empty;
             jsonString = JsonConvert.SerializeObject(get_ws_sorgu_model1);
@@ -1717,7 +1717,7 @@ BEGIN
 IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 SELECT(case when bakiye < 0 or bakiye = 0 then '0' else 
-(case when(select c_tip_id from telemetri_ayar, cihazlar where cihazlar.cihaz_id = telemetri_ayar.cihaz_id and telemetri_ayar.mac_adres = '{macadres}') = 1 and bakiye between 0.35 and 0.45 then '50' else (case when (select c_tip_id from telemetri_ayar, cihazlar where cihazlar.cihaz_id = telemetri_ayar.cihaz_id and telemetri_ayar.mac_adres = '{macadres}') = 1 and bakiye between 0.85 and 0.95 then '100' else (CONVERT(NVARCHAR(20), convert(decimal(18, 0), bakiye * 100))) end)
+(case when(select c_tip_id from telemetri_ayar, cihazlar where cihazlar.cihaz_id = telemetri_ayar.cihaz_id and telemetri_ayar.mac_adres = '{macadres}') = 1 and bakiye between 0.35 and 0.45 then '50' else (case when (select c_tip_id from telemetri_ayar, cihazlar where cihazlar.cihaz_id = telemetri_ayar.cihaz_id and telemetri_ayar.mac_adres = '{macadres}') = 1 and bakiye between 0.85 and 0.95 then '100' else (CONVERT(NVARCHAR(20), convert(decimal(18, 0), bakiye * 100))) end)  end)
 end)+'{01}' + ISNULL(convert(nvarchar(20), uye_id), '0') from uyeler where cardhex like '%{kartid}'
 
 IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}' and bakiye> 0)
@@ -1897,7 +1897,7 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "',
 BEGIN
 declare @kalan nvarchar(20) 
 update rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'
-insert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
+insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
 select @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'
 select @kalan
 END
@@ -1942,7 +1942,7 @@ SELECT 'HATA' END";
 				kart_hex = SqlText(kart_hex);
 				kart_dec = SqlText(kart_dec);
 
-				string lsql = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+				string lsql = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
 				int a = 0;
 				foreach (DataRow dr in db.GetDataTable_allatro(lsql).Rows)
 				{
@@ -1954,17 +1954,17 @@ SELECT 'HATA' END";
 				}
 				if (a == 1)
 				{
-					db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+					db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
 				}
 				else
 				{
-					db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+					db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
 				}
 
 			}
             catch (Exception)
             {
-				db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
             string jsonString = string.Empty;
             jsonString = JsonConvert.SerializeObject(get_ws_sorgu_model1);

@@ -136,14 +136,14 @@ END");
                 string strCommands = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string strCommands1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
-insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}
 
 
 END
 ELSE
 BEGIN
-insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 select 'BHATA'
 END";
                 strCommands1 = strCommands1.Replace("{cihaz_id}", dev_id);
@@ -423,7 +423,7 @@ SELECT 'HATA' END");
             }
             catch (Exception x)
             {
-                string strCommands = "insert into otomat_satis_log OUTPUT 'BHATA' values('{veri1}','{kay_tarih}','{kay_saat}','HATA:" + x.ToString() + ",'{mac_adres}')";
+                string strCommands = "insert into otomat_satis_log OUTPUT 'BHATA' values('{veri1}','{kay_tarih}','{kay_saat}','HATA:" + x.ToString() + "','{mac_adres}')";
                 string resp = db.GetDataTable_efe(strCommands).Rows[0][0].ToString();
                 return "HATA";
             }
@@ -898,7 +898,7 @@ END";
             data.Clear();
             try
             {
-                string strCommands = "insert into otomat_satis OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + System.Web.HttpContext.Current.Request.UserHostAddress + "'" + ",'" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "'" + ")";
+                string strCommands = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + System.Web.HttpContext.Current.Request.UserHostAddress + "'" + ",'" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "'" + ")";
                 int b = 0;
                 foreach (DataRow dr in db.GetDataTable_efe(strCommands).Rows)
                 {
@@ -911,16 +911,16 @@ END";
                 }
                 if (b == 1)
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
                 else
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
             }
             catch (Exception x)
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
             string Svalue = string.Empty;
             Svalue = JsonConvert.SerializeObject(data);
@@ -1499,7 +1499,7 @@ END");
             list.Clear();
             try
             {
-                string strCommands = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
+                string strCommands = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
                 strCommands = strCommands.Replace("{kart_hex}", kart_hex);
                 strCommands = strCommands.Replace("{tl}", tl);
                 strCommands = strCommands.Replace("{dev_id}", dev_id);
@@ -1525,7 +1525,7 @@ END");
             data.Clear();
             try
             {
-                string strCommands = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')";
+                string strCommands = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
                 int b = 0;
                 foreach (DataRow dr in db.GetDataTable_efe(strCommands).Rows)
                 {
@@ -1538,16 +1538,16 @@ END");
                 }
                 if (b == 1)
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
                 else
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
             }
             catch (Exception x)
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
             string Svalue = string.Empty;
             Svalue = JsonConvert.SerializeObject(data);

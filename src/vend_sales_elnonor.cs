@@ -105,12 +105,12 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             string CmdString = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
             string CmdString2 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\n"+
                                 "BEGIN\r\n"+
-                                "insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')\r\n" +
+                                "insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\n" +
                                 "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\n" +
                                 "END\r\n" +
                                 "ELSE\r\n" +
                                 "BEGIN\r\n" +
-                                "insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')\r\n" +
+                                "insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\n" +
                                 "select 'BHATA'\r\n"+
                                 "END";
 
@@ -317,7 +317,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst_sorgu1.Clear();
         try
         {
-            string CmdString = "insert into otomat_satis OUTPUT 'OK' values('"+dev_id+"',"+sales_id+",'"+tarih+"','"+saat+"','"+sira+"',"+tl+",'"+Context.Request.UserHostAddress+"','"+System.DateTime.Now.ToString("dd.MM.yyyy")+"','"+System.DateTime.Now.ToString("HH:mm:ss")+"')";
+            string CmdString = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('"+dev_id+"',"+sales_id+",'"+tarih+"','"+saat+"','"+sira+"',"+tl+",'"+Context.Request.UserHostAddress+"','"+System.DateTime.Now.ToString("dd.MM.yyyy")+"','"+System.DateTime.Now.ToString("HH:mm:ss")+"')";
             int say = 0;
             foreach (DataRow dr in db.GetDataTable_elnonor(CmdString).Rows)
             {
@@ -326,16 +326,16 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             }
             if (say == 1)
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
             }
             else
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
             }
         }
         catch (Exception x)
         {
-            db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+            db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
         }
 
         return JsonConvert.SerializeObject(lst_sorgu1);
@@ -625,7 +625,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
-            string CmdString = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
+            string CmdString = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
 
             CmdString = CmdString.Replace("{kart_hex}", kart_hex);
             CmdString = CmdString.Replace("{tl}", tl);
@@ -674,7 +674,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst_sorgu1.Clear();
         try
         {
-            string CmdString = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')";
+            string CmdString = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
 
             int say = 0;
             foreach (DataRow dr in db.GetDataTable_elnonor(CmdString).Rows)
@@ -685,16 +685,16 @@ public class vend_sales_elnonor : System.Web.Services.WebService
 
             if (say == 1)
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
             }
             else
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
             }
         }
         catch (Exception x)
         {
-            db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "')");
+            db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + System.DateTime.Now.ToString("dd.MM.yyyy") + "', '" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "','YOK')");
         }
 
         return JsonConvert.SerializeObject(lst_sorgu1);

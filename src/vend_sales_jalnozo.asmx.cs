@@ -128,14 +128,14 @@ values('" + dev_id + "'," + sales_id + @",0,0,(case when ISNULL((select c_tip_id
                 string queryy = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string queryy2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
-insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}
 
 
 END
 ELSE
 BEGIN
-insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 select 'BHATA'
 END";
                 queryy2 = queryy2.Replace("{cihaz_id}", dev_id);
@@ -574,7 +574,7 @@ END";
             details.Clear();
             try
             {
-                string queryy = @"insert into otomat_satis OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
+                string queryy = @"insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 int sonuc = 0;
                 foreach (DataRow row in db.GetDataTable_mola(queryy).Rows)
                 {
@@ -586,18 +586,18 @@ END";
                 }
                 if (sonuc == 1)
                 {
-                    string queryy2 = @"insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                    string queryy2 = @"insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                     db.cmd_veldedex(queryy2);
                 }
                 else
                 {
-                    string queryy2 = @"insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                    string queryy2 = @"insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                     db.cmd_veldedex(queryy2);
                 }
             }
             catch (Exception ex)
             {
-                string queryy2 = @"insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                string queryy2 = @"insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                 db.cmd_veldedex(queryy2);
             }
             string jsonObject = String.Empty;
@@ -1638,7 +1638,7 @@ END";
                     queryy = @"IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 
-insert into log_bakiye_sorgu values('{macadres}','{kartid}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))
+insert into log_bakiye_sorgu(mac_adres,cardhex,tarih,saat) values('{macadres}','{kartid}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))
 
 SELECT 
 
@@ -1667,7 +1667,7 @@ END";
                     queryy = @"IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 
-insert into log_bakiye_sorgu values('{macadres}','{kartid}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))
+insert into log_bakiye_sorgu(mac_adres,cardhex,tarih,saat) values('{macadres}','{kartid}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))
 
 SELECT 
 
@@ -1867,7 +1867,7 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "',
 BEGIN
 declare @kalan nvarchar(20) 
 update rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'
-insert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
+insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
 select @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'
 select @kalan
 END
@@ -1900,7 +1900,7 @@ SELECT 'HATA' END";
             details.Clear();
             try
             {
-                string queryy = @"insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','"+ HttpContext.Current.Request.UserHostAddress + "')";
+                string queryy = @"insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','"+ HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
                 int sonuc = 0;
                 foreach (DataRow row in db.GetDataTable_mola(queryy).Rows)
                 {
@@ -1912,18 +1912,18 @@ SELECT 'HATA' END";
                 }
                 if (sonuc == 1)
                 {
-                    string queryy2 = @"insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                    string queryy2 = @"insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                     db.cmd_veldedex(queryy2);
                 }
                 else
                 {
-                    string queryy2 = @"insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                    string queryy2 = @"insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                     db.cmd_veldedex(queryy2);
                 }
             }
             catch (Exception ex)
             {
-                string queryy2 = @"insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                string queryy2 = @"insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','YOK')";
                 db.cmd_veldedex(queryy2);
             }
             string jsonObject = String.Empty;

@@ -144,14 +144,14 @@ END";
                 string qry = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string qry2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
-insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}
 
 
 END
 ELSE
 BEGIN
-insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}')
+insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')
 select 'BHATA'
 END";
 
@@ -429,7 +429,7 @@ update uyeler set bakiye=bakiye-{tl} output 'OK' where uye_id={cardId}";
             ws_lsit.Clear();
             try
             {
-                string qry = "insert into otomat_satis OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira +
+                string qry = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira +
                    "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") +
                    "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 int i = 0;
@@ -445,18 +445,18 @@ update uyeler set bakiye=bakiye-{tl} output 'OK' where uye_id={cardId}";
                 if (i == 1)
                 {
                     db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-        + HttpContext.Current.Request.UserHostAddress + "')");
+        + HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
                 else
                 {
                     db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-	+ HttpContext.Current.Request.UserHostAddress + "')");
+	+ HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
             }
             catch (Exception ex)
             {
                 db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-+ HttpContext.Current.Request.UserHostAddress + "')");
++ HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
 
             string qrym = string.Empty;
@@ -973,7 +973,7 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "',
 BEGIN
 declare @kalan nvarchar(20) 
 update rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'
-insert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
+insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')
 select @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'
 select @kalan
 END
@@ -1008,7 +1008,7 @@ SELECT 'HATA' END";
             try
             {
                 string qry = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','"
-                    + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')";
+                    + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
                 int i = 0;
                 foreach (DataRow row in db.GetDataTable_projet(qry).Rows)
                 {
@@ -1022,18 +1022,18 @@ SELECT 'HATA' END";
                 if (i == 1)
                 {
                     db.cmd_veldedex("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-        + HttpContext.Current.Request.UserHostAddress + "')");
+        + HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
                 else
                 {
                     db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-	+ HttpContext.Current.Request.UserHostAddress + "')");
+	+ HttpContext.Current.Request.UserHostAddress + "','YOK')");
                 }
             }
             catch (Exception ex)
             {
                 db.cmd_veldedex("insert into otomat_satis_log values('RF KART HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','"
-+ HttpContext.Current.Request.UserHostAddress + "')");
++ HttpContext.Current.Request.UserHostAddress + "','YOK')");
             }
 
             string qrym = string.Empty;

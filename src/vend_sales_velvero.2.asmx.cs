@@ -223,7 +223,7 @@ END";
 
             try
             {
-                string uyari_goster = "insert into otomat_satis OUTPUT 'OK' values('" + sqlMetin(dev_id) + "'," + sales_id + ",'" + sqlMetin(tarih) + "','" + sqlMetin(saat) + "','" + sqlMetin(sira) + "'," + tl + ",'" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
+                string uyari_goster = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + sqlMetin(dev_id) + "'," + sales_id + ",'" + sqlMetin(tarih) + "','" + sqlMetin(saat) + "','" + sqlMetin(sira) + "'," + tl + ",'" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 int var_kontrol = 0;
                 if (sayiMi(sales_id, tl))
                 {
@@ -239,16 +239,16 @@ END";
 
                 if (var_kontrol == 1)
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('TAMAM', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "','YOK')");
                 }
                 else
                 {
-                    db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "')");
+                    db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "','YOK')");
                 }
             }
             catch (Exception g)
             {
-                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "')");
+                db.cmd_veldedex("insert into otomat_satis_log values('HATA', '" + DateTime.Now.ToString("dd.MM.yyyy") + "', '" + DateTime.Now.ToString("HH:mm:ss") + "','" + sqlMetin(HttpContext.Current.Request.UserHostAddress) + "','YOK')");
             }
 
             return JsonConvert.SerializeObject(obj_veri);

@@ -39,7 +39,7 @@ namespace ws_otomat_uygulama
             m_ws.Clear();
             try
             {
-                string settings = db.GetDataTable_velvero("update cihazlar set cihaz_konum='" + sql_metin(GetLocationInfo()) + "' where cihazlar.cihaz_id=(select top 1 telemetri_durum.cihaz_id from telemetri_durum where mac_adres='" + sql_metin(mac) + "' order by convert(datetime,kay_tarih+' '+kay_Saat) desc)").Rows[0][0].ToString();
+                string settings = db.GetDataTable_velvero("update cihazlar set cihaz_konum='" + sql_metin(GetLocationInfo()) + "' where cihazlar.cihaz_id=(select top 1 telemetri_durum.cihaz_id from telemetri_durum where mac_adres='" + sql_metin(mac) + "' order by convert(datetime,kay_tarih+' '+kay_Saat) desc)").ToString();
 
                 string strsql = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\n"
                                 + "BEGIN\r\n"

@@ -191,7 +191,7 @@ namespace ws_otomat_uygulama
 			string str;
 			try
 			{
-				string str1 = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
+				string str1 = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108))\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
 				str1 = str1.Replace("{kart_hex}", Quote(kart_hex));
 				str1 = str1.Replace("{tl}", Number(tl));
 				str1 = str1.Replace("{dev_id}", Quote(dev_id));
@@ -254,7 +254,7 @@ namespace ws_otomat_uygulama
 			try
 			{
 				int num = 0;
-				DataTable dataTable = this.db.GetDataTable_velvero("insert into rf_kartlar OUTPUT 'OK' values('" + Quote(kart_hex) + "','" + Quote(kart_dec) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "')");
+				DataTable dataTable = this.db.GetDataTable_velvero("insert into rf_kartlar OUTPUT 'OK' values('" + Quote(kart_hex) + "','" + Quote(kart_dec) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')");
 				foreach (DataRow row in dataTable.Rows)
 				{
 					get_ws_sorgu_model1.Add(new get_ws_sorgu_model1()
@@ -265,16 +265,16 @@ namespace ws_otomat_uygulama
 				}
 				if (num != 1)
 				{
-					this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART HATA', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "')"));
+					this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART HATA', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "','YOK')"));
 				}
 				else
 				{
-					this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "')"));
+					this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART KAYDEDİLDİ', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "','YOK')"));
 				}
 			}
 			catch (Exception exception)
 			{
-				this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART HATA', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "')"));
+				this.db.cmd_veldedex(string.Concat("insert into otomat_satis_log values('RF KART HATA', '", DateTime.Now.ToString("dd.MM.yyyy"), "', '", DateTime.Now.ToString("HH:mm:ss"), "','", HttpContext.Current.Request.UserHostAddress, "','YOK')"));
 			}
 			return JsonConvert.SerializeObject(get_ws_sorgu_model1);
 		}
