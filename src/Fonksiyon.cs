@@ -103,7 +103,7 @@ namespace ws_otomat_uygulama
         }
         public SqlConnection baglan_demo()
         {
-            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
+            SqlConnection cn = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demootomat"].ConnectionString);
             cn.Open();
             return cn;
 

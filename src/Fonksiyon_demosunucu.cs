@@ -14,7 +14,7 @@ namespace ws_otomat_uygulama
         public SqlConnection baglan()
         {
             SqlConnection baglanti = new SqlConnection
-            (ConfigurationManager.ConnectionStrings["baglanti_veldedex"].ConnectionString);
+            (ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
             baglanti.Open();
             return baglanti;
         }

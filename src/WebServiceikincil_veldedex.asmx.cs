@@ -881,7 +881,7 @@ END";
             lst.Clear();
             try
             {
-				string sorgu = @"IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'sunucu01.example') 
+				sorgu = @"IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'sunucu01.example') 
 
 BEGIN
 " + alan1+" UNION "+alan2+" END";

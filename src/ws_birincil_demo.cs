@@ -13,10 +13,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_demo : System.Web.Services.WebService {
 
-        private SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
+        private SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demootomat"].ConnectionString);
         private SqlCommand komut = new SqlCommand();
 
-        private SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demo"].ConnectionString);
+        private SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_demootomat"].ConnectionString);
         private SqlCommand komut1 = new SqlCommand();
 
         private string ara_code = "123";

@@ -1457,7 +1457,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                string sorgu = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'ns1CAC6CC1EBD16') " +
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'ns1CAC6CC1EBD16') " +
                     "\r\n" +
                     "\r\n" +
                     "BEGIN" +

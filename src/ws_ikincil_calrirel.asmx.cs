@@ -850,7 +850,7 @@ END";
             catch (Exception ex)
             {
                 if (uye_id == "") { uye_id = "0"; }
-                string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ex.ToString() + sorgu.Replace("'", "/ust") + "','REMOTEME BAKIYE 6'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + ex.ToString().Replace("'", "/ust") + sorgu.Replace("'", "/ust") + "','REMOTEME BAKIYE 6'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_calrirel(slogsorgu1);
             }
 

@@ -947,7 +947,7 @@ namespace ws_otomat_uygulama
             list.Clear();
             try
             {
-                string sorgu = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'appserver.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
+                sorgu = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'appserver.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 

@@ -923,7 +923,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_zalvera(log_wub1);
             }
 

@@ -932,7 +932,7 @@ namespace ws_otomat_uygulama
             catch (Exception)
             {
                 if (p_id == "") p_id = "0";
-                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                string hata = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + (sorgu ?? "").Replace("'", "/ust") + "','SELECT_BİRLEŞMİŞ'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
                 db.cmd_zenvabexotomat(hata);
             }
             return JsonConvert.SerializeObject(get_dict);

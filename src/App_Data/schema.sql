@@ -593,3 +593,12 @@ CREATE TABLE ws_liste (
 CREATE TABLE yetkiler (
     y_id int NULL
 );
+
+GO
+-- the time between two moments as text (days, hours, minutes), called by the Android app's maps queries
+CREATE FUNCTION dbo.CalculateTimeDifference (@bas datetime, @bit datetime)
+RETURNS nvarchar(50)
+AS
+BEGIN
+    RETURN CONVERT(nvarchar(20), DATEDIFF(minute, @bas, @bit) / 1440) + ' gun ' + CONVERT(nvarchar(20), DATEDIFF(minute, @bas, @bit) % 1440 / 60) + ' saat ' + CONVERT(nvarchar(20), DATEDIFF(minute, @bas, @bit) % 60) + ' dk'
+END

@@ -75,11 +75,6 @@ sealed class Payment
         if (down) return (503, "text/plain", "");
         if (path == "/_stand-in/charges" && req.Method == "GET")
             return (200, "application/json", new JsonArray(charges.Select(c => (JsonNode)c.DeepClone()).ToArray()).ToJsonString());
-        if (path == "/_stand-in/reset" && req.Method == "POST")
-        {
-            approve = false; balance = "100"; devices.Clear(); auths.Clear(); charges.Clear();
-            return (200, "application/json", "{}");
-        }
         if (req.Method != "POST") return (404, "application/json", Json(new { success = false, message = "not found" }));
 
         JsonObject body;
@@ -120,7 +115,7 @@ sealed class Payment
 /// <summary>Remote variable (RemoteMe REST): GET /api/[~]token/rest/v1/variable/set/variableValue/NAME/TEXT/VALUE/ keeps the value.</summary>
 sealed class RemoteMe
 {
-    readonly ConcurrentDictionary<string, (string Value, string Token, int Count)> vars = new();
+    readonly ConcurrentDictionary<string, string> vars = new();
     const string Marker = "/rest/v1/variable/set/variableValue/";
 
     public (int, string, string) Handle(HttpRequest req)
@@ -129,22 +124,18 @@ sealed class RemoteMe
         if (path.StartsWith("/_stand-in/variable/") && req.Method == "GET")
         {
             var name = path["/_stand-in/variable/".Length..];
-            return vars.TryGetValue(name, out var v) ? (200, "text/plain", v.Value) : (404, "text/plain", "");
+            return vars.TryGetValue(name, out var v) ? (200, "text/plain", v) : (404, "text/plain", "");
         }
-        if (path == "/_stand-in/variables" && req.Method == "GET")
-            return (200, "application/json", Json(vars.ToDictionary(kv => kv.Key, kv => new { value = kv.Value.Value, token = kv.Value.Token, count = kv.Value.Count })));
-        if (path == "/_stand-in/reset" && req.Method == "POST") { vars.Clear(); return (200, "application/json", "{}"); }
 
         int m = path.IndexOf(Marker, StringComparison.Ordinal);
         if (!path.StartsWith("/api/") || m < 0) return (404, "text/plain", "");
-        var token = path[5..m].TrimStart('~');
         var rest = path[(m + Marker.Length)..];                     // NAME/TEXT/VALUE/
         int t = rest.IndexOf("/TEXT/", StringComparison.Ordinal);
         if (t <= 0) return (400, "text/plain", "");
         var varName = rest[..t];
         var value = rest[(t + "/TEXT/".Length)..];
         if (value.EndsWith('/')) value = value[..^1];
-        vars.AddOrUpdate(varName, _ => (value, token, 1), (_, old) => (value, token, old.Count + 1));
+        vars[varName] = value;
         // 204: the callers neither read nor close this response; under Mono only a no-body status frees
         // the connection (2 per host by default), else the third set in a process times out.
         return (204, "text/plain", "");
@@ -156,23 +147,15 @@ sealed class IpInfo
 {
     record Entry(string City, string Region, string Country, string Loc, string Org);
     static readonly Entry Default = new("Ankara", "Ankara", "TR", "39.9334,32.8597", "AS0 Stand-in");
-    readonly ConcurrentDictionary<string, Entry> table = new(new Dictionary<string, Entry>
+    static readonly Dictionary<string, Entry> table = new()
     {
         ["127.0.0.1"] = new("Istanbul", "Istanbul", "TR", "41.0082,28.9784", "AS0 Stand-in Loopback"),
         ["::1"] = new("Istanbul", "Istanbul", "TR", "41.0082,28.9784", "AS0 Stand-in Loopback"),
-        ["10.0.0.5"] = new("Izmir", "Izmir", "TR", "38.4237,27.1428", "AS0 Stand-in Private"),
-        ["8.8.8.8"] = new("Mountain View", "California", "US", "37.4056,-122.0775", "AS15169 Google LLC"),
-    });
+    };
 
     public (int, string, string) Handle(HttpRequest req)
     {
         var path = req.Path.Value ?? "";
-        if (path.StartsWith("/_stand-in/location/") && req.Method == "POST" && !string.IsNullOrEmpty(req.Query["loc"]))
-        {
-            var setIp = path["/_stand-in/location/".Length..];
-            table[setIp] = Default with { City = "Stand-in", Loc = req.Query["loc"]! };
-            return (200, "application/json", Json(new { ip = setIp, loc = table[setIp].Loc }));
-        }
         var parts = path.Trim('/').Split('/');
         if (req.Method != "GET" || parts.Length != 2 || parts[1] != "json" || parts[0] == "")
             return (404, "application/json", Json(new { status = 404, error = new { title = "Wrong ip", message = "Please provide a valid IP address" } }));

@@ -54,8 +54,11 @@ internal sealed class Translator(Session session, Env env)
     E Now() => new(inDefault ? "tsql_now()" : now ??= Param(Tsql.Iso(DateTime.Now)), TT.Date);
     bool inDefault;
 
+    Dictionary<string, E>? udfArgs; // a scalar user function's parameters while its RETURN expression is inlined
+
     E Var(string name)
     {
+        if (udfArgs != null && udfArgs.TryGetValue(name, out var arg)) return arg;
         if (!env.Vars.TryGetValue(name, out var v)) throw Err(137, $"Must declare the scalar variable \"{name}\".");
         if (!varParams.TryGetValue(name, out var p)) varParams[name] = p = Param(v.Value);
         return new E(p, v.T);
@@ -762,6 +765,19 @@ internal sealed class Translator(Session session, Env env)
     E Function(FunctionCall f, Scope? sc)
     {
         string name = f.FunctionName.Value.ToUpperInvariant();
+        if (f.CallTarget is MultiPartIdentifierCallTarget && Session.Functions.TryGetValue(f.FunctionName.Value, out var udf)
+            && udf.ReturnType is ScalarFunctionReturnType rt && (udf.StatementList.Statements is [BeginEndBlockStatement blk] ? blk.StatementList.Statements : udf.StatementList.Statements) is [ReturnStatement { Expression: { } body }])
+        {
+            var saved = udfArgs;
+            udfArgs = new(StringComparer.OrdinalIgnoreCase);
+            for (int i = 0; i < udf.Parameters.Count; i++)
+            {
+                var a = Convert(Scalar(f.Parameters[i], sc), TT.FromDataType(udf.Parameters[i].DataType), 0, true, true);
+                udfArgs[udf.Parameters[i].VariableName.Value] = new E($"({a.Sql})", a.T);
+            }
+            try { return Convert(Scalar(body, null), TT.FromDataType(rt.DataType), 0, true, true); }
+            finally { udfArgs = saved; }
+        }
         if (f.CallTarget != null)
             throw Err(4121, $"Cannot find either column \"{(f.CallTarget as MultiPartIdentifierCallTarget)?.MultiPartIdentifier.Identifiers[^1].Value}\" or the user-defined function or aggregate \"{f.FunctionName.Value}\", or the name is ambiguous.");
         var ps = f.Parameters;

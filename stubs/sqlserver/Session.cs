@@ -63,6 +63,9 @@ public sealed class Session : IDisposable
                     throw new InvalidOperationException($"schema {schemaPath} failed: error {fail.Number}: {fail.Message}");
                 }
             }
+            else if (Functions.IsEmpty && File.Exists(schemaPath)) // a database an earlier run made: its functions, from the schema
+                foreach (var cf in ((TSqlScript)new TSql160Parser(true).Parse(new StringReader(File.ReadAllText(schemaPath)), out _)).Batches.SelectMany(b => b.Statements).OfType<CreateFunctionStatement>())
+                    Functions[cf.Name.BaseIdentifier.Value] = cf;
         }
     }
 
@@ -118,6 +121,9 @@ public sealed class Session : IDisposable
         }
         return outs;
     }
+
+    /// <summary>The scalar functions the schema creates (dbo.name(...) calls), by name.</summary>
+    internal static readonly System.Collections.Concurrent.ConcurrentDictionary<string, CreateFunctionStatement> Functions = new(StringComparer.OrdinalIgnoreCase);
 
     void RunBatch(string sql, Env env, List<Outcome> outs)
     {
@@ -345,6 +351,7 @@ public sealed class Session : IDisposable
             case InsertStatement i: Dml(tr.Insert(i), tr, outs, true); return;
             case UpdateStatement u: Dml(tr.Update(u), tr, outs, false); return;
             case DeleteStatement d: Dml(tr.Delete(d), tr, outs, false); return;
+            case CreateFunctionStatement cf: Functions[cf.Name.BaseIdentifier.Value] = cf; return; // scalar RETURN <expr> functions, inlined by the translator
             case CreateTableStatement ct:
             {
                 string sql = tr.CreateTable(ct);
