@@ -6,9 +6,6 @@ namespace Tests;
 [Collection("payment")]
 public class CardTests
 {
-    static readonly string Payment = Environment.GetEnvironmentVariable("PAYMENT_URL") ?? "http://127.0.0.1:5081";
-    static readonly HttpClient Http = new();
-    static Task Control(string what) => Http.PostAsync($"{Payment}/_stand-in/{what}", null);
 
     /// <summary>Members 401.. with card '8b0' + id and the given balances; old rows of these ids and cards go first.</summary>
     static void Members(string db, params (int Id, decimal Bakiye)[] members)
@@ -135,23 +132,23 @@ public class CardTests
         var mac = service == "vend_sales_temassiz" ? "aa:bb:cc:0b:00:50" : "aa:bb:cc:0b:00:51";
         var (dev, auth) = await Tokens(service, mac);
         (string, string)[] sale = [.. Sale(mac, 450, 450, 1, 12, 150), ("devToken", dev), ("authToken", auth)];
-        await Control("approve?on=true&balance=2750");
+        await PaymentTests.Control("approve?on=true&balance=2750");
         try
         {
             Assert.Equal("2750,1", await Host.Call(service, "OBTETRA_kart_sorgulaYeni", ("kartid", "8b0450"), ("cihaz_id", "450"), ("macadres", mac), ("devToken", dev), ("authToken", auth)));
             Assert.Equal("OK", await Host.Call(service, "OBTETRA_addSaleCard_m", sale));
         }
-        finally { await Control("approve?on=false&balance=100"); }
-        var charges = JsonNode.Parse(await Http.GetStringAsync($"{Payment}/_stand-in/charges"))!.AsArray().Where(c => (string?)c!["macAdr"] == mac).ToList();
+        finally { await PaymentTests.Control("approve?on=false&balance=100"); }
+        var charges = JsonNode.Parse(await PaymentTests.Http.GetStringAsync($"{PaymentTests.Payment}/_stand-in/charges"))!.AsArray().Where(c => (string?)c!["macAdr"] == mac).ToList();
         Assert.Contains(charges, c => (string?)c!["requestType"] == "PRE-AUTH" && (string?)c["cardNum"] == "8b0450" && (string?)c["amount"] == "100");
         Assert.Contains(charges, c => (string?)c!["requestType"] == "LAST-AUTH" && (string?)c["amount"] == "150" && (string?)c["slot"] == "12" && (bool)c["approved"]!);
 
-        await Control("down?on=true");
+        await PaymentTests.Control("down?on=true");
         try
         {
             Assert.Equal("HATA", await Host.Call(service, "OBTETRA_kart_sorgulaYeni", ("kartid", "8b0450"), ("cihaz_id", "450"), ("macadres", mac), ("devToken", dev), ("authToken", auth)));
             Assert.Equal("HATA", await Host.Call(service, "OBTETRA_addSaleCard_m", sale));
         }
-        finally { await Control("down?on=false"); }
+        finally { await PaymentTests.Control("down?on=false"); }
     }
 }

@@ -4,10 +4,11 @@ namespace Tests;
 [Collection("payment")]
 public class PaymentTests
 {
-    static readonly string Payment = Environment.GetEnvironmentVariable("PAYMENT_URL") ?? "http://127.0.0.1:5081";
-    static readonly HttpClient Http = new();
+    internal static readonly string Payment = Environment.GetEnvironmentVariable("PAYMENT_URL") ?? "http://127.0.0.1:5081";
+    internal static readonly HttpClient Http = new();
 
-    static Task Control(string what) => Http.PostAsync($"{Payment}/_stand-in/{what}", null);
+    /// <summary>A test's own call to the payment stand-in: approve?on=.., down?on=...</summary>
+    internal static Task Control(string what) => Http.PostAsync($"{Payment}/_stand-in/{what}", null);
 
     [Fact]
     public async Task RecordDev_gives_the_device_token_and_HATA_when_the_service_is_down()
