@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts the stand-ins and the web host in the background; writes their pids and logs to $RUN_DIR.
+# Builds, then starts the stand-ins and the web host in the background; writes their pids and logs to $RUN_DIR.
 # Settings (environment): HTTP_PORT (8080), FASTCGI_PORT (9000), SQL_PORT (1433), SQL_DATA (run/sqldata),
 # PAYMENT_PORT (5081), REMOTEME_PORT (5082), IPINFO_PORT (5083): the outside services' stand-in.
 set -euo pipefail
@@ -9,6 +9,7 @@ FASTCGI_PORT=${FASTCGI_PORT:-9000}
 RUN_DIR=${RUN_DIR:-$ROOT/run}
 mkdir -p "$RUN_DIR"
 export MONO_IOMAP=all
+"$ROOT/scripts/build.sh"
 
 wait_port() { # port, name
   for _ in $(seq 1 120); do

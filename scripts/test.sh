@@ -7,7 +7,6 @@ if ! command -v mono >/dev/null || ! command -v fastcgi-mono-server4 >/dev/null 
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y mono-devel mono-fastcgi-server4 nginx
 fi
-scripts/build.sh
 export RUN_DIR=${RUN_DIR:-$ROOT/run}
 trap 'scripts/stop.sh' EXIT
 rm -rf "$RUN_DIR/sqldata"   # every run starts from empty databases made from src/App_Data/schema.sql
