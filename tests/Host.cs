@@ -23,10 +23,10 @@ public static class Host
         using var r = await Http.PostAsync($"{Url}/{service}.asmx/{method}", body);
         var text = await r.Content.ReadAsStringAsync();
         Assert.True(r.IsSuccessStatusCode, $"{service}.{method}: HTTP {(int)r.StatusCode}\n{text}");
-        return XDocument.Parse(text).Root!;
+        return text.Length == 0 ? new XElement("void") : XDocument.Parse(text).Root!;
     }
 
-    /// <summary>Posts form fields to a web method; returns the text of its answer (the XML element's value).</summary>
+    /// <summary>Posts form fields to a web method; returns the text of its answer (the XML element's value; "" for a void method).</summary>
     public static async Task<string> Call(string service, string method, params (string Name, string Value)[] fields) =>
         (await Post(service, method, fields)).Value;
 

@@ -10,6 +10,11 @@ public class IkincilTests
     static readonly string HostName = System.Net.Dns.GetHostName();
     static readonly string[] Fixed = ["ns1CAC6CC1EBD16", "appserver.example", "host01.example", "sunucu.example", "sunucu01.example", "apphost01.example", "app-server.example", "vending-db-host.example"];
     const string S = "ws_ikincil_allatro", D = "dballatro";
+    static readonly HttpClient Http = new();
+
+    /// <summary>What the remote-variable stand-in holds for a machine ("" when nothing was set).</summary>
+    static async Task<string> RemoteVariable(string name) =>
+        await (await Http.GetAsync($"http://127.0.0.1:5082/_stand-in/variable/{name}")).Content.ReadAsStringAsync();
 
     /// <summary>Users 201 and 202, phone i7_tel1, version i7_v1, and the server's log_yet_cihaz rows (its host name and the
     /// fixed names the services' writes check).</summary>
@@ -137,8 +142,7 @@ public class IkincilTests
 
         Assert.Equal(["201", "i7_mac208", Phone, "i7_pw", "i7_reset", "0"],
             Db.Rows(D, "select uye_id,telemetri_mac,ph_bilgi,tel_pass,komut,durum from telemetri_komut where cihaz_id=208").Single());
-        using var http = new HttpClient();
-        Assert.Contains("i7_reset", await http.GetStringAsync("http://127.0.0.1:5082/_stand-in/variable/208"));
+        Assert.Contains("i7_reset", await RemoteVariable("208"));
     }
 
     [Fact]
@@ -192,9 +196,8 @@ public class IkincilTests
         Assert.Contains("OK", await Host.Call(s, "set_ws_komut", ("alan1", "211"), ("alan2", "1211,3"), ("dogrulama", Phone), ("vsk", Vsk), ("uye_id", "211")));
 
         Assert.Equal(["1210,3", "1211,3"], Db.Rows(d, "select komut from telemetri_komut where cihaz_id in (210,211) order by cihaz_id").Select(r => r[0]));
-        using var http = new HttpClient();
-        Assert.Contains("1210,3", await http.GetStringAsync("http://127.0.0.1:5082/_stand-in/variable/210"));
-        Assert.DoesNotContain("1211", await (await http.GetAsync("http://127.0.0.1:5082/_stand-in/variable/211")).Content.ReadAsStringAsync());
+        Assert.Contains("1210,3", await RemoteVariable("210"));
+        Assert.DoesNotContain("1211", await RemoteVariable("211"));
         Assert.Equal("REMOTEME BAKIYE 3", Db.Scalar(d, "select query_tipi from log_webservis where p_id=211 and durum=0"));
     }
 

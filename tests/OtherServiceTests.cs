@@ -61,10 +61,7 @@ public class OtherServiceTests
         Assert.Equal("[{\"AdiSoyadi\":\"o9_Ayse\",\"Eposta\":\"Kaya\"}]", await Host.Call("uyelik", "GetUyeler", ("p_id", "500")));
         Assert.Equal("[]", await Host.Call("uyelik", "GetUyeler", ("p_id", "o9_500")));
 
-        using (var http = new HttpClient())
-        using (var r = await http.PostAsync($"{Host.Url}/uyelik.asmx/UyeEkle",
-                   new FormUrlEncodedContent(new Dictionary<string, string> { ["AdSoyad"] = "o9_Can O'Neil", ["E_posta"] = "o9_can@posta" })))
-            Assert.True(r.IsSuccessStatusCode, await r.Content.ReadAsStringAsync());
+        Assert.Equal("", await Host.Call("uyelik", "UyeEkle", ("AdSoyad", "o9_Can O'Neil"), ("E_posta", "o9_can@posta")));
         Assert.Equal("o9_can@posta", Db.Scalar(Veldedex, "select Eposta from Uyeler where AdiSoyadi='o9_Can O''Neil'"));
 
         var staff = await Host.Table("uyelik", "sorgu_personeller");
