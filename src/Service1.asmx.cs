@@ -387,7 +387,7 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
-                string strQuery = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
+                string strQuery = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
                 strQuery = strQuery.Replace("{reply}", reply);
                 strQuery = strQuery.Replace("{mac}", mac);
                 strQuery = strQuery.Replace("{pass}", pass);

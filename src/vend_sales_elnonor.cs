@@ -434,7 +434,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
-            string CmdString = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
+            string CmdString = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
             CmdString = CmdString.Replace("{reply}", reply);
             CmdString = CmdString.Replace("{mac}", mac);
             CmdString = CmdString.Replace("{pass}", pass);

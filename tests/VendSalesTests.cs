@@ -178,7 +178,7 @@ public class VendSalesTests
         Assert.Equal("B2", await Get("p311"));
         Assert.Equal("2", await Get("p311"));
         Assert.Equal("0", await Host.Call("vend_sales_allatro", "replyCommand", ("mac", Mac + "11"), ("pass", "p311"), ("reply", "A1")));
-        await Host.Call("vend_sales_allatro", "replyCommand", ("mac", Mac + "11"), ("pass", "p311"), ("reply", "2"));
+        Assert.Equal("OK", await Host.Call("vend_sales_allatro", "replyCommand", ("mac", Mac + "11"), ("pass", "p311"), ("reply", "2")));
         Assert.Equal(["A1 1", "B2 1", "2 2"],
             Db.Rows("dballatro", $"select komut,durum from telemetri_komut where telemetri_mac='{Mac}11' order by tel_kom_id").Select(r => string.Join(" ", r)));
     }
