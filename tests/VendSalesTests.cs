@@ -193,12 +193,12 @@ public class VendSalesPaymentTests
     [InlineData("vend_sales_velvero", "OBTETRA_chk_settings", "dbbtc")]
     public async Task Payment_settings_append_the_device_token_to_the_settings(string service, string method, string db)
     {
-        Db.Exec(db, @"delete from telemetri_ayar where tel_id=312; delete from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:99');
+        Db.Exec(db, @"delete from telemetri_ayar where tel_id=312; delete from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:97');
             insert into telemetri_ayar(tel_id,cihaz_id,mac_adres,tel_pass,firmware_vsk,gonder_update,tel_durum,bid,da,mpmi,card_durum,ap_durum,service_ip1,service_ip2,serviceName)
             values(312,312,'aa:bb:cc:08:00:12','p312',7,0,1,2,3,4,1,0,'127.0.0.1','127.0.0.2','svc12')");
         var s = await Host.Call(service, method, ("mac", "aa:bb:cc:08:00:12"), ("pass", "p312"), ("vsk", "5"));
         Assert.Matches(@"^1\{01\}2\{02\}.*312\{15\}7\{16\}svc12\{17\}p312\{18\}dev-[^{]+\{19\}HATA$", s);
-        Assert.StartsWith("-1{01}", await Host.Call(service, method, ("mac", "aa:bb:cc:08:00:99"), ("pass", "p312"), ("vsk", "5")));
-        Assert.Equal(["312", "0"], Db.Rows(db, "select tel_id from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:99') order by id").Select(r => r[0]));
+        Assert.StartsWith("-1{01}", await Host.Call(service, method, ("mac", "aa:bb:cc:08:00:97"), ("pass", "p312"), ("vsk", "5")));
+        Assert.Equal(["312", "0"], Db.Rows(db, "select tel_id from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:97') order by id").Select(r => r[0]));
     }
 }
