@@ -15,8 +15,6 @@ public class BirincilTests
         insert into bilgisayarlar(yet_p_id,kay_tarih,kay_saat,bil_unq_id,durum) values(101,'01.12.2026','10:00:00','b6-pc1',1);
         insert into cihaz_bolge(c_bolge_id,c_bolge_adi) values(101,'bir'),(102,'iki'),(103,'uc')");
 
-    static List<string> Lines(string database, string sql) => Db.Rows(database, sql).Select(r => string.Join(" ", r)).ToList();
-
     static Task<string> Session(string service, string pc = "b6-pc1") =>
         Host.Call(service, "session_yeni", ("k_adi", "b6_adm"), ("pass", "gizli"), ("bil_id", pc));
 
@@ -57,7 +55,7 @@ public class BirincilTests
         (string, string)[] Kayit(string key, string pc) => [("k_adi", "b6_usr"), ("pass", "gizli"), ("lisans_key", key), ("bil_id", pc)];
 
         Assert.Equal("OK", await Host.Call(Svc, "bil_kayit", Kayit("B6-KEY-1", "b6-pc2")));
-        Assert.Equal(["b6-pc2 102 1"], Lines(Database, "select bil_unq_id,kul_p_id,durum from bilgisayarlar where lisans_key='B6-KEY-1'"));
+        Assert.Equal(["b6-pc2 102 1"], Db.Lines(Database, "select bil_unq_id,kul_p_id,durum from bilgisayarlar where lisans_key='B6-KEY-1'"));
         Assert.Equal("BU BILGISAYAR KAYDEDILMIS", await Host.Call(Svc, "bil_kayit", Kayit("B6-KEY-2", "b6-pc2")));
         Assert.Equal("HATA", await Host.Call(Svc, "bil_kayit", Kayit("B6-KEY-1", "b6-pc3")));
         Assert.Equal("HATA", await Host.Call(Svc, "bil_kayit", Kayit("B6-KEY-YOK", "b6-pc3")));
@@ -76,7 +74,7 @@ public class BirincilTests
         Assert.Equal(["bir", "iki", "uc"], rows.Select(r => r["c_bolge_adi"]));
         Assert.Equal("HATA", Assert.Single(await Host.Table(Svc, "get_ws_sorgu2", Sorgu("yok_kolon", key)))["SONUC"]);
         Assert.Equal("HATA", Assert.Single(await Host.Table(Svc, "get_ws_sorgu", Sorgu("yok_kolon", key)[..4]))["SONUC"]);
-        Assert.Equal(["SORGU 101 b6 1", "SORGU 101 b6 0"], Lines(Database, $"select query_tipi,p_id,query_kaynak,durum from log_win_webservis where session_key='{key}' order by id"));
+        Assert.Equal(["SORGU 101 b6 1", "SORGU 101 b6 0"], Db.Lines(Database, $"select query_tipi,p_id,query_kaynak,durum from log_win_webservis where session_key='{key}' order by id"));
 
         // a past date whose text sorts after today's: the check compares dates, not text
         Db.Exec(Database, $"update log_session set ses_bit_tarih='28.12.{DateTime.Now.Year - 1}' where session_key='{key}'");
@@ -138,10 +136,10 @@ public class BirincilTests
         Assert.Equal(["OK", "OK"], await Write("set_ws_update_paket", ("alan1", "cihaz_bolge"), ("alan2", "c_bolge_adi"),
             ("alan3", "c_bolge_id when 101 then 'a' when 103 then 'c'"), ("alan4", $"c_bolge_id in (101,103) and '{marker}'<>''")));
         Assert.Equal(["OK", "OK"], await Write("set_ws_delete", ("alan1", "cihaz_bolge"), ("alan2", $"c_bolge_id in (102,112) and '{marker}'<>''")));
-        Assert.Equal(["101 a", "103 c", $"110 {marker}", $"111 {marker}"], Lines(Database, "select c_bolge_id,c_bolge_adi from cihaz_bolge where c_bolge_id between 100 and 199 order by c_bolge_id"));
+        Assert.Equal(["101 a", "103 c", $"110 {marker}", $"111 {marker}"], Db.Lines(Database, "select c_bolge_id,c_bolge_adi from cihaz_bolge where c_bolge_id between 100 and 199 order by c_bolge_id"));
 
         Assert.Equal(suffix == "" ? ["WİN İNSERT", "WİN İNSERT PAKET", "WİN UPDATE", "WİN UPDATE PAKET", "WİN DELETE"] : ["İNSERT", "İNSERT PAKET", "UPDATE", "UPDATE PAKET", "DELETE"],
-            Lines(Database, $"select query_tipi from {(suffix == "" ? "log_webservis" : "log_win_webservis")} where query_icerik like '%{marker}%' order by id"));
+            Db.Lines(Database, $"select query_tipi from {(suffix == "" ? "log_webservis" : "log_win_webservis")} where query_icerik like '%{marker}%' order by id"));
 
         key = Guid.NewGuid().ToString();
         Assert.Equal(["INVALID_SESSION"], await Write("set_ws_insert", ("alan1", "cihaz_bolge"), ("alan2", "113,'x'")));
@@ -158,7 +156,7 @@ public class BirincilTests
 
         Assert.Equal(2, (await Host.Table("ws_birincil_temassiz", "set_ws_cardUpdate", Kart(key, "kart"))).Count);
         Assert.Equal("INVALID_SESSION", Assert.Single(await Host.Table("ws_birincil_temassiz", "set_ws_cardUpdate", Kart(Guid.NewGuid().ToString(), "yok")))["SONUC"]);
-        Assert.Equal(["kart", "iki", "kart"], Lines("dbtemassiz", "select c_bolge_adi from cihaz_bolge where c_bolge_id between 100 and 199 order by c_bolge_id"));
+        Assert.Equal(["kart", "iki", "kart"], Db.Lines("dbtemassiz", "select c_bolge_adi from cihaz_bolge where c_bolge_id between 100 and 199 order by c_bolge_id"));
         Assert.Equal("İNSERT", Db.Scalar("dbtemassiz", $"select query_tipi from log_win_webservis where session_key='{key}' and durum=1"));
     }
 }

@@ -33,5 +33,8 @@ public static class Db
         return rows;
     }
 
+    /// <summary>The rows of a select, each as its values joined by spaces.</summary>
+    public static List<string> Lines(string database, string sql) => Rows(database, sql).Select(r => string.Join(" ", r)).ToList();
+
     public static string? Scalar(string database, string sql) => Rows(database, sql).FirstOrDefault()?[0];
 }

@@ -99,7 +99,7 @@ public class IkincilTests
         Assert.Equal("[]", await W("set_ws_guncelle", "i7_yok", ("alan1", "urunler"), ("alan2", "u_adi=/ustx/ust"), ("alan3", "u_id=201")));
 
         Assert.Equal(["201 i7_a 1.25 ", "202 i7_b2 1.25 ", "204 i7_d  5"],
-            Db.Rows(D, "select u_id,u_adi,u_alis_fiyat,gr_tip from urunler where u_id between 201 and 206 order by u_id").Select(r => string.Join(" ", r)));
+            Db.Lines(D, "select u_id,u_adi,u_alis_fiyat,gr_tip from urunler where u_id between 201 and 206 order by u_id"));
     }
 
     [Fact]
@@ -125,8 +125,8 @@ public class IkincilTests
             "values(207,202,1,201,/ust12.12.2026/ust,/ust18:00:00/ust,0,2,-1,/ust12.12.2026/ust,/ust17:00:00/ust,1,/ust13.12.2026/ust,/ust10:05:00/ust)"));
 
         Assert.Equal(["201 3 5.00 2.50 ", "202 2 7.50 4.00 ", "202 1 7.50 4.00 13.12.2026"],
-            Db.Rows(D, "select u_id,adet,dol_u_satis_fiyat,dol_u_alis_fiyat,kay_tarih from cihaz_stok_hareket where cihaz_id=207 order by id").Select(r => string.Join(" ", r)));
-        Assert.Equal(["207 40", "208 50"], Db.Rows(D, "select arac_id,adet from arac_depo where arac_id in (207,208) order by arac_id").Select(r => string.Join(" ", r)));
+            Db.Lines(D, "select u_id,adet,dol_u_satis_fiyat,dol_u_alis_fiyat,kay_tarih from cihaz_stok_hareket where cihaz_id=207 order by id"));
+        Assert.Equal(["207 40", "208 50"], Db.Lines(D, "select arac_id,adet from arac_depo where arac_id in (207,208) order by arac_id"));
         Assert.Equal("2", Db.Scalar(D, "select count(*) from log_cihaz_stok_hareket_cikisdepo where cihaz_id=207 and arac_id=207 and p_id=201"));
         Assert.Equal(["1", "201", "13.12.2026"], Db.Rows(D, "select durum,p_id,tarih from personel_urun_guncel_tanim where cihaz_id=207").Single());
     }

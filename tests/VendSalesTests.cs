@@ -98,7 +98,7 @@ public class VendSalesTests
         Assert.Equal("KART TANIMLI", await Host.Call("vend_sales", "record_rf_kart", ("kart_hex", "VS0801"), ("kart_dec", "80801")));
         Assert.Equal("[{\"veri1\":\"OK\"}]", await Host.Call("vend_sales", "record_rf_kart_json", ("kart_hex", "VS0802"), ("kart_dec", "80802")));
         Assert.Equal(["VS0801 80801 0 500.00 ISIMSIZ KART", "VS0802 80802 0 500.00 ISIMSIZ KART"],
-            Db.Rows("dbmacgalotomat", "select kart_hex,kart_dec,y_id,bakiye,adi_soyadi from rf_kartlar where kart_hex like 'VS08%' order by kart_hex").Select(r => string.Join(" ", r)));
+            Db.Lines("dbmacgalotomat", "select kart_hex,kart_dec,y_id,bakiye,adi_soyadi from rf_kartlar where kart_hex like 'VS08%' order by kart_hex"));
     }
 
     [Fact]
@@ -130,7 +130,7 @@ public class VendSalesTests
         Assert.EndsWith("305{15}0{16}svc5{17}p305", await Host.Call("vend_sales_velvero", "chk_settings_yeni_m", ("tel_mac", "tt:08:05"), ("mac", Mac + "05"), ("pass", "p305"), ("vsk", "9")));
         Assert.StartsWith("-1{01}", await Host.Call("vend_sales_velvero", "chk_settings_yeni_m", ("tel_mac", "tt:08:05"), ("mac", Mac + "99"), ("pass", "p305"), ("vsk", "9")));
         Assert.Equal(["305 tt:08:05", "305 tt:08:05", "0 tt:08:05"],
-            Db.Rows("dbbtc", $"select tel_id,tel_mac_adres from telemetri_ayar_log where mac_adres in ('{Mac}05','{Mac}99') order by id").Select(r => string.Join(" ", r)));
+            Db.Lines("dbbtc", $"select tel_id,tel_mac_adres from telemetri_ayar_log where mac_adres in ('{Mac}05','{Mac}99') order by id"));
     }
 
     [Fact]
@@ -146,7 +146,7 @@ public class VendSalesTests
         Assert.Equal("OK", await Host.Call("vend_sales_temassiz", "getspiralAuth", ("mac_adres", Mac + "09"), ("dev_id", "309"), ("tarih", Today), ("saat", "11:09:00")));
         Assert.Equal("OK", await Host.Call("vend_sales_temassiz", "getspiralAuth", ("mac_adres", Mac + "09"), ("dev_id", "309"), ("tarih", Today), ("saat", "11:10:00")));
         Assert.Equal(["306 11:05:00 OK ", "307 11:07:00 OK 3", "308 11:08:00 OK "],
-            Db.Rows("dbtemassiz", $"select cihaz_id,saat,komut,mdbdurum from telemetri_durum where mac_adres like '{Mac}%' order by cihaz_id").Select(r => string.Join(" ", r)));
+            Db.Lines("dbtemassiz", $"select cihaz_id,saat,komut,mdbdurum from telemetri_durum where mac_adres like '{Mac}%' order by cihaz_id"));
         Assert.Equal("11:10:00", Db.Scalar("dbtemassiz", $"select saat from telemetri_spiral_durum where mac_adres='{Mac}09'"));
     }
 
@@ -180,7 +180,7 @@ public class VendSalesTests
         Assert.Equal("0", await Host.Call("vend_sales_allatro", "replyCommand", ("mac", Mac + "11"), ("pass", "p311"), ("reply", "A1")));
         Assert.Equal("OK", await Host.Call("vend_sales_allatro", "replyCommand", ("mac", Mac + "11"), ("pass", "p311"), ("reply", "2")));
         Assert.Equal(["A1 1", "B2 1", "2 2"],
-            Db.Rows("dballatro", $"select komut,durum from telemetri_komut where telemetri_mac='{Mac}11' order by tel_kom_id").Select(r => string.Join(" ", r)));
+            Db.Lines("dballatro", $"select komut,durum from telemetri_komut where telemetri_mac='{Mac}11' order by tel_kom_id"));
     }
 }
 
