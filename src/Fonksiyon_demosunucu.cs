@@ -35,9 +35,12 @@ namespace ws_otomat_uygulama
             {
                 throw new Exception(ex.Message + " (" + sqlcumle + ")");
             }
-            komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
 
             return dondur;
         }
@@ -58,10 +61,13 @@ namespace ws_otomat_uygulama
             {
                 throw new Exception(ex.Message + " (" + sql + ")");
             }
-            da.Dispose();
+            finally
+            {
+                da.Dispose();
 
-            baglanti.Close();
-            baglanti.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
 
             return dt;
         }
