@@ -26,13 +26,19 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = (k_adi ?? "").Replace("'", "''");
+            pass = (pass ?? "").Replace("'", "''");
+            dogrulama = (dogrulama ?? "").Replace("'", "''");
+            vsk = (vsk ?? "").Replace("'", "''");
             List<get_ws_login_model> ws_ws_login = new List<get_ws_login_model>();
             ws_ws_login.Clear();
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
+                string giris_sorgu = sorgu;
+                sorgu = sorgu.Replace("pass='" + pass + "'", "pass='***'");
                 int result = 0;
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(giris_sorgu).Rows)
                 {
                     ws_ws_login.Add(new get_ws_login_model { ws_adi = dr["adi"].ToString(), ws_soyadi = dr["soyadi"].ToString(), ws_p_id = dr["p_id"].ToString(), ws_y_id = dr["y_id"].ToString(), ws_bilgi_adi = dr["bilgi_adi"].ToString(), ws_gonder_update = dr["gonder_update"].ToString(), ws_c_grup_id = dr["c_grup_id"].ToString() });
                     result = 1;
@@ -231,6 +237,10 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> ws_ws_login = new List<get_ws_sorgu_model1>();
             ws_ws_login.Clear();
+            if (!sayisal(nereden) || !sayisal(cihaz_id) || !sayisal(p_id) || !sayisal(fiyat_degistimi))
+            {
+                return JsonConvert.SerializeObject(ws_ws_login);
+            }
             try
             {
                 sorgu = @"IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='appserver.example') 
@@ -783,5 +793,11 @@ BEGIN
             return JsonConvert.SerializeObject(ws_ws_login);
         }
         #endregion
+
+        private static bool sayisal(string deger)
+        {
+            long sayi;
+            return long.TryParse(deger, out sayi);
+        }
     }
 }
