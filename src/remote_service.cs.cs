@@ -83,7 +83,7 @@ namespace ws_otomat_uygulama
                         if (satir1 > 59)
                         {
                             satir1 = satir1 + artir;
-                            satir1 = basla;
+                            break;
                         }
                         else
                         {
