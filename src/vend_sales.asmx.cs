@@ -9,6 +9,7 @@ using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using System.Data;
 using System.IO;
+using System.Globalization;
 
 namespace ws_otomat_uygulama
 {
@@ -19,6 +20,19 @@ namespace ws_otomat_uygulama
     {
 
         Fonksiyon db = new Fonksiyon();
+
+        private static string Tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string Sayi(string s)
+        {
+            decimal d;
+            if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+                throw new FormatException();
+            return s;
+        }
 
 
 
@@ -33,6 +47,9 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string sqlsorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 
@@ -117,6 +134,12 @@ END";
             getirilen.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
                 string sqlsorgu = @"insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' 
 
@@ -214,6 +237,14 @@ END";
             getirilen.Clear();
             try
             {
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string sqlsorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
@@ -265,6 +296,12 @@ END";
             string sonuc;
             try
             {
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
 
                 string sqlsorgusatis = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 int h = 0;
@@ -306,6 +343,9 @@ END";
             getirilen.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string sqlsorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
@@ -424,6 +464,9 @@ END";
             getirilen.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string sqlsorgu = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
@@ -540,6 +583,8 @@ END";
             getirilen.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string sqlsorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 SELECT CONVERT(NVARCHAR(20),bakiye)+','+convert(nvarchar(20),y_id)+','+ISNULL(adi_soyadi,'ISIMSIZ KART') from rf_kartlar where kart_hex='{kart_hex}'
@@ -565,6 +610,8 @@ insert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('" + kar
             getirilen.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string sqlsorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 SELECT 'KART TANIMLI'
@@ -591,6 +638,13 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + @"','" + kart_dec + @"
             getirilen.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string sqlsorgu = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 declare @kalan nvarchar(20) 
@@ -632,6 +686,8 @@ SELECT 'HATA' END";
             string sonuc;
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string sqlsorgukayit = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
 
 
