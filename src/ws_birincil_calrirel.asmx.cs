@@ -176,10 +176,10 @@ namespace ws_otomat_uygulama
         {
             komut.CommandTimeout = 75;
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nselect {alan1} from {alan2} where {alan3}\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'select {alan1} from {alan2} where {alan3}')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -208,10 +208,10 @@ namespace ws_otomat_uygulama
         {
             komut.CommandTimeout = 75;
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nselect {alan1} from {alan2} where {alan3}\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'select {alan1} from {alan2} where {alan3}')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -240,9 +240,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_insert(string alan1,string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -270,9 +270,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_insert2(string alan1, string alan2, string session_key,string p_id,string kaynak,string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -301,9 +301,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_delete(string alan1, string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nDELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -331,9 +331,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_delete2(string alan1, string alan2, string session_key,string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nDELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -362,9 +362,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_insert_paket(string alan1, string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -392,9 +392,9 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_insert_paket2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -423,10 +423,10 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_update(string alan1, string alan2, string alan3, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -454,10 +454,10 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_update2(string alan1, string alan2, string alan3, string session_key,string p_id,string kaynak,string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -486,11 +486,11 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_update_paket(string alan1, string alan2, string alan3, string alan4, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
@@ -518,11 +518,11 @@ namespace ws_otomat_uygulama
         public DataTable set_ws_update_paket2(string alan1, string alan2, string alan3, string alan4, string session_key,string p_id,string kaynak,string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = "declare @session_key nvarchar(50)\r\nset @session_key='{session_key}'\r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.CommandText = komut.CommandText.Replace("{session_key}", tirnak(session_key));
 
             DataTable dt = new DataTable();
