@@ -77,6 +77,31 @@ namespace ws_otomat_uygulama
             baglanti1.Close();
         }
 
+        private string oturum_sorgusu(string sablon, string session_key, params string[] alanlar)
+        {
+            SqlCommand kontrol = new SqlCommand("select 1 from log_session where session_key=@p_session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat)", baglanti);
+            kontrol.Parameters.AddWithValue("@p_session_key", session_key ?? "");
+            bool gecerli;
+            baglanti.Open();
+            try
+            {
+                gecerli = kontrol.ExecuteScalar() != null;
+            }
+            finally
+            {
+                baglanti.Close();
+            }
+            if (!gecerli)
+            {
+                return "update log_session set durum=1 where session_key=@p_session_key\nselect 'INVALID_SESSION' AS 'SONUC'";
+            }
+            for (int i = 0; i < alanlar.Length; i++)
+            {
+                sablon = sablon.Replace("{alan" + (i + 1) + "}", alanlar[i]);
+            }
+            return sablon;
+        }
+
         [WebMethod]
         public string lisans_yeni(string k_adi,string pass,string bil_id,string code)
         {
@@ -275,9 +300,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2, alan3);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -315,9 +338,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2, alan3);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -358,8 +379,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -396,8 +416,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -435,8 +454,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -473,8 +491,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -513,8 +530,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -552,8 +568,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -591,9 +606,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2, alan3);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -630,9 +643,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2, alan3);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -670,10 +681,7 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = oturum_sorgusu(komut.CommandText, session_key, alan1, alan2, alan3, alan4);
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
