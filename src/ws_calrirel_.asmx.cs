@@ -100,8 +100,14 @@ namespace ws_otomat_uygulama
             baglanti.Open();
             SqlDataAdapter da = new SqlDataAdapter(komut);
             DataTable dt = new DataTable();
-            da.Fill(dt);
-            baglanti.Close();
+            try
+            {
+                da.Fill(dt);
+            }
+            finally
+            {
+                baglanti.Close();
+            }
             dt.TableName = "veri";
             log_ekle(komut.CommandText.ToString(), "WİN LİSANS LİSTELE", "3");
 
