@@ -18,6 +18,11 @@ namespace ws_otomat_uygulama
         private Fonksiyon db = new Fonksiyon();
         string sorgu;
 
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -29,6 +34,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model> acc_result = new List<get_ws_login_model>();
             acc_result.Clear();
             
@@ -90,6 +99,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model1> acc_result = new List<get_ws_login_model1>();
             acc_result.Clear();
 
@@ -151,6 +164,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model8> acc_result = new List<get_ws_sorgu_model8>();
             acc_result.Clear();
 
@@ -212,6 +229,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> acc_result = new List<get_ws_sorgu_model19>();
             acc_result.Clear();
 
