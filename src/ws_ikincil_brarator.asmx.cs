@@ -28,6 +28,13 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         return deger == null ? null : deger.Replace("'", "''");
     }
 
+    private static string sayi_kontrol(string deger)
+    {
+        long sayi;
+        if (!long.TryParse(deger, out sayi)) throw new FormatException();
+        return deger;
+    }
+
     private static string sifre_gizle(string metin, string sifre)
     {
         return metin.Replace("pass='" + sifre + "'", "pass='***'");
@@ -235,6 +242,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
                 WebRequest webRequest = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/"+alan2+"/");
                 webRequest.Method = "GET";
                 WebResponse webResponse = webRequest.GetResponse();
+                webResponse.Close();
             }
             catch (Exception e)
             {
@@ -243,8 +251,9 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
                     uye_id = "0";
                 }
 
+                long uye_no;
                 string sorgu_log1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
-                   "VALUES('" + alan1 + " " + alan2 + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
+                   "VALUES('" + tirnak_temizle(alan1) + " " + tirnak_temizle(alan2) + "','REMOTEME'," + (long.TryParse(uye_id, out uye_no) ? uye_id : "0") + ",'" + tirnak_temizle(dogrulama) + "','" + tirnak_temizle(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
                    + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
                 db.cmd_brarator(sorgu_log1);
             }
@@ -468,14 +477,14 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
             sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust","'"));
             sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-            sorgu = sorgu.Replace("{nereden}", nereden);
-            sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-            sorgu = sorgu.Replace("{bugun}", bugun);
-            sorgu = sorgu.Replace("{busaat}", busaat);
-            sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-            sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-            sorgu = sorgu.Replace("{vsk}", vsk);
-            sorgu = sorgu.Replace("{p_id}", p_id);
+            sorgu = sorgu.Replace("{nereden}", sayi_kontrol(nereden));
+            sorgu = sorgu.Replace("{cihaz_id}", sayi_kontrol(cihaz_id));
+            sorgu = sorgu.Replace("{bugun}", tirnak_temizle(bugun));
+            sorgu = sorgu.Replace("{busaat}", tirnak_temizle(busaat));
+            sorgu = sorgu.Replace("{fiyat_degistimi}", sayi_kontrol(fiyat_degistimi));
+            sorgu = sorgu.Replace("{dogrulama}", tirnak_temizle(dogrulama));
+            sorgu = sorgu.Replace("{vsk}", tirnak_temizle(vsk));
+            sorgu = sorgu.Replace("{p_id}", sayi_kontrol(p_id));
             foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
