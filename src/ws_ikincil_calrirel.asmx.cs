@@ -30,11 +30,25 @@ namespace ws_otomat_uygulama
             return "Hello World";
         }
 
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string sayi(string s)
+        {
+            return long.Parse(s, System.Globalization.CultureInfo.InvariantCulture).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
             List<get_ws_login_model> veri = new List<get_ws_login_model>();
             veri.Clear();
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='"+System.Net.Dns.GetHostName()+"'";
@@ -333,8 +347,16 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> veri = new List<get_ws_sorgu_model1>();
             veri.Clear();
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
+            bugun = tirnak(bugun);
+            busaat = tirnak(busaat);
             try
             {
+                nereden = sayi(nereden);
+                cihaz_id = sayi(cihaz_id);
+                p_id = sayi(p_id);
+                fiyat_degistimi = sayi(fiyat_degistimi);
                 sorgu = @"IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='ns1CAC6CC1EBD16') 
 
 BEGIN 
