@@ -1527,7 +1527,7 @@ namespace ws_otomat_uygulama
         "where \r\n" +
         "icecek_grup_tanim.ic_grup_id=icecek_recete.ic_grup_id and \r\n" +
         "icecek_grup_tanim.sira=icecek_recete.sira and\r\n" +
-        "C1.ic_grup_id=icecek_grup_tanim.ic_grup_id and C1.cihaz_id=" + alan1 + " group by C1.son_dol_zaman,cihaz_id,icecek_recete.u_id order by 'ÜRÜN ADI' asc";
+        "C1.ic_grup_id=icecek_grup_tanim.ic_grup_id and C1.cihaz_id=" + long.Parse(alan1) + " group by C1.son_dol_zaman,cihaz_id,icecek_recete.u_id order by 'ÜRÜN ADI' asc";
             
                 komutlar = komutlar.Replace("{dogrulama}", dogrulama);
                 komutlar = komutlar.Replace("{vsk}", vsk);
@@ -1623,10 +1623,10 @@ namespace ws_otomat_uygulama
                                 "cihazlar.cihaz_id=telemetri_durum_zaman_log.cihaz_id and cihazlar.cihaz_id in (select cihaz_id from cihazlar where cihazlar.c_nsiz_id=1) \r\n" +
                                 "group by cihazlar.cihaz_id,sondolzaman,sonsatzaman,sondurumzaman";
 
-                komutlar = komutlar.Replace("{bastarih}", alan1);
-                komutlar = komutlar.Replace("{bittarih}", alan2);
-                komutlar = komutlar.Replace("{bastarih2}", alan3);
-                komutlar = komutlar.Replace("{bittarih2}", alan4);
+                komutlar = komutlar.Replace("{bastarih}", tirnak(alan1));
+                komutlar = komutlar.Replace("{bittarih}", tirnak(alan2));
+                komutlar = komutlar.Replace("{bastarih2}", tirnak(alan3));
+                komutlar = komutlar.Replace("{bittarih2}", tirnak(alan4));
                 komutlar = komutlar.Replace("{dogrulama}", dogrulama);
                 komutlar = komutlar.Replace("{vsk}", vsk);
 
