@@ -129,7 +129,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                    db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                     db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -384,8 +384,8 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{bugun}", bugun);
                 sorgu = sorgu.Replace("{busaat}", busaat);
                 sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{dogrulama}", Tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
                 {
@@ -815,8 +815,8 @@ namespace ws_otomat_uygulama
                     {
                         uye_id = "0";
                     }
-                    string sorguu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 +
-                        "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                    string sorguu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1.Replace("'", "/ust") + " " + alan2.Replace("'", "/ust") +
+                        "','REMOTEME'," + uye_id + ",'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_elnonor(sorguu);
                 }
                 string sorgu1;
