@@ -57,7 +57,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_mola("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_mola("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
 
                     db.cmd_mola("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -280,7 +280,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',1)";
+                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + TirnakKacir(p_id) + "','" + TirnakKacir(dogrulama) + "','" + TirnakKacir(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',1)";
                 db.cmd_mola(cs);
             }
             catch (Exception e)
@@ -289,7 +289,7 @@ namespace ws_otomat_uygulama
                 {
                     p_id = "0";
                 }
-                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',0)";
+                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + TirnakKacir(p_id) + "','" + TirnakKacir(dogrulama) + "','" + TirnakKacir(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',0)";
                 db.cmd_mola(cs);
             }
 
