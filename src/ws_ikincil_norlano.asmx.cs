@@ -31,7 +31,7 @@ namespace ws_otomat_uygulama
             {
                 return metin;
             }
-            return metin.Replace("pass='" + pass + "'", "pass='***'");
+            return metin.Replace("pass='" + pass + "'", "pass='***'").Replace("pass='" + pass.Replace("'", "''") + "'", "pass='***'");
         }
 
         [WebMethod]
@@ -47,7 +47,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                string sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
+                string sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi.Replace("'", "''") + "' and pass='" + pass.Replace("'", "''") + "' and ph_bilgi='" + dogrulama.Replace("'", "''") + "' and android_aktif_versiyon.versiyon_kodu='" + vsk.Replace("'", "''") + "' and device_name='" + Dns.GetHostName() + "'";
 
                 int khk = 0;
                 foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
@@ -743,6 +743,7 @@ namespace ws_otomat_uygulama
                                 var requst = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                                 requst.Method = "GET";
                                 var response = requst.GetResponse();
+                                response.Close();
                             }
                             catch (Exception) {
                                 if (uye_id == "")
@@ -768,6 +769,7 @@ namespace ws_otomat_uygulama
                         var requst = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                         requst.Method = "GET";
                         var response = requst.GetResponse();
+                        response.Close();
                     }
                     catch (Exception)
                     {
