@@ -37,6 +37,11 @@ namespace ws_otomat_uygulama
             return metin.Replace("pass='" + pass + "'", "pass='***'");
         }
 
+        private static string TelefonEkle(string k_adi, string pass, string dogrulama, string vsk)
+        {
+            return "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -80,7 +85,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                     db.cmd_projet(query3);
                     string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_projet(query5);
@@ -91,7 +96,7 @@ namespace ws_otomat_uygulama
             catch (Exception e)
             {
 
-                string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                 db.cmd_projet(query3);
                 string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_projet(query5);
@@ -141,7 +146,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                     db.cmd_projet(query3);
                     string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_projet(query5);
@@ -152,7 +157,7 @@ namespace ws_otomat_uygulama
             catch (Exception e)
             {
 
-                string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                 db.cmd_projet(query3);
                 string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_projet(query5);
@@ -173,7 +178,7 @@ namespace ws_otomat_uygulama
             {
                 try
                 {
-                    string query2 = "update telemetri_durum set komut='" + alan2 + "',kay_tarih='" + DateTime.Now.ToString("dd.MM.yyyy") + "',kay_saat='" + DateTime.Now.ToString("HH:mm:ss") + "' where cihaz_id=" + alan1;
+                    string query2 = "update telemetri_durum set komut='" + Tirnak(alan2) + "',kay_tarih='" + DateTime.Now.ToString("dd.MM.yyyy") + "',kay_saat='" + DateTime.Now.ToString("HH:mm:ss") + "' where cihaz_id='" + Tirnak(alan1) + "'";
                     db.cmd_projet(query2);
                 }
                 catch (Exception e)
@@ -256,7 +261,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                     db.cmd_projet(query3);
                     string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_projet(query5);
@@ -267,7 +272,7 @@ namespace ws_otomat_uygulama
             catch (Exception e)
             {
 
-                string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                 db.cmd_projet(query3);
                 string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_projet(query5);
@@ -330,7 +335,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                     db.cmd_projet(query3);
                     string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_projet(query5);
@@ -341,7 +346,7 @@ namespace ws_otomat_uygulama
             catch (Exception e)
             {
 
-                string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                 db.cmd_projet(query3);
                 string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_projet(query5);
@@ -403,7 +408,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                     db.cmd_projet(query3);
                     string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_projet(query5);
@@ -414,7 +419,7 @@ namespace ws_otomat_uygulama
             catch (Exception e)
             {
 
-                string query3 = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string query3 = TelefonEkle(k_adi, pass, dogrulama, vsk);
                 db.cmd_projet(query3);
                 string query5 = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_projet(query5);
