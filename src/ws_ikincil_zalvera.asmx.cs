@@ -41,7 +41,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                string sorgu1 = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id " +
+                string sorgu1 = sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id " +
                "from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "' and ph_bilgi='" + tirnak(dogrulama) + "' and " +
                "android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='"+System.Net.Dns.GetHostName()+"'";
 
@@ -90,7 +90,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                string sorgu1 = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,ws_adi,gonder_update,c_grup_id " +
+                string sorgu1 = sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,ws_adi,gonder_update,c_grup_id " +
                "from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "' and ph_bilgi='" + tirnak(dogrulama) + "' and " +
                "android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
 
@@ -140,7 +140,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                string sorgu1= "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,"+
+                string sorgu1= sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,"+
                     "(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat'"+
                     ",gonder_update,c_grup_id " +
                "from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "' and ph_bilgi='" + tirnak(dogrulama) + "' and " +
@@ -278,14 +278,14 @@ namespace ws_otomat_uygulama
 
                 sorgu=sorgu.Replace("{alan1}",alan1.Replace("/ust","'"));
                 sorgu=sorgu.Replace("{alan2}",alan2.Replace("/ust","'"));
-                sorgu=sorgu.Replace("{nereden}",nereden);
-                sorgu=sorgu.Replace("{cihaz_id}",cihaz_id);
+                sorgu=sorgu.Replace("{nereden}",long.Parse(nereden).ToString());
+                sorgu=sorgu.Replace("{cihaz_id}",long.Parse(cihaz_id).ToString());
                 sorgu=sorgu.Replace("{bugun}",tirnak(bugun));
                 sorgu=sorgu.Replace("{busaat}",tirnak(busaat));
-                sorgu=sorgu.Replace("{fiyat_degistimi}",fiyat_degistimi);
+                sorgu=sorgu.Replace("{fiyat_degistimi}",long.Parse(fiyat_degistimi).ToString());
                 sorgu=sorgu.Replace("{dogrulama}",tirnak(dogrulama));
                 sorgu=sorgu.Replace("{vsk}",tirnak(vsk));
-                sorgu=sorgu.Replace("{p_id}",p_id);
+                sorgu=sorgu.Replace("{p_id}",long.Parse(p_id).ToString());
                 
 
                 foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
@@ -297,7 +297,7 @@ namespace ws_otomat_uygulama
                     p_id="0";
                 }
 
-                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
+                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_zalvera(log_wub1);
 
             }
@@ -308,7 +308,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string log_wub1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_zalvera(log_wub1);
             }
 
@@ -897,7 +897,7 @@ namespace ws_otomat_uygulama
                     "\r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
 
                 proc_birlesme = proc_birlesme.Replace("{dogrulama}", tirnak(dogrulama));
-                proc_birlesme = proc_birlesme.Replace("{vsk}", tirnak(vsk));
+                sorgu = proc_birlesme = proc_birlesme.Replace("{vsk}", tirnak(vsk));
 
 
 
