@@ -243,9 +243,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -262,9 +265,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -282,9 +288,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -301,9 +310,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -321,9 +333,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -340,9 +355,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -361,9 +379,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -380,9 +401,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -400,9 +424,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -419,9 +446,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -440,9 +470,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -459,9 +492,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -479,9 +515,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -498,9 +537,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -518,9 +560,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -537,9 +582,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -556,9 +604,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -577,9 +628,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -597,9 +651,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -616,9 +673,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -635,9 +695,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
         public DataTable GetDataTable_jalviro(string sql)
@@ -653,9 +716,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -672,9 +738,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
         public DataTable GetDataTable_norlano(string sql)
@@ -690,9 +759,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -709,9 +781,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
         public DataTable GetDataTable_elnonor(string sql)
@@ -727,9 +802,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -746,9 +824,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
         public DataTable GetDataTable_ness(string sql)
@@ -764,9 +845,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -783,9 +867,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -802,9 +889,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -822,9 +912,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -841,9 +934,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -861,9 +957,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -880,9 +979,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -900,9 +1002,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -919,9 +1024,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -940,9 +1048,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -959,9 +1070,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -979,9 +1093,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -998,9 +1115,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -1018,9 +1138,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1037,9 +1160,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1058,9 +1184,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1077,9 +1206,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1096,9 +1228,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1115,9 +1250,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1135,9 +1273,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1154,9 +1295,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1176,9 +1320,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
         public DataTable GetDataTable(string sql)
@@ -1194,9 +1341,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1215,9 +1365,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1234,9 +1387,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -1253,9 +1409,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1272,9 +1431,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
 
         }
@@ -1292,9 +1454,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1311,9 +1476,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -1330,9 +1498,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1349,9 +1520,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -1369,9 +1543,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1388,9 +1565,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
@@ -1407,9 +1587,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sqlcumle + ")"));
             }
-            veri_komut.Dispose();
-            baglanti.Close();
-            baglanti.Dispose();
+            finally
+            {
+                veri_komut.Dispose();
+                baglanti.Close();
+                baglanti.Dispose();
+            }
             return etkilenenkayitsayisi;
         }
 
@@ -1426,9 +1609,12 @@ namespace ws_otomat_uygulama
             {
                 throw (new Exception(hata.Message + " (" + sql + ")"));
             }
-            adtr.Dispose();
-            bgl.Close();
-            bgl.Dispose();
+            finally
+            {
+                adtr.Dispose();
+                bgl.Close();
+                bgl.Dispose();
+            }
             return dt;
         }
 
