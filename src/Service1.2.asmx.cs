@@ -24,6 +24,11 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_zenvabexotomat : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
         SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_zenvabexotomat"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
@@ -273,16 +278,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             komut.CommandTimeout = 6000;
@@ -319,7 +324,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
@@ -328,9 +333,9 @@ select 'INVALID_SESSION' AS 'SONUC'
 END";
 
             komut.CommandTimeout = 6000;
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable tablo = new DataTable();
@@ -368,7 +373,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
@@ -376,8 +381,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
             komut.CommandTimeout = 6000;
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable tablo = new DataTable();
@@ -412,7 +417,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
@@ -420,8 +425,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -461,7 +466,7 @@ IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 a
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
 
-{alan1}
+EXEC(N'{alan1}')
 
 END
 ELSE
@@ -470,8 +475,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -510,7 +515,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
@@ -518,8 +523,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -554,15 +559,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -601,7 +606,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
@@ -609,8 +614,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -646,7 +651,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
@@ -654,8 +659,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -693,7 +698,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
@@ -701,9 +706,9 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -738,7 +743,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
@@ -746,9 +751,9 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -787,7 +792,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
@@ -795,10 +800,10 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 
@@ -833,7 +838,7 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
@@ -841,10 +846,10 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
 

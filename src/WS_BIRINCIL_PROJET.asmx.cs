@@ -19,6 +19,10 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_projet : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
 
         SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_gardabex"].ConnectionString);
         SqlCommand komut = new SqlCommand();
@@ -293,16 +297,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END"; 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -336,16 +340,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -379,15 +383,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -420,15 +424,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -461,15 +465,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -502,15 +506,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -543,15 +547,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -584,15 +588,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -625,16 +629,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -667,16 +671,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -709,17 +713,17 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -753,17 +757,17 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             parametre_ekle(komut, "@p_session_key", session_key);
             DataTable dt = new DataTable();
             baglanti.Open();

@@ -16,6 +16,11 @@ namespace ws_otomat_uygulama
     //SOAP tipi 
     public class melnezo : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
         //test
         [WebMethod]
         public string HelloWorld()
@@ -255,16 +260,16 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -297,7 +302,7 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
@@ -305,9 +310,9 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
             komut.CommandTimeout = 6000;
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -342,7 +347,7 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
@@ -350,8 +355,8 @@ update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
             komut.CommandTimeout = 6000;
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -381,15 +386,15 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -422,7 +427,7 @@ IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 a
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
 
-{alan1}
+EXEC(N'{alan1}')
 
 END
 ELSE
@@ -430,8 +435,8 @@ BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -463,15 +468,15 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -502,15 +507,15 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -543,15 +548,15 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -582,15 +587,15 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -623,16 +628,16 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -663,16 +668,16 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -705,17 +710,17 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();
@@ -746,17 +751,17 @@ set @session_key=@prm_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@prm_session_key", session_key ?? "");
             komut.CommandTimeout = 6000;
             DataTable dt = new DataTable();

@@ -16,6 +16,11 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_jalviro : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -242,16 +247,16 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -287,16 +292,16 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -336,15 +341,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -378,15 +383,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -421,15 +426,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -464,15 +469,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -507,15 +512,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -549,15 +554,15 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -592,16 +597,16 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -637,16 +642,16 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -682,17 +687,17 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();
@@ -727,17 +732,17 @@ END";
             komut.CommandText = @"IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@session_key", session_key ?? "");
             DataTable dt = new DataTable();
             baglanti.Open();

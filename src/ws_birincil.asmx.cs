@@ -15,6 +15,11 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_privanix : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
         SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_privanix"].ConnectionString);
@@ -199,10 +204,10 @@ END
         {
             komut.CommandTimeout = 600;
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nselect {alan1} from {alan2} where {alan3}\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'select {alan1} from {alan2} where {alan3}')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -254,10 +259,10 @@ END
         {
             komut.CommandTimeout = 300;
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nselect {alan1} from {alan2} where {alan3}\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'select {alan1} from {alan2} where {alan3}')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -285,10 +290,10 @@ END
         {
             komut.CommandTimeout = 300;
             komut.Connection = baglanti;
-            komut.CommandText = "SET LANGUAGE Turkish; \r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nWITH DAYSOFTHEWEEK AS \r\n(\r\n  SELECT cast(dateadd(day,-datepart(weekday,getdate()) + 1 ,DATEADD(DAY, 1 - DATEPART(WEEKDAY, convert(datetime,'{alan1}')), CAST(convert(datetime,'{alan1}') AS DATE))) as date)  gun, \r\n  1 as cnt\r\n  UNION ALL\r\n  SELECT dateadd(day,1,gun), cnt + 1  FROM DAYSOFTHEWEEK WHERE cnt < {alan2}\r\n) \r\nselect \r\nUPPER(DATENAME(weekday,convert(datetime,daysoftheweek.gun))) as 'Arg',\r\n{alan3} as 'value'\r\nfrom daysoftheweek\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "SET LANGUAGE Turkish; \r\nIF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nEXEC(N'WITH DAYSOFTHEWEEK AS \r\n(\r\n  SELECT cast(dateadd(day,-datepart(weekday,getdate()) + 1 ,DATEADD(DAY, 1 - DATEPART(WEEKDAY, convert(datetime,''{alan1}'')), CAST(convert(datetime,''{alan1}'') AS DATE))) as date)  gun, \r\n  1 as cnt\r\n  UNION ALL\r\n  SELECT dateadd(day,1,gun), cnt + 1  FROM DAYSOFTHEWEEK WHERE cnt < {alan2}\r\n) \r\nselect \r\nUPPER(DATENAME(weekday,convert(datetime,daysoftheweek.gun))) as ''Arg'',\r\n{alan3} as ''value''\r\nfrom daysoftheweek')\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -315,9 +320,9 @@ END
         public DataTable set_ws_insert(string alan1, string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -342,9 +347,9 @@ END
         public DataTable set_ws_insert2(string alan1, string alan2, string session_key,string p_id,string kaynak,string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -371,9 +376,9 @@ END
         public DataTable set_ws_delete(string alan1, string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nDELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -398,9 +403,9 @@ END
         public DataTable set_ws_delete2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nDELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -427,9 +432,9 @@ END
         public DataTable set_ws_insert_paket(string alan1, string alan2, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -454,9 +459,9 @@ END
         public DataTable set_ws_insert_paket2(string alan1, string alan2, string session_key, string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nINSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -483,10 +488,10 @@ END
         public DataTable set_ws_update(string alan1, string alan2, string alan3, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -511,10 +516,10 @@ END
         public DataTable set_ws_update2(string alan1, string alan2, string alan3, string session_key, string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -541,11 +546,11 @@ END
         public DataTable set_ws_update_paket(string alan1, string alan2, string alan3, string alan4, string session_key)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();
@@ -570,11 +575,11 @@ END
         public DataTable set_ws_update_paket2(string alan1, string alan2, string alan3, string alan4, string session_key, string p_id, string kaynak, string vsk)
         {
             komut.Connection = baglanti;
-            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nupdate {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\nBEGIN\r\nupdate log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\nEXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\nEND\r\nELSE\r\nBEGIN\r\nupdate log_session set durum=1 where session_key=@session_key\r\nselect 'INVALID_SESSION' AS 'SONUC'\r\nEND";
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             parametre_ekle(komut, "@session_key", session_key);
             DataTable donen = new DataTable();
             baglanti.Open();

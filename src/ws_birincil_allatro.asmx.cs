@@ -15,6 +15,11 @@ namespace ws_otomat_uygulama
     [System.ComponentModel.ToolboxItem(false)]
     public class ws_birincil_allatro : System.Web.Services.WebService
     {
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
+
         SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
         SqlCommand komut = new SqlCommand();
         SqlConnection baglanti1 = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_allatro"].ConnectionString);
@@ -256,16 +261,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -297,16 +302,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-select {alan1} from {alan2} where {alan3}
+EXEC(N'select {alan1} from {alan2} where {alan3}')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -338,15 +343,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -377,15 +382,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -417,15 +422,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -456,15 +461,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} 
+EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -496,15 +501,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -535,15 +540,15 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-INSERT INTO {alan1} OUTPUT 'OK' {alan2} 
+EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -575,16 +580,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -615,16 +620,16 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2} OUTPUT 'OK' where {alan3} 
+EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -656,17 +661,17 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();
@@ -697,17 +702,17 @@ set @session_key=@p_session_key
 IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))
 BEGIN
 update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key
-update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} 
+EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')
 END
 ELSE
 BEGIN
 update log_session set durum=1 where session_key=@session_key
 select 'INVALID_SESSION' AS 'SONUC'
 END";
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
             DataTable dt = new DataTable();

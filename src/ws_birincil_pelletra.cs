@@ -34,6 +34,11 @@ namespace ws_otomat_uygulama
         {
             return "Hello World";
         }
+
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
         private void log_ekle(string ek_sorgu, string query_tipi, string p_id)
         {
             komut.CommandText = "insert into log_webservis(query_icerik,query_tipi,p_id) values('" + ek_sorgu.Replace("'", "/ust") + "','" + query_tipi + "'," + p_id + ")";
@@ -272,7 +277,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "select {alan1} from {alan2} where {alan3}\r\n" +
+                    "EXEC(N'select {alan1} from {alan2} where {alan3}')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -280,9 +285,9 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
            
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
            komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -316,7 +321,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "select {alan1} from {alan2} where {alan3}\r\n" +
+                    "EXEC(N'select {alan1} from {alan2} where {alan3}')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -324,9 +329,9 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -361,7 +366,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\n" +
+                    "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -370,8 +375,8 @@ namespace ws_otomat_uygulama
                     "END";
 
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -406,7 +411,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\n" +
+                    "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -415,8 +420,8 @@ namespace ws_otomat_uygulama
                     "END";
 
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -453,7 +458,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\n" +
+                    "EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -462,8 +467,8 @@ namespace ws_otomat_uygulama
                     "END";
 
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -499,7 +504,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\n" +
+                    "EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -508,8 +513,8 @@ namespace ws_otomat_uygulama
                     "END";
 
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -546,7 +551,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "INSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\n" +
+                    "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -554,8 +559,8 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -589,7 +594,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "INSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\n" +
+                    "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -597,8 +602,8 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -634,7 +639,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "update {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\n" +
+                    "EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -642,9 +647,9 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -680,7 +685,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "update {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\n" +
+                    "EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -688,9 +693,9 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -727,7 +732,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\n" +
+                    "EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -735,10 +740,10 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();
@@ -774,7 +779,7 @@ namespace ws_otomat_uygulama
                     "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                     "BEGIN\r\n" +
                     "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                    "update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\n" +
+                    "EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\n" +
                     "END\r\n" +
                     "ELSE\r\n" +
                     "BEGIN\r\n" +
@@ -782,10 +787,10 @@ namespace ws_otomat_uygulama
                     "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                     "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.AddWithValue("@session_key_p", session_key ?? "");
 
             System.Data.DataTable ds = new System.Data.DataTable();

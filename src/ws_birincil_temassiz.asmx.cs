@@ -23,6 +23,11 @@ namespace ws_otomat_uygulama
         {
             return "Hello World";
         }
+
+        private string tirnak(string deger)
+        {
+            return deger == null ? null : deger.Replace("'", "''");
+        }
         SqlConnection baglanti = new SqlConnection(ConfigurationManager.ConnectionStrings["baglanti_temassiz"].ConnectionString);
         SqlCommand komut = new SqlCommand();
 
@@ -152,7 +157,7 @@ namespace ws_otomat_uygulama
                 "BEGIN\r\n"+
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
                 "\r\n"+
-                "{alan1}\r\n"+
+                "EXEC(N'{alan1}')\r\n"+
                 "\r\n"+
                 "END\r\n" +
                 "ELSE\r\n" +
@@ -161,8 +166,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -345,7 +350,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n"+
                 "BEGIN\r\n"+
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "select {alan1} from {alan2} where {alan3}\r\n" +
+                "EXEC(N'select {alan1} from {alan2} where {alan3}')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n"+
@@ -353,9 +358,9 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
@@ -387,7 +392,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "select {alan1} from {alan2} where {alan3}\r\n" +
+                "EXEC(N'select {alan1} from {alan2} where {alan3}')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -395,9 +400,9 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -430,7 +435,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\n" +
+                "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -438,8 +443,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
             DataTable dt = new DataTable();
@@ -472,7 +477,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "INSERT INTO {alan1} OUTPUT 'OK' VALUES ({alan2}) \r\n" +
+                "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' VALUES ({alan2}) ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -480,8 +485,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -514,7 +519,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\n" +
+                "EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -522,8 +527,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";                
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -556,7 +561,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "DELETE FROM {alan1} OUTPUT 'OK' WHERE {alan2} \r\n" +
+                "EXEC(N'DELETE FROM {alan1} OUTPUT ''OK'' WHERE {alan2} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -564,8 +569,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -598,7 +603,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "INSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\n" +
+                "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -606,8 +611,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -640,7 +645,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "INSERT INTO {alan1} OUTPUT 'OK' {alan2} \r\n" +
+                "EXEC(N'INSERT INTO {alan1} OUTPUT ''OK'' {alan2} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -648,8 +653,8 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -682,7 +687,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "update {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\n" +
+                "EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -690,9 +695,9 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -725,7 +730,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "update {alan1} set {alan2} OUTPUT 'OK' where {alan3} \r\n" +
+                "EXEC(N'update {alan1} set {alan2} OUTPUT ''OK'' where {alan3} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -733,9 +738,9 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -768,7 +773,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\n" +
+                "EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -776,10 +781,10 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
@@ -812,7 +817,7 @@ namespace ws_otomat_uygulama
                 "IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 and convert(datetime,FORMAT(GetDate(), 'dd.MM.yyyy HH:mm:ss'))<=convert(datetime,ses_bit_tarih+' '+ses_bit_saat))\r\n" +
                 "BEGIN\r\n" +
                 "update log_session set ses_bit_tarih=FORMAT(DATEADD(hour,5,GetDate()), 'dd.MM.yyyy'),ses_bit_saat=FORMAT(DATEADD(hour,5,GetDate()), 'HH:mm:ss') where session_key=@session_key\r\n" +
-                "update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT 'OK' where {alan4} \r\n" +
+                "EXEC(N'update {alan1} set {alan2}= case {alan3} ELSE {alan2} end OUTPUT ''OK'' where {alan4} ')\r\n" +
                 "END\r\n" +
                 "ELSE\r\n" +
                 "BEGIN\r\n" +
@@ -820,10 +825,10 @@ namespace ws_otomat_uygulama
                 "select 'INVALID_SESSION' AS 'SONUC'\r\n" +
                 "END";
 
-            komut.CommandText = komut.CommandText.Replace("{alan1}", alan1);
-            komut.CommandText = komut.CommandText.Replace("{alan2}", alan2);
-            komut.CommandText = komut.CommandText.Replace("{alan3}", alan3);
-            komut.CommandText = komut.CommandText.Replace("{alan4}", alan4);
+            komut.CommandText = komut.CommandText.Replace("{alan1}", tirnak(alan1));
+            komut.CommandText = komut.CommandText.Replace("{alan2}", tirnak(alan2));
+            komut.CommandText = komut.CommandText.Replace("{alan3}", tirnak(alan3));
+            komut.CommandText = komut.CommandText.Replace("{alan4}", tirnak(alan4));
             komut.Parameters.Clear();
             komut.Parameters.AddWithValue("@p_session_key", session_key ?? "");
 
