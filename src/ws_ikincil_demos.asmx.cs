@@ -49,7 +49,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd("insert into telefonlar VALUES('" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "')");
+                    db.cmd("insert into telefonlar select '" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + sql_kacis(k_adi) + "' and pass='" + sql_kacis(pass) + "')");
                     db.cmd("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     db.cmd("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select adi,soyadi,personeller.p_id as /ustp_id/ust,yetkiler.y_id as /usty_id/ust,bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=3 and k_adi=/ust" + sql_kacis(k_adi) + "/ust and pass=/ust****/ust and ph_bilgi=/ust" + sql_kacis(dogrulama) + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + sql_kacis(vsk) + "/ust and device_name=/ust" + System.Net.Dns.GetHostName() + "','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)");
                 }
@@ -57,7 +57,7 @@ namespace ws_otomat_uygulama
             catch (Exception)
             {
                 db.cmd("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select adi,soyadi,personeller.p_id as /ustp_id/ust,yetkiler.y_id as /usty_id/ust,bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=3 and k_adi=/ust" + sql_kacis(k_adi) + "/ust and pass=/ust****/ust and ph_bilgi=/ust" + sql_kacis(dogrulama) + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + sql_kacis(vsk) + "/ust and device_name=/ust" + System.Net.Dns.GetHostName() + "','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)");
-                db.cmd("insert into telefonlar VALUES('" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "')");
+                db.cmd("insert into telefonlar select '" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + sql_kacis(k_adi) + "' and pass='" + sql_kacis(pass) + "')");
             }
             return JsonConvert.SerializeObject(liste);
         }
@@ -81,7 +81,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd("insert into telefonlar VALUES('" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "')");
+                    db.cmd("insert into telefonlar select '" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + sql_kacis(k_adi) + "' and pass='" + sql_kacis(pass) + "')");
                     db.cmd("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     db.cmd("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select adi,soyadi,personeller.p_id as /ustp_id/ust,yetkiler.y_id as /usty_id/ust,bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=3 and k_adi=/ust" + sql_kacis(k_adi) + "/ust and pass=/ust****/ust and ph_bilgi=/ust" + sql_kacis(dogrulama) + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + sql_kacis(vsk) + "/ust and device_name=/ust" + System.Net.Dns.GetHostName() + "','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)");
                 }
@@ -89,7 +89,7 @@ namespace ws_otomat_uygulama
             catch (Exception)
             {
                 db.cmd("insert into log_sorgu(sorgu,ph_bilgi,vsk,ip_adres,thread_id,host_name,durum) VALUES('select adi,soyadi,personeller.p_id as /ustp_id/ust,yetkiler.y_id as /usty_id/ust,bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=3 and k_adi=/ust" + sql_kacis(k_adi) + "/ust and pass=/ust****/ust and ph_bilgi=/ust" + sql_kacis(dogrulama) + "/ust and android_aktif_versiyon.versiyon_kodu=/ust" + sql_kacis(vsk) + "/ust and device_name=/ust" + System.Net.Dns.GetHostName() + "','" + dogrulama.Replace("'", "/ust") + "','" + vsk.Replace("'", "/ust") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Thread.CurrentThread.ManagedThreadId.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)");
-                db.cmd("insert into telefonlar VALUES('" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "')");
+                db.cmd("insert into telefonlar select '" + sql_kacis(k_adi) + "_" + sql_kacis(vsk) + "','" + sql_kacis(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + sql_kacis(k_adi) + "' and pass='" + sql_kacis(pass) + "')");
             }
             return JsonConvert.SerializeObject(liste);
         }

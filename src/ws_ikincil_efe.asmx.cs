@@ -73,7 +73,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_efe(kayit_tel);
                     string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_efe(sil_tel);
@@ -83,7 +83,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception Hata)
             {
-                string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_efe(kayit_tel);
                 string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_efe(sil_tel);
@@ -127,7 +127,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_efe(kayit_tel);
                     string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_efe(sil_tel);
@@ -137,7 +137,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception Hata)
             {
-                string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_efe(kayit_tel);
                 string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_efe(sil_tel);
@@ -181,7 +181,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_efe(kayit_tel);
                     string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_efe(sil_tel);
@@ -191,7 +191,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception Hata)
             {
-                string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_efe(kayit_tel);
                 string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_efe(sil_tel);
@@ -259,7 +259,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_efe(kayit_tel);
                     string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_efe(sil_tel);
@@ -269,7 +269,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception Hata)
             {
-                string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_efe(kayit_tel);
                 string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_efe(sil_tel);
@@ -322,7 +322,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_efe(kayit_tel);
                     string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                     db.cmd_efe(sil_tel);
@@ -332,7 +332,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception Hata)
             {
-                string kayit_tel = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string kayit_tel = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_efe(kayit_tel);
                 string sil_tel = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
                 db.cmd_efe(sil_tel);

@@ -138,7 +138,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                 db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -184,7 +184,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                    db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                     db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -193,7 +193,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                 db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -230,7 +230,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                    db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                     db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -239,7 +239,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                 db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -277,7 +277,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                    db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                     db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -286,7 +286,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                 db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -324,7 +324,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                    db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                     db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -333,7 +333,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_elnonor("insert into telefonlar VALUES('" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "')");
+                db.cmd_elnonor("insert into telefonlar SELECT '" + Tirnak(k_adi) + "_" + Tirnak(vsk) + "','" + Tirnak(dogrulama) + "' WHERE EXISTS(select 1 from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "')");
                 db.cmd_elnonor("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SifresizSorgu(sorgu, pass).Replace("'", "/ust") +
                         "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + Tirnak(k_adi) + "' and pass='" + Tirnak(pass) + "'),0),'" + Tirnak(dogrulama) + "','" + Tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
