@@ -969,6 +969,7 @@ namespace ws_otomat_uygulama
                     WebRequest webRequest1 = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/REMOTEME_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     webRequest1.Method = "GET";
                     WebResponse webResponse1 = webRequest1.GetResponse();
+                    webResponse1.Close();
                 }
                 catch (Exception)
                 {
