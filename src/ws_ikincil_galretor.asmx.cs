@@ -528,13 +528,13 @@ namespace ws_otomat_uygulama
 
                 if (p_id == "") { p_id = "0"; }
 
-                String log_sorgu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress.ToString() + "','" + System.Net.Dns.GetHostName() + "',1)";
+                String log_sorgu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + (p_id ?? "").Replace("'", "''") + "','" + (dogrulama ?? "").Replace("'", "''") + "','" + (vsk ?? "").Replace("'", "''") + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress.ToString() + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_galretor(log_sorgu);
             }
             catch (Exception)
             {
                 if (p_id == "") { p_id = "0"; }
-                String log_sorgu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)";
+                String log_sorgu = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + (p_id ?? "").Replace("'", "''") + "','" + (dogrulama ?? "").Replace("'", "''") + "','" + (vsk ?? "").Replace("'", "''") + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress.ToString() + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_galretor(log_sorgu);
             }
 

@@ -327,7 +327,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',1)";
+                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + TirnakKacir(p_id) + "','" + TirnakKacir(dogrulama) + "','" + TirnakKacir(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',1)";
                 db.cmd_mola(cs);
             }
             catch (Exception e)
@@ -336,7 +336,7 @@ namespace ws_otomat_uygulama
                 {
                     p_id = "0";
                 }
-                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',0)";
+                string cs = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + TirnakKacir(p_id) + "','" + TirnakKacir(dogrulama) + "','" + TirnakKacir(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','','" + Dns.GetHostName() + "',0)";
                 db.cmd_mola(cs);
             }
 
