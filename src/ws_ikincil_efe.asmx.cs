@@ -380,14 +380,14 @@ if      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,
 END";
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak_kacir(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak_kacir(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak_kacir(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak_kacir(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
@@ -439,14 +439,14 @@ if      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,
 END";
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak_kacir(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak_kacir(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak_kacir(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak_kacir(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
