@@ -364,7 +364,7 @@ IF EXISTS(select 1 from log_session where session_key=@session_key and durum=0 a
 BEGIN
 EXEC(N'WITH DAYSOFTHEWEEK AS 
 (
-  SELECT cast(dateadd(day,-datepart(weekday,getdate()) + 1 ,DATEADD(DAY, 1 - DATEPART(WEEKDAY, convert(datetime,''{alan1}'')), CAST(convert(datetime,''{alan1}'') AS DATE))) as date)  gun, 
+  SELECT cast(DATEADD(DAY, 1 - DATEPART(WEEKDAY, convert(datetime,''{alan1}'')), CAST(convert(datetime,''{alan1}'') AS DATE)) as date)  gun, 
   1 as cnt
   UNION ALL
   SELECT dateadd(day,1,gun), cnt + 1  FROM DAYSOFTHEWEEK WHERE cnt < {alan2}
