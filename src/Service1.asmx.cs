@@ -9,6 +9,7 @@ using System.Web.Services;
 using System.Web.UI.WebControls;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
+using System.Globalization;
 
 namespace ws_otomat_uygulama
 {
@@ -22,6 +23,19 @@ namespace ws_otomat_uygulama
     {
         Fonksiyon db = new Fonksiyon();
 
+        private static string Tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string Sayi(string s)
+        {
+            decimal d;
+            if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+                throw new FormatException();
+            return s;
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -33,6 +47,9 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string strQuery = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\n\r\n\r\nselect \r\n\r\n(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}\r\nthen \r\n'UPDATE'\r\nelse \r\n'OK'\r\nend)\r\n\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}\r\nthen \r\n'UPDATE'\r\nelse \r\n'OK'\r\nend)\r\n)\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}','UPDATE ERROR {mac}_{pass}_{vsk}')\r\nselect 'HATA'\r\nEND";
                 strQuery = strQuery.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
                 strQuery = strQuery.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
@@ -87,6 +104,12 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strQuery = "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' \r\n\r\nvalues('" + dev_id + "'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id from cihazlar where cihaz_id=" + dev_id + "),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira='" + sira + "'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id=" + dev_id + ") and sira=" + sira + "),0) end),'" + tarih + "','" + saat + "','" + sira + "',(convert(decimal(18,2)," + tl + ")/100),(case when ISNULL((select c_tip_id from cihazlar where cihaz_id =" + dev_id + "),9)= 0 then ISNULL((select u_alis_fiyat from urunler where urunler.u_id= (select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira = '" + sira + "')),0)else (ISNULL((select SUM(CASE WHEN gr_tip = 2 THEN((u_alis_fiyat / gr_birim) * ihtiyac) ELSE(u_alis_fiyat * ihtiyac) END) from icecek, icecek_recete, urunler where urunler.u_id = icecek_recete.u_id and icecek.ic_id = icecek_recete.ic_id and icecek.ic_id = ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id = (select ic_grup_id from cihazlar where cihaz_id =" + dev_id + ") and sira = " + sira + "),0)),0)) end),'" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 db.cmd_jalviro(strQuery);
                 return "OK";
@@ -208,6 +231,15 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                pass = Tirnak(pass);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},\r\n\r\n(case when \r\nISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 \r\nthen ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)\r\nelse (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))\r\nend),\r\n'{ip_adres}','{kay_tarih}','{kay_saat}','YOK')\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass={pass} insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\nselect 'BHATA'\r\nEND";
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
@@ -239,6 +271,16 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                pass = Tirnak(pass);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},\r\n\r\n(case when \r\nISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 \r\nthen ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)\r\nelse (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))\r\nend),\r\n'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass={pass} insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
@@ -271,6 +313,16 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                pass = Tirnak(pass);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},0,'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')\r\n\r\ndelete from otomat_satis where satis_id in (\r\nSelect MAX(satis_id) as ID\r\nFrom otomat_satis where kart_id!=0\r\nGroup By oto_id,kart_id,tarih,saat,sira Having Count (oto_id) > 1\r\n)\r\n\r\nupdate uyeler set bakiye=bakiye-(case when (select c_tip_id from cihazlar where cihaz_id={dev_id})=1 and {tl}=0.5 then 0.45 else {tl} end) where uye_id={cardId}\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass={pass} insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId1},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
@@ -311,6 +363,12 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string strQuery = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
 
                 int chkState = 0;
@@ -343,6 +401,9 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
                 string strQuery = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'vend_sales_jalviro.asmx{17}'+\r\n'0'\r\n),'{vsk}')\r\n\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'vend_sales_jalviro.asmx{17}'+\r\n'0'\r\n\r\n\r\nEND";
                 strQuery = strQuery.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
@@ -408,6 +469,10 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                tel_mac = Tirnak(tel_mac);
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
                 string strQuery = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}','{tel_mac_adres}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'vend_sales_jalviro.asmx{17}'+\r\n'0'\r\n),'{vsk}','{tel_mac_adres}')\r\n\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'vend_sales_jalviro.asmx{17}'+\r\n'0'\r\n\r\n\r\nEND";
                 strQuery = strQuery.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
@@ -433,6 +498,9 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string strQuery = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'0'\r\n),'{vsk}')\r\n\r\nselect\r\n'-1{01}'+\r\n'1{02}'+\r\n'0{03}'+\r\n'0{04}'+\r\n'203.0.113.10{05}'+\r\n'203.0.113.10{06}'+\r\n'0{07}'+\r\n'0{08}'+\r\n'1990{09}'+\r\n'01{10}'+\r\n'01{11}'+\r\n'00{12}'+\r\n'00{13}'+\r\n'00{14}'+\r\n'0{15}'+\r\n'0{16}'+\r\n'0'\r\n\r\n\r\nEND";
                 strQuery = strQuery.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
                 strQuery = strQuery.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
@@ -459,6 +527,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strQuery = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\nSELECT CONVERT(NVARCHAR(20),bakiye)+','+convert(nvarchar(20),y_id)+','+ISNULL(adi_soyadi,'ISIMSIZ KART') from rf_kartlar where kart_hex='{kart_hex}'\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('" + kart_hex + "','" + kart_dec + "',0,500,'YENİ KART') SELECT 'HATA' END";
                 strQuery = strQuery.Replace("{kart_hex}", kart_hex);
 
@@ -495,6 +565,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strQuery = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\nSELECT 'KART TANIMLI'\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART') END";
                 strQuery = strQuery.Replace("{kart_hex}", kart_hex);
 
@@ -513,6 +585,13 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string strQuery = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
                 strQuery = strQuery.Replace("{kart_hex}", kart_hex);
                 strQuery = strQuery.Replace("{tl}", tl);
@@ -541,6 +620,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strQuery = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
 
                 int chkState = 0;

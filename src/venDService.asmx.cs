@@ -7,6 +7,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.Services;
 using Newtonsoft.Json;
+using System.Globalization;
 
 
 namespace ws_otomat_uygulama
@@ -15,6 +16,19 @@ namespace ws_otomat_uygulama
     {
 
         Fonksiyon db = new Fonksiyon();
+
+        private static string Tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string Sayi(string s)
+        {
+            decimal d;
+            if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+                throw new FormatException();
+            return s;
+        }
 
         [WebMethod]
         public string HelloWorld()
@@ -27,6 +41,9 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string strsqlVeldeDex="IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\n\r\n\r\nselect \r\n\r\n(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}\r\nthen \r\n'UPDATE'\r\nelse \r\n'OK'\r\nend)\r\n\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}\r\nthen \r\n'UPDATE'\r\nelse \r\n'OK'\r\nend)\r\n)\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values(0,'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}','UPDATE ERROR {mac}_{pass}_{vsk}')\r\nselect 'HATA'\r\nEND";
                 strsqlVeldeDex = strsqlVeldeDex.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
                 strsqlVeldeDex = strsqlVeldeDex.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
@@ -84,6 +101,12 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strsql = "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' " + "\r\n" + "\r\n" +
                         "values('" + dev_id + "'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id from cihazlar where cihaz_id=" + dev_id + "),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira='" + sira + "'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id=" + dev_id + ") and sira=" + sira + "),0) end),'" + tarih + "','" + saat + "','" + sira + "',(convert(decimal(18,2)," + tl + ")/100),(case when ISNULL((select c_tip_id from cihazlar where cihaz_id =" + dev_id + ")," + "9" + ")=" + "0" + " then ISNULL((select u_alis_fiyat from urunler where urunler.u_id =" + "(select u_id from cihaz_depo where cihaz_id = " + dev_id + " and sira = '" + sira + "')),0)else " +
                         "(ISNULL((select SUM(CASE WHEN gr_tip = 2 THEN((u_alis_fiyat / gr_birim) * ihtiyac) ELSE(u_alis_fiyat * ihtiyac) END) " +
@@ -158,6 +181,15 @@ END";
         {
             try
             {
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                pass = Tirnak(pass);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string strsql = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id} and vend_pass='{pass}')
 BEGIN
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
@@ -208,6 +240,12 @@ END";
             
                 try
                 {
+                    dev_id = Tirnak(dev_id);
+                    sales_id = Sayi(sales_id);
+                    tarih = Tirnak(tarih);
+                    saat = Tirnak(saat);
+                    sira = Tirnak(sira);
+                    tl = Sayi(tl);
                     string strsql = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                     int upr = 0;
                     foreach (DataRow dr in db.GetDataTable_veldedex(strsql).Rows)
@@ -239,6 +277,8 @@ END";
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string strsql = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
@@ -348,6 +388,8 @@ END";
         {
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strsql = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 SELECT CONVERT(NVARCHAR(20),bakiye)+','+convert(nvarchar(20),y_id)+','+ISNULL(adi_soyadi,'ISIMSIZ KART') from rf_kartlar where kart_hex='{kart_hex}'
@@ -370,6 +412,8 @@ insert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('"+kart_
         {
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strsql = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 SELECT 'KART TANIMLI'
@@ -393,6 +437,13 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "',
         {
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string strsql = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
 BEGIN
 declare @kalan nvarchar(20) 
@@ -436,6 +487,8 @@ SELECT 'HATA' END";
 
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string strsql = @"insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
                 int upr = 0;
                 foreach (DataRow dr in db.GetDataTable_veldedex(strsql).Rows)

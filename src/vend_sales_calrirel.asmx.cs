@@ -7,6 +7,7 @@ using System.Web;
 using System.Web.Services;
 using System.ComponentModel;
 using System.IO;
+using System.Globalization;
 
 namespace ws_otomat_uygulama
 {
@@ -16,6 +17,19 @@ namespace ws_otomat_uygulama
     public class vend_sales_calrirel : System.Web.Services.WebService
     {
         Fonksiyon db = new Fonksiyon();
+
+        private static string Tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string Sayi(string s)
+        {
+            decimal d;
+            if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+                throw new FormatException();
+            return s;
+        }
         [WebMethod]
         public string HelloWorld()
         {
@@ -26,6 +40,9 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string query = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 
@@ -126,6 +143,12 @@ END";
             sorgula.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
 
 
@@ -350,6 +373,14 @@ END";
             sorgula.Clear();
             try
             {
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
 
                 string query = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -404,6 +435,15 @@ END";
             sorgula.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
                 
                 string query = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -459,6 +499,15 @@ END";
             sorgula.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
 
                 string query = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -522,6 +571,15 @@ END";
             sorgula.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
 
                 string query = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -633,6 +691,12 @@ END";
             sorgula.Clear();
             try
             {
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
 
 
                 string query = @"insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
@@ -674,6 +738,9 @@ END";
             sorgula.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 
                 string query = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
@@ -861,6 +928,10 @@ END";
             sorgula.Clear();
             try
             {
+                tel_mac = Tirnak(tel_mac);
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string query = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
@@ -982,6 +1053,9 @@ END";
             sorgula.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
                 string query = @"IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))
 BEGIN
 insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',
@@ -1102,6 +1176,8 @@ END";
             sorgula.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
 
 
                 string query = @"IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')
@@ -1133,6 +1209,8 @@ insert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('" + kar
             sorgula.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
 
 
 
@@ -1167,6 +1245,13 @@ insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "',
             sorgula.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
 
 
 
@@ -1213,6 +1298,8 @@ SELECT 'HATA' END";
             sorgula.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
 
 
 

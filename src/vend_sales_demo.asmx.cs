@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Services;
 using System.Data;
 using System.IO;
+using System.Globalization;
 
 namespace ws_otomat_uygulama
 {
@@ -14,6 +15,19 @@ namespace ws_otomat_uygulama
     public class vend_sales_demo : System.Web.Services.WebService
     {
         private Fonksiyon db = new Fonksiyon();
+
+        private static string Tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
+        private static string Sayi(string s)
+        {
+            decimal d;
+            if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+                throw new FormatException();
+            return s;
+        }
 
         [WebMethod]
         public string HelloWorld()
@@ -26,6 +40,9 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
                 string sql = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))" +
                     "\r\nBEGIN" +
@@ -130,6 +147,12 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string sql =
                     "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' " +
                     "\r\n" +
@@ -285,6 +308,14 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string sql =
                     "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})" +
                     "\r\nBEGIN" +
@@ -343,6 +374,15 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string sql =
                     "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})" +
                     "\r\nBEGIN" +
@@ -404,6 +444,12 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string sql =
                     "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('" + dev_id + "'," + sales_id + ",'" + tarih + "','" + saat + "','" + sira + "'," + tl + ",'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "')";
                 int durum = 0;
@@ -448,6 +494,9 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
 
                 string veri11 =
@@ -569,6 +618,10 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                tel_mac = Tirnak(tel_mac);
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
 
                 string veri11 =
@@ -691,6 +744,9 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                vsk = Sayi(vsk);
 
 
                 string veri11 =
@@ -810,6 +866,8 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
 
 
                 string sorgu = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')" +
@@ -839,6 +897,8 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
                 string sorgu =
                     "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')" +
                     "\r\nBEGIN" +
@@ -868,6 +928,13 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string sorgu = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')" +
                                "\r\nBEGIN" +
                                "\r\ndeclare @kalan nvarchar(20) " +
@@ -913,6 +980,8 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                kart_hex = Tirnak(kart_hex);
+                kart_dec = Tirnak(kart_dec);
 
 
 

@@ -9,6 +9,7 @@ using System.IO;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Net.Http.Headers;
+using System.Globalization;
 namespace ws_otomat_uygulama
 {
 [WebService(Namespace = "http://tempuri.org/")]
@@ -19,6 +20,19 @@ public class vend_sales_elnonor : System.Web.Services.WebService
     Fonksiyon db = new Fonksiyon();
     List<get_ws_sorgu_model1> lst_sorgu1 = new List<get_ws_sorgu_model1>();
     List<get_ws_login_model> lst = new List<get_ws_login_model>();
+
+    private static string Tirnak(string s)
+    {
+        return s == null ? null : s.Replace("'", "''");
+    }
+
+    private static string Sayi(string s)
+    {
+        decimal d;
+        if (!decimal.TryParse(s, NumberStyles.AllowLeadingWhite | NumberStyles.AllowTrailingWhite | NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out d))
+            throw new FormatException();
+        return s;
+    }
     [WebMethod]
     public string HelloWorld()
     {
@@ -30,6 +44,9 @@ public class vend_sales_elnonor : System.Web.Services.WebService
     {
         try
         {
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
+            vsk = Sayi(vsk);
             string CmdString = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\n\r\n\r\nselect \r\n\r\n" +
                                "(case when (select top 1 firmware_vsk from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))>{vsk}\r\nthen \r\n'UPDATE'\r\nelse \r\n'OK'\r\nend)\r\n\r\n" +
                                "insert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n" +
@@ -79,6 +96,12 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            dev_id = Sayi(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Sayi(sira);
+            tl = Sayi(tl);
             string CmdString = "insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' " +
                 " values('"+dev_id+"',"+sales_id + ",0,0,(case when ISNULL((select c_tip_id from cihazlar where cihaz_id="+dev_id+"),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id="+dev_id+" and sira='"+sira+"'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id="+dev_id+") and sira="+sira+"),0) end),'"+tarih+"','"+saat+"','"+sira + "',(convert(decimal(18,2)," + tl + ")/100),(case when ISNULL((select c_tip_id from cihazlar where cihaz_id ="+dev_id+")," +
                 " 9)= 0 then ISNULL((select u_alis_fiyat from urunler where urunler.u_id= (select u_id from cihaz_depo where cihaz_id=" + dev_id + " and sira = '" + sira + "')),0)" +
@@ -214,6 +237,14 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            cardId = Sayi(cardId);
+            saleType = Sayi(saleType);
+            dev_id = Sayi(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Sayi(sira);
+            tl = Sayi(tl);
             string CmdString = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},\r\n\r\n(case when \r\nISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 \r\nthen ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)\r\nelse (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))\r\nend),\r\n'{ip_adres}','{kay_tarih}','{kay_saat}','YOK')\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass=*** insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\nselect 'BHATA'\r\nEND";
             CmdString = CmdString.Replace("{cihaz_id}", dev_id);
             CmdString = CmdString.Replace("{pass}", pass);
@@ -246,6 +277,15 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac_adres = Tirnak(mac_adres);
+            cardId = Sayi(cardId);
+            saleType = Sayi(saleType);
+            dev_id = Sayi(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Sayi(sira);
+            tl = Sayi(tl);
             string CmdString = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},\r\n\r\n(case when \r\nISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 \r\nthen ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)\r\nelse (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))\r\nend),\r\n'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass=*** insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
             CmdString = CmdString.Replace("{cihaz_id}", dev_id);
             CmdString = CmdString.Replace("{pass}", pass);
@@ -279,6 +319,15 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac_adres = Tirnak(mac_adres);
+            cardId = Sayi(cardId);
+            saleType = Sayi(saleType);
+            dev_id = Sayi(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Sayi(sira);
+            tl = Sayi(tl);
             string CmdString = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},\r\n(case when \r\nISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 \r\nthen ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}')),0)\r\nelse (ISNULL((select SUM(CASE WHEN gr_tip=2 THEN ((u_alis_fiyat/gr_birim)*ihtiyac) ELSE (u_alis_fiyat*ihtiyac) END) from icecek,icecek_recete,urunler where urunler.u_id=icecek_recete.u_id and icecek.ic_id=icecek_recete.ic_id and icecek.ic_id=ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0)),0))\r\nend),\r\n'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')\r\nupdate uyeler set bakiye=bakiye-{tl},puan=puan+{tl} where uye_id={cardId}\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('pass=*** insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT /ustOK/ust values(/ust{dev_id}/ust,{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),/ust{tarih}/ust,/ust{saat}/ust,/ust{sira}/ust,{tl},ISNULL((select u_alis_fiyat from urunler where urunler.u_id=(select u_id from cihaz_depo where cihaz_id={dev_id} and sira=/ust{sira}/ust)),0),/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust)','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
             CmdString = CmdString.Replace("{cihaz_id}", dev_id);
             CmdString = CmdString.Replace("{pass}", pass);
@@ -317,6 +366,12 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst_sorgu1.Clear();
         try
         {
+            dev_id = Tirnak(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Tirnak(sira);
+            tl = Sayi(tl);
             string CmdString = "insert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' values('"+dev_id+"',"+sales_id+",'"+tarih+"','"+saat+"','"+sira+"',"+tl+",'"+Context.Request.UserHostAddress+"','"+System.DateTime.Now.ToString("dd.MM.yyyy")+"','"+System.DateTime.Now.ToString("HH:mm:ss")+"')";
             int say = 0;
             foreach (DataRow dr in db.GetDataTable_elnonor(CmdString).Rows)
@@ -348,6 +403,9 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
+            vsk = Sayi(vsk);
             string CmdString = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n"+
                                 "\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\n"+
                                 "convert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'" +
@@ -455,6 +513,10 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            tel_mac = Tirnak(tel_mac);
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
+            vsk = Sayi(vsk);
             string CmdString = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk,tel_mac_adres) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\nconvert(nvarchar(20),tel_pass)\r\n" +
                                 "\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}','{tel_mac_adres}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(max),serviceName)+'{17}'+\r\n" +
                                 "convert(nvarchar(20),tel_pass)\r\n\r\nfrom telemetri_ayar where mac_adres='{mac}'" +
@@ -523,6 +585,9 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
+            vsk = Sayi(vsk);
             string CmdString = "IF EXISTS(select 1 from telemetri_ayar where mac_adres='{mac}' and (tel_pass='{pass}' or gonder_update=1))\r\nBEGIN\r\ninsert into telemetri_ayar_log(tel_id,kay_tarih,kay_saat,ip_adres,mac_adres,ayar_log,vsk) values((select top 1 tel_id from telemetri_ayar where mac_adres='{mac}'),'{kay_tarih}','{kay_saat}','{ip_adres}','{mac}',\r\n(SELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(20),tel_pass)\r\n" +
                                 "\r\nfrom telemetri_ayar where mac_adres='{mac}'),'{vsk}')\r\n\r\nSELECT \r\nconvert(nvarchar(20),tel_durum)+'{01}'+\r\nconvert(nvarchar(20),bid)+'{02}'+\r\nconvert(nvarchar(20),da)+'{03}'+\r\nconvert(nvarchar(20),mpmi)+'{04}'+\r\nservice_ip1+'{05}'+\r\nservice_ip2+'{06}'+\r\nconvert(nvarchar(20),card_durum)+'{07}'+\r\nconvert(nvarchar(20),ap_durum)+'{08}'+\r\nSUBSTRING(convert(char,GETDATE(),104),7,4)+'{09}'+\r\nSUBSTRING(convert(char,GETDATE(),104),4,2)+'{10}'+\r\nSUBSTRING(convert(char,GETDATE(),104),1,2)+'{11}'+\r\nSUBSTRING(convert(char,GETDATE(),8),1,2)+'{12}'+\r\nSUBSTRING(convert(char,GETDATE(),8),4,2)+'{13}'+\r\nSUBSTRING(convert(char,GETDATE(),8),7,2)+'{14}'+\r\nconvert(nvarchar(20),cihaz_id)+'{15}'+\r\n(case when firmware_vsk>{vsk} then convert(nvarchar(20),firmware_vsk) else '0' end)+'{16}'+\r\nconvert(nvarchar(20),tel_pass)\r\n" +
                                 "\r\nfrom telemetri_ayar where mac_adres='{mac}'" +
@@ -588,6 +653,8 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            kart_hex = Tirnak(kart_hex);
+            kart_dec = Tirnak(kart_dec);
             string CmdString = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\nSELECT CONVERT(NVARCHAR(20),bakiye)+','+convert(nvarchar(20),y_id)+','+ISNULL(adi_soyadi,'ISIMSIZ KART') from rf_kartlar where kart_hex='{kart_hex}'\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('"+kart_hex+"','"+kart_dec+"',0,500,'YENİ KART') SELECT 'HATA' END";
             CmdString = CmdString.Replace("{kart_hex}", kart_hex);
             return db.GetDataTable_elnonor(CmdString).Rows[0][0].ToString();
@@ -607,6 +674,8 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            kart_hex = Tirnak(kart_hex);
+            kart_dec = Tirnak(kart_dec);
             string CmdString = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\nSELECT 'KART TANIMLI'\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into rf_kartlar OUTPUT 'OK' values('"+kart_hex+"','"+kart_dec+"','"+System.DateTime.Now.ToString("dd.MM.yyyy")+"','"+System.DateTime.Now.ToString("HH:mm:ss")+"','"+Context.Request.UserHostAddress+"',0,500,'ISIMSIZ KART') END";
             CmdString = CmdString.Replace("{kart_hex}", kart_hex);
             return db.GetDataTable_elnonor(CmdString).Rows[0][0].ToString();
@@ -625,6 +694,13 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            kart_hex = Tirnak(kart_hex);
+            dev_id = Tirnak(dev_id);
+            sales_id = Sayi(sales_id);
+            tarih = Tirnak(tarih);
+            saat = Tirnak(saat);
+            sira = Tirnak(sira);
+            tl = Sayi(tl);
             string CmdString = "IF EXISTS(select 1 from rf_kartlar where kart_hex='{kart_hex}')\r\nBEGIN\r\ndeclare @kalan nvarchar(20) \r\nupdate rf_kartlar set bakiye=bakiye-{tl} where kart_hex='{kart_hex}'\r\ninsert into otomat_satis(oto_id,kayit_id,tarih,saat,sira,sat_u_fiyat,ip_adres,kay_tarih,kay_saat) values('{dev_id}',{sale_id},'{tarih}','{saat}','{sira}',convert(decimal(18,2),(convert(decimal(18,2),{tl})/100)),'{host_adres}','{kay_tarih}','{kay_saat}')\r\nselect @kalan=bakiye from rf_kartlar where kart_hex='{kart_hex}'\r\nselect @kalan\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
 
             CmdString = CmdString.Replace("{kart_hex}", kart_hex);
@@ -674,6 +750,8 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst_sorgu1.Clear();
         try
         {
+            kart_hex = Tirnak(kart_hex);
+            kart_dec = Tirnak(kart_dec);
             string CmdString = "insert into rf_kartlar OUTPUT 'OK' values('" + kart_hex + "','" + kart_dec + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','" + Context.Request.UserHostAddress + "',0,500,'ISIMSIZ KART')";
 
             int say = 0;
