@@ -25,13 +25,18 @@ namespace ws_otomat_uygulama
 
         string sorgu = "";
 
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         private string sifre_gizle(string metin, string pass)
         {
             if (string.IsNullOrEmpty(metin) || string.IsNullOrEmpty(pass))
             {
                 return metin;
             }
-            return metin.Replace("pass='" + pass + "'", "pass='***'").Replace("pass='" + pass.Replace("'", "''") + "'", "pass='***'");
+            return metin.Replace("pass='" + pass + "'", "pass='***'");
         }
 
         [WebMethod]
@@ -43,11 +48,15 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model> liste = new List<get_ws_login_model>();
             liste.Clear();
             try
             {
-                string sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi.Replace("'", "''") + "' and pass='" + pass.Replace("'", "''") + "' and ph_bilgi='" + dogrulama.Replace("'", "''") + "' and android_aktif_versiyon.versiyon_kodu='" + vsk.Replace("'", "''") + "' and device_name='" + Dns.GetHostName() + "'";
+                string sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=4 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
 
                 int khk = 0;
                 foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
@@ -82,6 +91,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model1> liste = new List<get_ws_login_model1>();
             liste.Clear();
             try
@@ -121,6 +134,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model8> liste = new List<get_ws_sorgu_model8>();
             liste.Clear();
             try
@@ -160,6 +177,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> liste = new List<get_ws_sorgu_model19>();
             liste.Clear();
             try
@@ -199,6 +220,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> liste = new List<get_ws_sorgu_model19>();
             liste.Clear();
             try
