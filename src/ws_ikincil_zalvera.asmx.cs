@@ -60,7 +60,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                    db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                     db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string log_wub2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu1.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -69,7 +69,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                 db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string log_wub3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -109,7 +109,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                    db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                     db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string log_wub2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu1.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -118,7 +118,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                 db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string log_wub3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
@@ -161,7 +161,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                    db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                     db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string log_wub2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu1.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -170,7 +170,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                 db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string log_wub3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -215,7 +215,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                    db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                     db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string log_wub2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
@@ -224,7 +224,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_zalvera("insert into telefonlar VALUES('" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "')");
+                db.cmd_zalvera("insert into telefonlar select '" + tirnak(k_adi) + "_" + tirnak(vsk) + "','" + tirnak(dogrulama) + "' where exists(select 1 from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "')");
                 db.cmd_zalvera("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string log_wub3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + tirnak(pass) + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + tirnak(k_adi) + "' and pass='" + tirnak(pass) + "'),0),'" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
