@@ -794,7 +794,7 @@ namespace ws_otomat_uygulama
                 catch (Exception exc)
                 {
                     if (uye_id == "") { uye_id = "0"; }
-                    string kaydet = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    string kaydet = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + SqlMetin(alan1 + " " + alan2) + "','REMOTEME','" + SqlMetin(uye_id) + "','" + SqlMetin(dogrulama) + "','" + SqlMetin(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
                     db.cmd_zalnemex(kaydet);
                 }
 
