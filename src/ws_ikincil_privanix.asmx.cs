@@ -445,6 +445,7 @@ namespace ws_otomat_uygulama
                     WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/YOUR_API_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/"+alan2+"/");
                     request.Method = "GET";
                     WebResponse yanit = request.GetResponse();
+                    yanit.Close();
                 }
                 catch (Exception)
                 {

@@ -630,6 +630,7 @@ namespace ws_otomat_uygulama
                     WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
+                    response.Close();
                 }
                 catch (Exception)
                 {

@@ -790,6 +790,7 @@ namespace ws_otomat_uygulama
                     WebRequest request = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~<api-token>/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     request.Method = "GET";
                     WebResponse response = request.GetResponse();
+                    response.Close();
                 }
                 catch (Exception exc)
                 {
