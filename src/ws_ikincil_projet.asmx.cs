@@ -462,14 +462,14 @@ namespace ws_otomat_uygulama
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", Tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", Tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", Tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
                 foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
                 {
@@ -508,14 +508,14 @@ namespace ws_otomat_uygulama
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", Tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", Tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", Tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
                 foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
                 {
