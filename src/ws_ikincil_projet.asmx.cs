@@ -1070,7 +1070,7 @@ namespace ws_otomat_uygulama
                 string query2 = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'sunucu.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
 
                 query2 = query2.Replace("{dogrulama}", dogrulama);
-                query2 = query2.Replace("{vsk}", vsk);
+                sorgu = query2 = query2.Replace("{vsk}", vsk);
 
                 foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
                 {
