@@ -107,13 +107,15 @@ public class BirincilTests
     {
         Seed(database);
         var key = await Session(service);
-        (string, string)[] Hafta(string k) => [("alan1", "09.12.2026"), ("alan2", "7"), ("alan3", "(select count(*) from cihaz_bolge where c_bolge_id between 100 and 199)"),
-            ("session_key", k), ("p_id", "101"), ("kaynak", "b6"), ("vsk", "1")];
+        (string, string)[] Hafta(string k, string deger = "(select count(*) from cihaz_bolge where c_bolge_id between 100 and 199)") =>
+            [("alan1", "09.12.2026"), ("alan2", "7"), ("alan3", deger), ("session_key", k), ("p_id", "101"), ("kaynak", "b6"), ("vsk", "1")];
 
         var rows = await Host.Table(service, "get_ws_grafik_hafta", Hafta(key));
         Assert.Equal(7, rows.Count);
         Assert.Equal(new[] { "PAZARTESİ", "SALI", "ÇARŞAMBA", "PERŞEMBE", "CUMA", "CUMARTESİ", "PAZAR" }.Order(StringComparer.Ordinal), rows.Select(r => r["Arg"]).Order(StringComparer.Ordinal));
         Assert.All(rows, r => Assert.Equal("3", r["value"]));
+        // the week of Wednesday 09.12.2026 runs from Monday the 7th, whatever the day of the call
+        Assert.Equal(["7", "8", "9", "10", "11", "12", "13"], (await Host.Table(service, "get_ws_grafik_hafta", Hafta(key, "day(daysoftheweek.gun)"))).Select(r => r["value"]));
         Assert.Equal("INVALID_SESSION", Assert.Single(await Host.Table(service, "get_ws_grafik_hafta", Hafta(Guid.NewGuid().ToString())))["SONUC"]);
         Assert.Equal("SORGU", Db.Scalar(database, $"select query_tipi from log_win_webservis where session_key='{key}'"));
     }
