@@ -60,9 +60,15 @@ namespace ws_otomat_uygulama
             parametre_ekle(komut1, "@ip_adres", ip_adres);
             parametre_ekle(komut1, "@host_name", host_name);
             parametre_ekle(komut1, "@durum", durum);
-            baglanti1.Open();
-            komut1.ExecuteNonQuery();
-            baglanti1.Close();
+            try
+            {
+                baglanti1.Open();
+                komut1.ExecuteNonQuery();
+            }
+            finally
+            {
+                baglanti1.Close();
+            }
             baglanti.Dispose();
         }
 

@@ -49,9 +49,15 @@ namespace ws_otomat_uygulama
             komut1.Parameters.AddWithValue("@ip_adres", ip_adres ?? "");
             komut1.Parameters.AddWithValue("@host_name", host_name ?? "");
             komut1.Parameters.AddWithValue("@durum", (object)durum ?? DBNull.Value);
-            baglanti1.Open();
-            komut1.ExecuteNonQuery();
-            baglanti1.Close();
+            try
+            {
+                baglanti1.Open();
+                komut1.ExecuteNonQuery();
+            }
+            finally
+            {
+                baglanti1.Close();
+            }
             baglanti.Dispose();
         }
 

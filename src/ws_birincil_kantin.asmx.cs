@@ -68,9 +68,15 @@ namespace ws_otomat_uygulama
             komut1.Parameters.AddWithValue("@host_name", host_name ?? "");
             komut1.Parameters.AddWithValue("@durum", durum ?? "");
 
-            baglanti1.Open();
-            komut1.ExecuteNonQuery();
-            baglanti1.Close();
+            try
+            {
+                baglanti1.Open();
+                komut1.ExecuteNonQuery();
+            }
+            finally
+            {
+                baglanti1.Close();
+            }
         }
 
         // **************************************************************************

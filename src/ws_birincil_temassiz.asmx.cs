@@ -98,9 +98,15 @@ namespace ws_otomat_uygulama
             komut1.Parameters.AddWithValue("@ip_adres", (object)ip_adres ?? DBNull.Value);
             komut1.Parameters.AddWithValue("@host_name", (object)host_name ?? DBNull.Value);
             komut1.Parameters.AddWithValue("@durum", (object)durum ?? DBNull.Value);
-            baglanti1.Open();
-            komut1.ExecuteNonQuery();
-            baglanti1.Close();
+            try
+            {
+                baglanti1.Open();
+                komut1.ExecuteNonQuery();
+            }
+            finally
+            {
+                baglanti1.Close();
+            }
         }
 
         [WebMethod]

@@ -831,9 +831,15 @@ namespace ws_otomat_uygulama
         {
             komut1.Connection = baglanti1;
             komut1.CommandText = "insert into log_win_webservis(query_icerik,query_kaynak,query_tipi,p_id,session_key,vsk,tarih,saat,ip_adres,host_name,durum) values('" + ek_sorgu.Replace("'", "/ust") + "','"+ query_kaynak + "','"+ query_tipi + "'," + p_id + ",'" + session_key + "','" + vsk + "','" + tarih + "','" + saat + "','" + ip_adres + "','" + host_name + "'," + durum + ")";
-            baglanti1.Open();
-            komut1.ExecuteNonQuery();
-            baglanti1.Close();
+            try
+            {
+                baglanti1.Open();
+                komut1.ExecuteNonQuery();
+            }
+            finally
+            {
+                baglanti1.Close();
+            }
         }
 
         [WebMethod]
