@@ -16,6 +16,12 @@ namespace ws_otomat_uygulama
     {
         Fonksiyon db = new Fonksiyon();
         string sorgu;
+
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         #region web_methodlar
         [WebMethod]
         public string HelloWorld()
@@ -70,6 +76,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model1> ws_ws_login = new List<get_ws_login_model1>();
             ws_ws_login.Clear();
             try
@@ -108,6 +118,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model8> ws_ws_login = new List<get_ws_sorgu_model8>();
             ws_ws_login.Clear();
             try
@@ -146,6 +160,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> ws_ws_login = new List<get_ws_sorgu_model19>();
             ws_ws_login.Clear();
             try
@@ -184,6 +202,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> ws_ws_login = new List<get_ws_sorgu_model19>();
             ws_ws_login.Clear();
             try

@@ -25,6 +25,11 @@ namespace ws_otomat_uygulama
         Fonksiyon db = new Fonksiyon();
         string sorgu;
 
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -34,6 +39,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model> get_verilerim = new List<get_ws_login_model>();
             get_verilerim.Clear();
             try
@@ -80,6 +89,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model1> get_verilerim = new List<get_ws_login_model1>();
             get_verilerim.Clear();
             try
@@ -126,6 +139,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model8> get_verilerim = new List<get_ws_sorgu_model8>();
             get_verilerim.Clear();
             try
@@ -172,6 +189,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
             get_verilerim.Clear();
             try
@@ -218,6 +239,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> get_verilerim = new List<get_ws_sorgu_model19>();
             get_verilerim.Clear();
             try

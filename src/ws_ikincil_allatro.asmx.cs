@@ -28,6 +28,11 @@ namespace ws_otomat_uygulama
         Fonksiyon db = new Fonksiyon();
         string sorgu;
 
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
 
         
         [WebMethod]
@@ -39,6 +44,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model> ls = new List<get_ws_login_model>();
             ls.Clear();
 
@@ -115,6 +124,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login1(string k_adi, string pass, string dogrulama, string vsk) 
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_login_model1> ls = new List<get_ws_login_model1>();
             ls.Clear();
 
@@ -193,6 +206,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login2(string k_adi, string pass, string dogrulama, string vsk)
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model8> ls = new List<get_ws_sorgu_model8>();
             ls.Clear();
 
@@ -272,6 +289,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login3(string k_adi, string pass, string dogrulama, string vsk) // ikincil
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> ls = new List<get_ws_sorgu_model19>();
             ls.Clear();
 
@@ -364,6 +385,10 @@ namespace ws_otomat_uygulama
         [WebMethod]
         public string get_ws_login4(string k_adi, string pass, string dogrulama, string vsk) // ikincil
         {
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             List<get_ws_sorgu_model19> ls = new List<get_ws_sorgu_model19>();
             ls.Clear();
 

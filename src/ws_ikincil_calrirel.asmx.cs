@@ -99,6 +99,10 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_login_model1> veri = new List<get_ws_login_model1>();
             veri.Clear();
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,ws_adi,gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='"+ System.Net.Dns.GetHostName() +"'";
@@ -150,6 +154,10 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model8> veri = new List<get_ws_sorgu_model8>();
             veri.Clear();
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
@@ -202,6 +210,10 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model19> veri = new List<get_ws_sorgu_model19>();
             veri.Clear();
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,'','','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
@@ -266,6 +278,10 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model19> veri = new List<get_ws_sorgu_model19>();
             veri.Clear();
+            k_adi = tirnak(k_adi);
+            pass = tirnak(pass);
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
             try
             {
                 sorgu = "select adi,soyadi,personeller.p_id as 'p_id',yetkiler.y_id as 'y_id',bilgi_adi,(select SUBSTRING(sip_bas_saat,0,6)+' - '+SUBSTRING(sip_bit_saat,0,6) from cihaz_gruplari where cihaz_gruplari.c_grup_id=personeller.c_grup_id) as 'sip_bas_bit_saat',gonder_update,c_grup_id,tel_vt_gunc,yet_arac_id,depo_id,hotspot_durum,'','','','','','','' from personeller,telefonlar,android_aktif_versiyon,bilgi,yetkiler,log_yet_cihaz where yetkiler.y_id=personeller.y_id and bilgi.bilgi_id=5 and k_adi='" + k_adi + "' and pass='" + pass + "' and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
