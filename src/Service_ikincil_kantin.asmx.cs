@@ -56,7 +56,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                     db.cmd_kantin(sorgu2);
@@ -64,7 +64,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_kantin(sorgu2);
@@ -98,7 +98,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                     db.cmd_kantin(sorgu2);
@@ -106,7 +106,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_kantin(sorgu2);
@@ -140,7 +140,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_kantin(sorgu2);
@@ -148,7 +148,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_kantin(sorgu2);
@@ -182,7 +182,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_kantin(sorgu2);
@@ -190,7 +190,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_kantin(sorgu2);
@@ -224,7 +224,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_kantin(sorgu2);
@@ -232,7 +232,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
-                db.cmd_kantin("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_kantin("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_kantin("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_kantin(sorgu2);

@@ -62,7 +62,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string cp = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_velvero(cp);
 
                     string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -74,7 +74,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string cq = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_velvero(cq);
 
                 string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -112,7 +112,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string cp = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_velvero(cp);
 
                     string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -124,7 +124,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string cq = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_velvero(cq);
 
                 string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -162,7 +162,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string cp = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_velvero(cp);
 
                     string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -174,7 +174,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string cq = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_velvero(cq);
 
                 string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -212,7 +212,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string cp = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_velvero(cp);
 
                     string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -224,7 +224,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string cq = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_velvero(cq);
 
                 string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -262,7 +262,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    string cp = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                    string cp = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                     db.cmd_velvero(cp);
 
                     string cl = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";
@@ -274,7 +274,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                string cq = "insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')";
+                string cq = "insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')";
                 db.cmd_velvero(cq);
 
                 string cg = "DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)";

@@ -57,7 +57,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_veldedex_yeni("insert into telefonlar VALUES('"+ k_adi + "_" + vsk + "','"+dogrulama+"')");
+                    db.cmd_veldedex_yeni("insert into telefonlar select '"+ k_adi + "_" + vsk + "','"+dogrulama+"' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                     db.cmd_veldedex_yeni(sorgu3);
@@ -66,7 +66,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception ex)
             {
-                db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_veldedex_yeni(sorgu3);
@@ -110,7 +110,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                     db.cmd_veldedex_yeni(sorgu3);
@@ -119,7 +119,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception ex)
             {
-                db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_veldedex_yeni(sorgu3);
@@ -163,7 +163,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_veldedex_yeni(sorgu3);
@@ -172,7 +172,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception ex)
             {
-                db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_veldedex_yeni(sorgu3);
@@ -227,7 +227,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                     String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                     db.cmd_veldedex_yeni(sorgu3);
@@ -236,7 +236,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception ex)
             {
-                db.cmd_veldedex_yeni("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_veldedex_yeni("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_veldedex_yeni("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 String sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_veldedex_yeni(sorgu3);

@@ -88,7 +88,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                       "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -103,7 +103,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception e1)
             {
-                db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                   "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -169,7 +169,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                       "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -184,7 +184,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception e1)
             {
-                db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                   "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -253,7 +253,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                       "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -268,7 +268,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception e1)
             {
-                db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                   "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -349,7 +349,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                       "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -364,7 +364,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception e1)
             {
-                db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                   "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -444,7 +444,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                       "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
@@ -459,7 +459,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception e1)
             {
-                db.cmd_allatro("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_allatro("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_allatro("DELETE FROM telefonlar WHERE tel_id IN ( " +
                                   "SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 

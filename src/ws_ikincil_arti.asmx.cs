@@ -74,7 +74,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
@@ -83,7 +83,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
@@ -139,7 +139,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
@@ -148,7 +148,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
@@ -204,7 +204,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
@@ -213,7 +213,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
@@ -280,7 +280,7 @@ namespace ws_otomat_uygulama
                 }
                 else
                 {
-                    db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                    db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                     db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                     string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
@@ -289,7 +289,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
-                db.cmd_arti("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_arti("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_arti("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
 
                 string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("pass='" + pass + "'", "pass='***'").Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";

@@ -76,7 +76,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
             else
             {
-                db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
                     "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -86,7 +86,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         }
         catch (Exception e)
         {
-            db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+            db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
             db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
             "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -129,7 +129,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
             else
             {
-                db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
                     "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -139,7 +139,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         }
         catch (Exception e)
         {
-            db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+            db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
             db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
             "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -205,7 +205,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
             else
             {
-                db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
                     "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -215,7 +215,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         }
         catch (Exception e)
         {
-            db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+            db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
             db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
             "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -334,7 +334,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
             else
             {
-                db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
                     "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -344,7 +344,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         }
         catch (Exception e)
         {
-            db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+            db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
             db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
             "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -410,7 +410,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
             else
             {
-                db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+                db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
                 db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
                 string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
                     "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
@@ -420,7 +420,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         }
         catch (Exception e)
         {
-            db.cmd_brarator("insert into telefonlar VALUES('" + k_adi + "_" + vsk + "','" + dogrulama + "')");
+            db.cmd_brarator("insert into telefonlar select '" + k_adi + "_" + vsk + "','" + dogrulama + "' where exists(select 1 from personeller where k_adi='" + k_adi + "' and pass='" + pass + "')");
             db.cmd_brarator("DELETE FROM telefonlar WHERE tel_id IN ( SELECT MIN(tel_id) as tel_id FROM telefonlar GROUP BY ph_bilgi HAVING COUNT(*) > 1)");
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
             "VALUES('" + sifre_gizle(sorgu, pass).Replace("'", "/ust") + "','KULLANICI GİRİŞ',ISNULL((select p_id from personeller where k_adi='" + k_adi + "' and pass='" + pass + "'),0),'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
