@@ -694,6 +694,7 @@ namespace ws_otomat_uygulama
                     wrGETURL = WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~YOUR_REMOTEME_TOKEN/rest/v1/variable/set/variableValue/" + alan1 + "/TEXT/" + alan2 + "/");
                     wrGETURL.Method = "GET";
                     WebResponse response = wrGETURL.GetResponse();
+                    response.Close();
                 }
                 catch (Exception hata)
                 {
