@@ -701,7 +701,7 @@ namespace ws_otomat_uygulama
                     if (uye_id == "")
                     { uye_id = "0"; }
 
-                    string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
+                    string cp = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + tirnak(alan1 + " " + alan2) + "','REMOTEME','" + tirnak(uye_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
                     db.cmd_velvero(cp);
                 }
 

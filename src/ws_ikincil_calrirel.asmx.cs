@@ -838,7 +838,7 @@ END";
                             //bakiye pozitif ise gönder
                             try
                             {
-                                string slogsorgu0 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 1'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                                string slogsorgu0 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + tirnak(alan1 + " " + alan2) + "','REMOTEME BAKIYE 1','" + tirnak(uye_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                                 db.cmd_calrirel(slogsorgu0);
 
                                 var serRequest = System.Net.WebRequest.Create(ConfigurationManager.AppSettings["remoteme_url"] + "/api/~REMOTEME_TOKEN_PLACEHOLDER/rest/v1/variable/set/variableValue/"+alan1+"/TEXT/" + alan2 + "/");
@@ -850,14 +850,14 @@ END";
                             catch (Exception ex)
                             {
                                 if (uye_id == "") { uye_id = "0"; }
-                                string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 2'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                                string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + tirnak(alan1 + " " + alan2) + "','REMOTEME BAKIYE 2','" + tirnak(uye_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                                 db.cmd_calrirel(slogsorgu1);
                             }
                         }
                         else
                         {
                             //bakiye pozitif değilse gönderme
-                            string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 3'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                            string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + tirnak(alan1 + " " + alan2) + "','REMOTEME BAKIYE 3','" + tirnak(uye_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                             db.cmd_calrirel(slogsorgu1);
                         }
                     }
@@ -876,7 +876,7 @@ END";
                     catch (Exception ex)
                     {
                         if (uye_id == "") { uye_id = "0"; }
-                        string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + alan1 + " " + alan2 + "','REMOTEME BAKIYE 4'," + uye_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                        string slogsorgu1 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + tirnak(alan1 + " " + alan2) + "','REMOTEME BAKIYE 4','" + tirnak(uye_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                         db.cmd_calrirel(slogsorgu1);
                     }
                 }
