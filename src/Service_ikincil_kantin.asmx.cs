@@ -284,11 +284,11 @@ END";
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{nereden}", nereden);
                 sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
                 sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
                 {
@@ -340,14 +340,14 @@ if      {fiyat_degistimi}=1 begin update personel_urun_guncel_tanim set durum=1,
 END";
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });

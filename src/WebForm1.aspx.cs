@@ -311,14 +311,14 @@ namespace ws_otomat_uygulama
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
@@ -352,14 +352,14 @@ namespace ws_otomat_uygulama
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });

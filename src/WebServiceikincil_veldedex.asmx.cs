@@ -16,6 +16,12 @@ namespace ws_otomat_uygulama
     {
         Fonksiyon db = new Fonksiyon();
         String sorgu;
+
+        private static string tirnak(string s)
+        {
+            return s == null ? null : s.Replace("'", "''");
+        }
+
         [WebMethod]
         public string HelloWorld()
         {
@@ -285,14 +291,14 @@ END";
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
@@ -344,14 +350,14 @@ END";
 
                 sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-                sorgu = sorgu.Replace("{nereden}", nereden);
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-                sorgu = sorgu.Replace("{bugun}", bugun);
-                sorgu = sorgu.Replace("{busaat}", busaat);
-                sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-                sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-                sorgu = sorgu.Replace("{vsk}", vsk);
-                sorgu = sorgu.Replace("{p_id}", p_id);
+                sorgu = sorgu.Replace("{nereden}", long.Parse(nereden).ToString());
+                sorgu = sorgu.Replace("{cihaz_id}", long.Parse(cihaz_id).ToString());
+                sorgu = sorgu.Replace("{bugun}", tirnak(bugun));
+                sorgu = sorgu.Replace("{busaat}", tirnak(busaat));
+                sorgu = sorgu.Replace("{fiyat_degistimi}", long.Parse(fiyat_degistimi).ToString());
+                sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+                sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
+                sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1

@@ -543,14 +543,14 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
             sorgu = sorgu.Replace("{alan1}", alan1.Replace("/ust", "'"));
             sorgu = sorgu.Replace("{alan2}", alan2.Replace("/ust", "'"));
-            sorgu = sorgu.Replace("{nereden}", nereden);
-            sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
-            sorgu = sorgu.Replace("{bugun}", bugun);
-            sorgu = sorgu.Replace("{busaat}", busaat);
-            sorgu = sorgu.Replace("{fiyat_degistimi}", fiyat_degistimi);
-            sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-            sorgu = sorgu.Replace("{vsk}", vsk);
-            sorgu = sorgu.Replace("{p_id}", p_id);
+            sorgu = sorgu.Replace("{nereden}", sayi_kontrol(nereden));
+            sorgu = sorgu.Replace("{cihaz_id}", sayi_kontrol(cihaz_id));
+            sorgu = sorgu.Replace("{bugun}", tirnak_temizle(bugun));
+            sorgu = sorgu.Replace("{busaat}", tirnak_temizle(busaat));
+            sorgu = sorgu.Replace("{fiyat_degistimi}", sayi_kontrol(fiyat_degistimi));
+            sorgu = sorgu.Replace("{dogrulama}", tirnak_temizle(dogrulama));
+            sorgu = sorgu.Replace("{vsk}", tirnak_temizle(vsk));
+            sorgu = sorgu.Replace("{p_id}", sayi_kontrol(p_id));
             foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });

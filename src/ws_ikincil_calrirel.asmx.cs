@@ -427,8 +427,16 @@ END";
         {
             List<get_ws_sorgu_model1> veri = new List<get_ws_sorgu_model1>();
             veri.Clear();
+            dogrulama = tirnak(dogrulama);
+            vsk = tirnak(vsk);
+            bugun = tirnak(bugun);
+            busaat = tirnak(busaat);
             try
             {
+                nereden = sayi(nereden);
+                cihaz_id = sayi(cihaz_id);
+                p_id = sayi(p_id);
+                fiyat_degistimi = sayi(fiyat_degistimi);
                 sorgu = @"IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='ns1CAC6CC1EBD16') 
 
 BEGIN 
