@@ -300,7 +300,7 @@ END";
                     p_id = "0";
                 }
 
-                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_kantin(sorgu2);
             }
             catch (Exception)
@@ -309,7 +309,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_kantin(sorgu2);
             }
 
@@ -358,7 +358,7 @@ END";
                     p_id = "0";
                 }
 
-                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_kantin(sorgu2);
             }
             catch (Exception)
@@ -367,7 +367,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgu2 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_kantin(sorgu2);
             }
 

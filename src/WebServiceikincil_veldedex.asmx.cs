@@ -310,7 +310,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('"+sorgu.Replace("'", "/ust")+"','OTOMAT DOLUM',"+p_id+",'"+dogrulama+"','"+vsk+"','"+DateTime.Now.ToString("dd.MM.yyyy")+"','"+DateTime.Now.ToString("HH:mm:ss")+"','"+System.Web.HttpContext.Current.Request.UserHostAddress+"','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('"+sorgu.Replace("'", "/ust")+"','OTOMAT DOLUM','"+tirnak(p_id)+"','"+tirnak(dogrulama)+"','"+tirnak(vsk)+"','"+DateTime.Now.ToString("dd.MM.yyyy")+"','"+DateTime.Now.ToString("HH:mm:ss")+"','"+System.Web.HttpContext.Current.Request.UserHostAddress+"','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_veldedex_yeni(sorgu3);
             }
             catch (Exception ex)
@@ -319,7 +319,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_veldedex_yeni(sorgu3);
             }
             return JsonConvert.SerializeObject(lst);
@@ -369,7 +369,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_veldedex_yeni(sorgu3);
             }
             catch (Exception ex)
@@ -378,7 +378,7 @@ END";
                 {
                     p_id = "0";
                 }
-                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgu3 = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_veldedex_yeni(sorgu3);
             }
             return JsonConvert.SerializeObject(lst);

@@ -370,7 +370,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_arti(sorgum);
 
             }
@@ -381,7 +381,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_arti(sorgum);
             }
 
@@ -437,7 +437,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
+                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',1)";
                 db.cmd_arti(sorgum);
 
             }
@@ -448,7 +448,7 @@ namespace ws_otomat_uygulama
                     p_id = "0";
                 }
 
-                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
+                string sorgum = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak(p_id) + "','" + tirnak(dogrulama) + "','" + tirnak(vsk) + "','" + System.DateTime.Now.ToString("dd.MM.yyyy") + "','" + System.DateTime.Now.ToString("HH:mm:ss") + "','','" + System.Net.Dns.GetHostName() + "',0)";
                 db.cmd_arti(sorgum);
             }
 

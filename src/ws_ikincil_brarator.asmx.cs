@@ -497,7 +497,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
 
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
-                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") 
+                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak_temizle(p_id) + "','" + tirnak_temizle(dogrulama) + "','" + tirnak_temizle(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") 
                 + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
             db.cmd_brarator(sorgu_log);
 
@@ -510,7 +510,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
 
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
-                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
+                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak_temizle(p_id) + "','" + tirnak_temizle(dogrulama) + "','" + tirnak_temizle(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
                 + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
             db.cmd_brarator(sorgu_log);
         }
@@ -563,7 +563,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
 
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
-                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") 
+                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak_temizle(p_id) + "','" + tirnak_temizle(dogrulama) + "','" + tirnak_temizle(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") 
                 + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',1)";
             db.cmd_brarator(sorgu_log);
 
@@ -576,7 +576,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             }
 
             string sorgu_log = "insert into log_webservis(query_icerik,query_tipi,p_id,ph_bilgi,vsk,tarih,saat,ip_adres,host_name,durum) " +
-                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM'," + p_id + ",'" + dogrulama + "','" + vsk + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
+                "VALUES('" + sorgu.Replace("'", "/ust") + "','OTOMAT DOLUM','" + tirnak_temizle(p_id) + "','" + tirnak_temizle(dogrulama) + "','" + tirnak_temizle(vsk) + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss")
                 + "','" + HttpContext.Current.Request.UserHostAddress + "','" + Dns.GetHostName() + "',0)";
             db.cmd_brarator(sorgu_log);
         }
