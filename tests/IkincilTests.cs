@@ -41,7 +41,7 @@ public class IkincilTests
             .Select(r => r.ToDictionary(k => k.Key, k => k.Value.ToString())).DistinctBy(r => string.Join("|", r.Values)).ToList();
 
     [Fact]
-    public async Task Login_answers_the_users_json_and_logs_it_and_a_wrong_login_records_the_phone()
+    public async Task Login_answers_the_users_json_and_logs_it_and_a_new_phone_is_recorded_by_the_right_password_only()
     {
         Seed(D);
         var user = Assert.Single(Json(await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", Phone), ("vsk", Vsk))));
@@ -55,10 +55,25 @@ public class IkincilTests
         var v = Assert.Single(Json(await Host.Call(S, "get_ws_login3", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", Phone), ("vsk", Vsk))));
         Assert.Equal(["Ayse", "Kaya", "201", "201", "bilgi5", "08:00 - 17:30", "1", "201", "1", "204", "203"], Enumerable.Range(1, 11).Select(i => v[$"veri{i}"]));
 
-        for (int i = 0; i < 2; i++)
-            Assert.Equal("[]", await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "yanlis"), ("dogrulama", "i7_yeni"), ("vsk", Vsk)));
+        Assert.Equal("[]", await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "yanlis"), ("dogrulama", "i7_yeni"), ("vsk", Vsk)));
+        Assert.Empty(Db.Rows(D, "select tel_adi from telefonlar where ph_bilgi='i7_yeni'"));
+        Assert.Equal("[]", await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", "i7_yeni"), ("vsk", Vsk)));
         Assert.Equal(["i7_ayse_i7_v1"], Db.Rows(D, "select tel_adi from telefonlar where ph_bilgi='i7_yeni'").Select(r => r[0]));
+        Assert.Equal("Ayse", Assert.Single(Json(await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", "i7_yeni"), ("vsk", Vsk))))["ws_adi"]);
         Assert.Equal("[]", await Host.Call(S, "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", Phone), ("vsk", "i7_eski")));
+
+        // a password with a quote in it logs in like any other
+        Db.Exec(D, "update personeller set pass='gi''zli' where p_id=202");
+        Assert.Equal("Ali", Assert.Single(Json(await Host.Call(S, "get_ws_login", ("k_adi", "i7_ali"), ("pass", "gi'zli"), ("dogrulama", Phone), ("vsk", Vsk))))["ws_adi"]);
+    }
+
+    [Fact]
+    public async Task The_canteen_login_keeps_the_password_out_of_its_log()
+    {
+        const string d = "dbkantinotomat_yeni";
+        Seed(d);
+        Assert.Equal("Ayse", Assert.Single(Json(await Host.Call("ws_ikincil_kantin", "get_ws_login", ("k_adi", "i7_ayse"), ("pass", "gizli"), ("dogrulama", Phone), ("vsk", Vsk))))["ws_adi"]);
+        Assert.DoesNotContain("gizli", Db.Scalar(d, $"select query_icerik from log_webservis where ph_bilgi='{Phone}'"));
     }
 
     [Fact]
