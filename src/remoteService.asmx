@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="remote_service.cs.cs" Class="ws_otomat_uygulama.remoteService" %>
+<%@ WebService Language="C#" CodeBehind="remoteService.asmx.cs" Class="ws_otomat_uygulama.remoteService" %>

@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="Service1.asmx.cs" Class="ws_otomat_uygulama.vend_sales_jalviro" %>
+<%@ WebService Language="C#" CodeBehind="vend_sales_jalviro.asmx.cs" Class="ws_otomat_uygulama.vend_sales_jalviro" %>

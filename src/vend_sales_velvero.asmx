@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="WebService1.asmx.cs" Class="ws_otomat_uygulama.vend_sales_velvero" %>
+<%@ WebService Language="C#" CodeBehind="vend_sales_velvero.asmx.cs" Class="ws_otomat_uygulama.vend_sales_velvero" %>

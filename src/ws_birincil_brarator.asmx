@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="ws_ofansiv.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_brarator" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_brarator.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_brarator" %>

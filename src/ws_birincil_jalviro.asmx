@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="ws-birincil-jalviro.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_jalviro" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_jalviro.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_jalviro" %>

@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="WS_BIRINCIL_PROJET.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_projet" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_projet.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_projet" %>

@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="Service3.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_velvero" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_velvero.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_velvero" %>

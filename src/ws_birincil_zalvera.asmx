@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="Ws-birincil-zalvera.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_zalvera" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_zalvera.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_zalvera" %>

@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="Service1.2.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_zenvabexotomat" %>
+<%@ WebService Language="C#" CodeBehind="ws_birincil_zenvabexotomat.asmx.cs" Class="ws_otomat_uygulama.ws_birincil_zenvabexotomat" %>

@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="WebForm1.aspx.cs" Class="ws_otomat_uygulama.ws_ikincil_velvero" %>
+<%@ WebService Language="C#" CodeBehind="ws_ikincil_velvero.asmx.cs" Class="ws_otomat_uygulama.ws_ikincil_velvero" %>
