@@ -1,1 +1,1 @@
-<%@ WebService Language="C#" CodeBehind="WebService1.2.asmx.cs" Class="ws_otomat_uygulama.WebService1" %>
+<%@ WebService Language="C#" CodeBehind="WebService1.asmx.cs" Class="ws_otomat_uygulama.WebService1" %>
