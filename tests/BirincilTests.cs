@@ -23,7 +23,7 @@ public class BirincilTests
 
     [Theory]
     [InlineData("ws_birincil_allatro", "dballatro", "123")]
-    public async Task b6_lisans_yeni_issues_keys_with_the_class_code_and_lisans_listele_lists_the_unassigned(string service, string database, string code)
+    public async Task Lisans_yeni_issues_keys_with_the_class_code_and_lisans_listele_lists_the_unassigned(string service, string database, string code)
     {
         Seed(database);
         Assert.Equal("HATA", await Host.Call(service, "lisans_yeni", Admin("yanlis")));
@@ -37,7 +37,7 @@ public class BirincilTests
     }
 
     [Fact]
-    public async Task b6_lisans_yeni_refuses_a_non_admin_an_unregistered_computer_and_a_wrong_password()
+    public async Task Lisans_yeni_refuses_a_non_admin_an_unregistered_computer_and_a_wrong_password()
     {
         Seed(Database);
         Assert.Equal("HATA", await Host.Call(Svc, "lisans_yeni", Admin("123", k_adi: "b6_usr")));
@@ -47,7 +47,7 @@ public class BirincilTests
     }
 
     [Fact]
-    public async Task b6_bil_kayit_registers_a_computer_once_by_an_unused_licence_key()
+    public async Task Bil_kayit_registers_a_computer_once_by_an_unused_licence_key()
     {
         Seed(Database);
         Db.Exec(Database, @"insert into bilgisayarlar(yet_p_id,kay_tarih,kay_saat,lisans_key,durum) values(101,'01.12.2026','10:00:00','B6-KEY-1',0);
@@ -63,7 +63,7 @@ public class BirincilTests
     }
 
     [Fact]
-    public async Task b6_guarded_query_answers_rows_or_HATA_and_refuses_an_expired_or_superseded_session()
+    public async Task Guarded_query_answers_rows_or_HATA_and_refuses_an_expired_or_superseded_session()
     {
         Seed(Database);
         var key = await Session(Svc);
@@ -87,7 +87,7 @@ public class BirincilTests
     }
 
     [Fact]
-    public async Task b6_conf_sorgu_and_the_api_key_query_answer_the_rows_of_a_select()
+    public async Task Conf_sorgu_and_the_api_key_query_answer_the_rows_of_a_select()
     {
         Seed("db_privanix");
         var rows = await Host.Table("ws_birincil_privanix", "conf_sorgu", ("alan1", "select c_bolge_adi from cihaz_bolge where c_bolge_id between 100 and 199 order by 1"));
@@ -103,7 +103,7 @@ public class BirincilTests
     [Theory]
     [InlineData("ws_birincil_arti", "dbartiotomat_yeni")]
     [InlineData("ws_birincil_ray", "dbrayotomat_yeni1")]
-    public async Task b6_get_ws_grafik_hafta_answers_a_value_for_each_day_of_the_week(string service, string database)
+    public async Task Get_ws_grafik_hafta_answers_a_value_for_each_day_of_the_week(string service, string database)
     {
         Seed(database);
         var key = await Session(service);
@@ -123,7 +123,7 @@ public class BirincilTests
     [Theory]
     [InlineData("")]
     [InlineData("2")]
-    public async Task b6_guarded_writes_change_the_rows_answer_OK_and_log_the_call(string suffix)
+    public async Task Guarded_writes_change_the_rows_answer_OK_and_log_the_call(string suffix)
     {
         Seed(Database);
         var key = await Session(Svc);
@@ -149,7 +149,7 @@ public class BirincilTests
     }
 
     [Fact]
-    public async Task b6_set_ws_cardUpdate_runs_the_statement_under_the_session_and_logs_it()
+    public async Task Set_ws_cardUpdate_runs_the_statement_under_the_session_and_logs_it()
     {
         Seed("dbtemassiz");
         var key = await Session("ws_birincil_temassiz");
