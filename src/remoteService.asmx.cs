@@ -82,7 +82,6 @@ namespace ws_otomat_uygulama
                         productSelection_(satir1.ToString(), devID, apiKey, 1);
                         if (satir1 > 59)
                         {
-                            satir1 = satir1 + artir;
                             break;
                         }
                         else
