@@ -1618,6 +1618,18 @@ namespace ws_otomat_uygulama
             return dt;
         }
 
-
+        // a machine's sales payload: rows of numbers, /ust-quoted texts and {c1}price{c2}; any other text is refused before it reaches the VALUES clause
+        public static string satis_verisi(string veri)
+        {
+            string[] parca = veri.Split(new[] { "/ust" }, StringSplitOptions.None);
+            for (int i = 0; i < parca.Length; i++)
+            {
+                if (!System.Text.RegularExpressions.Regex.IsMatch(i % 2 == 0 ? parca[i].Replace("{c1}", "").Replace("{c2}", "") : parca[i], i % 2 == 0 ? @"^(?![\s\S]*--)[0-9\s.,()+-]*$" : "^[^'{}]*$"))
+                    throw new FormatException();
+            }
+            if (parca.Length % 2 == 0)
+                throw new FormatException();
+            return veri;
+        }
     }
 }

@@ -141,7 +141,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString2 = CmdString2.Replace("{pass}", pass);
             CmdString2 = CmdString2.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString2 = CmdString2.Replace("{veri}", veri.Replace("/ust", "'"));
+            CmdString2 = CmdString2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
             CmdString2 = CmdString2.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString2 = CmdString2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
             CmdString2 = CmdString2.Replace("/ust", "'");
@@ -156,7 +156,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString = CmdString.Replace("{pass}", pass);
             CmdString = CmdString.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString = CmdString.Replace("{veri}", veri.Replace("/ust", "'"));
+            CmdString = CmdString.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
             CmdString = CmdString.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString = CmdString.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
             CmdString = CmdString.Replace("/ust", "'");
@@ -191,7 +191,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString2 = CmdString2.Replace("{pass}", pass);
             CmdString2 = CmdString2.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString2 = CmdString2.Replace("{veri}", veri.Replace("/ust", "'"));
+            CmdString2 = CmdString2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
             CmdString2 = CmdString2.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString2 = CmdString2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
             CmdString2 = CmdString2.Replace("/ust", "'");
@@ -207,7 +207,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString = CmdString.Replace("{pass}", pass);
             CmdString = CmdString.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString = CmdString.Replace("{veri}", veri.Replace("/ust", "'"));
+            CmdString = CmdString.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
             CmdString = CmdString.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString = CmdString.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
             CmdString = CmdString.Replace("/ust", "'");

@@ -149,14 +149,14 @@ namespace ws_otomat_uygulama
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
                 strQuery = strQuery.Replace("{dev_id}", dev_id);
-                strQuery = strQuery.Replace("{veri}", veri.Replace("/ust", "'"));
+                strQuery = strQuery.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
                 strQuery = strQuery.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery = strQuery.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strQuery = strQuery.Replace("/ust", "'");
                 strQuery1 = strQuery1.Replace("{cihaz_id}", dev_id);
                 strQuery1 = strQuery1.Replace("{pass}", pass);
                 strQuery1 = strQuery1.Replace("{dev_id}", dev_id);
-                strQuery1 = strQuery1.Replace("{veri}", veri.Replace("/ust", "'"));
+                strQuery1 = strQuery1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
                 strQuery1 = strQuery1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery1 = strQuery1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strQuery1 = strQuery1.Replace("/ust", "'");
@@ -196,7 +196,7 @@ namespace ws_otomat_uygulama
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
                 strQuery = strQuery.Replace("{dev_id}", dev_id);
-                strQuery = strQuery.Replace("{veri}", veri.Replace("/ust", "'"));
+                strQuery = strQuery.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
                 strQuery = strQuery.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery = strQuery.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 strQuery = strQuery.Replace("/ust", "'");

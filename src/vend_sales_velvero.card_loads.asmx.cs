@@ -221,7 +221,7 @@ namespace ws_otomat_uygulama
 				str1 = str1.Replace("{cihaz_id}", Number(dev_id));
 				str1 = str1.Replace("{pass}", pass);
 				str1 = str1.Replace("{dev_id}", Number(dev_id));
-				str1 = str1.Replace("{veri}", veri.Replace("/ust", "'"));
+				str1 = str1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
 				str1 = str1.Replace("{c1}", "(convert(decimal(18, 2), ");
 				str1 = str1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				str1 = str1.Replace("/ust", "'");
