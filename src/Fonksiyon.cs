@@ -1618,6 +1618,12 @@ namespace ws_otomat_uygulama
             return dt;
         }
 
+        // the Android app's statement runs only for a known phone and the active app version: the statement goes inside EXEC with its quotes doubled, so no part of it runs outside the check
+        public static string telefon_kontrollu(string dogrulama, string vsk, string sorgu)
+        {
+            return "IF EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon WHERE ph_bilgi='" + (dogrulama ?? "").Replace("'", "''") + "' and android_aktif_versiyon.versiyon_kodu='" + (vsk ?? "").Replace("'", "''") + "')\r\nEXEC(N'" + sorgu.Replace("'", "''") + "')";
+        }
+
         // a machine's sales payload: rows of numbers, /ust-quoted texts and {c1}price{c2}; any other text is refused before it reaches the VALUES clause
         public static string satis_verisi(string veri)
         {

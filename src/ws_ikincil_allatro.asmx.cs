@@ -483,7 +483,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> ls = new List<get_ws_sorgu_model1>();
             ls.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ls.Add(new get_ws_sorgu_model1()
                 {
@@ -539,7 +539,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -627,7 +627,7 @@ namespace ws_otomat_uygulama
                 
                 
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -696,7 +696,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -765,7 +765,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -845,7 +845,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -916,7 +916,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -988,7 +988,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -1041,7 +1041,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model2()
                     {
@@ -1069,7 +1069,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> ls = new List<get_ws_sorgu_model3>();
             ls.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ls.Add(new get_ws_sorgu_model3()
                 {
@@ -1092,7 +1092,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> ls = new List<get_ws_sorgu_model4>();
             ls.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ls.Add(new get_ws_sorgu_model4()
                 {
@@ -1116,7 +1116,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model5> ls = new List<get_ws_sorgu_model5>();
             ls.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ls.Add(new get_ws_sorgu_model5()
                 {
@@ -1143,7 +1143,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model6()
                     {
@@ -1194,7 +1194,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model1()
                     {
@@ -1271,7 +1271,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model7()
                     {
@@ -1305,7 +1305,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_allatro("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model8()
                     {
@@ -1346,7 +1346,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model8()
                     {
@@ -1411,7 +1411,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model19()
                     {
@@ -1497,7 +1497,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
 
-                foreach (DataRow dr in db.GetDataTable_allatro(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_allatro(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ls.Add(new get_ws_sorgu_model8()
                     {

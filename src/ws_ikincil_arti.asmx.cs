@@ -309,7 +309,7 @@ namespace ws_otomat_uygulama
             acc_result.Clear();
 
             DataTable dt = new DataTable();
-            dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow r in dt.Rows)
             {
                 acc_result.Add(new get_ws_sorgu_model1
@@ -355,7 +355,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -422,7 +422,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -476,7 +476,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -531,7 +531,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -593,7 +593,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -649,7 +649,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -706,7 +706,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model1
@@ -751,7 +751,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'");
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'"));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model2
@@ -782,7 +782,7 @@ namespace ws_otomat_uygulama
             acc_result.Clear();
 
             DataTable dt = new DataTable();
-            dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow r in dt.Rows)
             {
                 acc_result.Add(new get_ws_sorgu_model3
@@ -806,7 +806,7 @@ namespace ws_otomat_uygulama
             acc_result.Clear();
 
             DataTable dt = new DataTable();
-            dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow r in dt.Rows)
             {
                 acc_result.Add(new get_ws_sorgu_model4
@@ -831,7 +831,7 @@ namespace ws_otomat_uygulama
             acc_result.Clear();
 
             DataTable dt = new DataTable();
-            dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow r in dt.Rows)
             {
                 acc_result.Add(new get_ws_sorgu_model5
@@ -859,7 +859,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'");
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'"));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model6
@@ -895,7 +895,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model7
@@ -933,7 +933,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "));
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model8
@@ -972,7 +972,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model8
@@ -1022,7 +1022,7 @@ namespace ws_otomat_uygulama
             try
             {
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model19
@@ -1088,7 +1088,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
                 DataTable dt = new DataTable();
-                dt = db.GetDataTable_arti(sorgu);
+                dt = db.GetDataTable_arti(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu));
                 foreach (DataRow r in dt.Rows)
                 {
                     acc_result.Add(new get_ws_sorgu_model8

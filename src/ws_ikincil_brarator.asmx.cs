@@ -266,7 +266,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{uye_id}", uye_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString()});
             }
@@ -442,7 +442,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
             "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-        foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+        foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
         {
             Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
         }
@@ -485,7 +485,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", tirnak_temizle(dogrulama));
             sorgu = sorgu.Replace("{vsk}", tirnak_temizle(vsk));
             sorgu = sorgu.Replace("{p_id}", sayi_kontrol(p_id));
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -551,7 +551,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", tirnak_temizle(dogrulama));
             sorgu = sorgu.Replace("{vsk}", tirnak_temizle(vsk));
             sorgu = sorgu.Replace("{p_id}", sayi_kontrol(p_id));
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -600,7 +600,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{p_id}", p_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -652,7 +652,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{p_id}", p_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -706,7 +706,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{p_id}", p_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -760,7 +760,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{p_id}", p_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -816,7 +816,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
             sorgu = sorgu.Replace("{p_id}", p_id);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model1() { veri1 = dr[0].ToString() });
             }
@@ -860,8 +860,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         try
         {
 
-            foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' " +
-                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' " +
+                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model2() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
             }
@@ -886,8 +886,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         List<get_ws_sorgu_model3> Veriler = new List<get_ws_sorgu_model3>() { };
         Veriler.Clear();
 
-        foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
-            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+        foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
+            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
         {
             Veriler.Add(new get_ws_sorgu_model3() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(),veri3 = dr[2].ToString()});
         }
@@ -903,8 +903,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         List<get_ws_sorgu_model4> Veriler = new List<get_ws_sorgu_model4>() { };
         Veriler.Clear();
 
-        foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
-            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+        foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
+            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
         {
             Veriler.Add(new get_ws_sorgu_model4() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
         }
@@ -920,8 +920,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         List<get_ws_sorgu_model5> Veriler = new List<get_ws_sorgu_model5>() { };
         Veriler.Clear();
 
-        foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
-            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+        foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' " +
+            "and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
         {
             Veriler.Add(new get_ws_sorgu_model5() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() });
         }
@@ -938,8 +938,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
         Veriler.Clear();
         try
         {
-            foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' " +
-                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' " +
+                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model6() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString() });
             }
@@ -965,8 +965,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
         try
         {
-            foreach (DataRow dr in db.GetDataTable_brarator("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' " +
-                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' " +
+                "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model7() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
             }
@@ -991,8 +991,8 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
         try
         {
-            foreach (DataRow dr in db.GetDataTable_brarator("select "+alan1+" from "+alan2+",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='"+dogrulama+"' " +
-                "and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+Dns.GetHostName()+"' and "+alan3.Replace("11154125", " PERSONELLER ")).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select "+alan1+" from "+alan2+",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='"+dogrulama+"' " +
+                "and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+Dns.GetHostName()+"' and "+alan3.Replace("11154125", " PERSONELLER "))).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model8() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(),veri5 = dr[4].ToString(),veri6 = dr[5].ToString(),veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
             }
@@ -1021,7 +1021,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
                 "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
         try
         {
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model8() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
             }
@@ -1060,7 +1060,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
                 "and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
         try
         {
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model19() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString(), veri9 = dr[8].ToString(), veri10 = dr[9].ToString(), veri11 = dr[10].ToString(), veri12 = dr[11].ToString(), veri13 = dr[12].ToString(), veri14 = dr[13].ToString(), veri15 = dr[14].ToString(), veri16 = dr[15].ToString(), veri17 = dr[16].ToString(), veri18 = dr[17].ToString(), veri19 = dr[18].ToString() });
             }
@@ -1104,7 +1104,7 @@ public class ws_ikincil_brarator : System.Web.Services.WebService
 
             sorgu = sorgu.Replace("{dogrulama}", dogrulama);
             sorgu = sorgu.Replace("{vsk}", vsk);
-            foreach (DataRow dr in db.GetDataTable_brarator(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_brarator(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 Veriler.Add(new get_ws_sorgu_model8() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
             }

@@ -347,7 +347,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> veri = new List<get_ws_sorgu_model1>();
             veri.Clear();
 
-            foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 veri.Add(new get_ws_sorgu_model1
                 {
@@ -400,7 +400,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -464,7 +464,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -503,7 +503,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -542,7 +542,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -588,7 +588,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -628,7 +628,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -669,7 +669,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -698,7 +698,7 @@ END";
             veri.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model2
                     {
@@ -723,7 +723,7 @@ END";
             List<get_ws_sorgu_model3> veri = new List<get_ws_sorgu_model3>();
             veri.Clear();
 
-            foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 veri.Add(new get_ws_sorgu_model3
                 {
@@ -742,7 +742,7 @@ END";
             List<get_ws_sorgu_model4> veri = new List<get_ws_sorgu_model4>();
             veri.Clear();
 
-            foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 veri.Add(new get_ws_sorgu_model4
                 {
@@ -762,7 +762,7 @@ END";
             List<get_ws_sorgu_model5> veri = new List<get_ws_sorgu_model5>();
             veri.Clear();
 
-            foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 veri.Add(new get_ws_sorgu_model5
                 {
@@ -784,7 +784,7 @@ END";
             veri.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model6
                     {
@@ -824,7 +824,7 @@ END";
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model1
                     {
@@ -910,7 +910,7 @@ END";
             veri.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model7
                     {
@@ -941,7 +941,7 @@ END";
             veri.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model8
                     {
@@ -974,7 +974,7 @@ END";
             string alogsorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel(alogsorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, alogsorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model8
                     {
@@ -1011,7 +1011,7 @@ END";
             string alogsorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_calrirel(alogsorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, alogsorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model19
                     {
@@ -1066,7 +1066,7 @@ BEGIN
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
-                foreach (DataRow row in db.GetDataTable_calrirel(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_calrirel(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     veri.Add(new get_ws_sorgu_model8
                     {

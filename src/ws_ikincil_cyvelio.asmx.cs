@@ -431,7 +431,7 @@ namespace ws_otomat_uygulama
             lsm1.Clear();
 
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 lsm1.Add(new get_ws_sorgu_model1()
                 {
@@ -473,7 +473,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -532,7 +532,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -578,7 +578,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -624,7 +624,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -673,7 +673,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -721,7 +721,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -769,7 +769,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -807,7 +807,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm2.Add(new get_ws_sorgu_model2()
                     {
@@ -843,7 +843,7 @@ namespace ws_otomat_uygulama
             lsm3.Clear();
 
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 lsm3.Add(new get_ws_sorgu_model3()
                 {
@@ -863,7 +863,7 @@ namespace ws_otomat_uygulama
             lsm4.Clear();
 
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 lsm4.Add(new get_ws_sorgu_model4()
                 {
@@ -884,7 +884,7 @@ namespace ws_otomat_uygulama
             lsm5.Clear();
 
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 lsm5.Add(new get_ws_sorgu_model5()
                 {
@@ -908,7 +908,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm6.Add(new get_ws_sorgu_model6()
                     {
@@ -956,7 +956,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm1.Add(new get_ws_sorgu_model1()
                     {
@@ -1013,7 +1013,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3;
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm7.Add(new get_ws_sorgu_model7()
                     {
@@ -1056,7 +1056,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lsm8.Add(new get_ws_sorgu_model8()
                     {
@@ -1101,7 +1101,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_mola(komutlar).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, komutlar)).Rows)
                 {
                     lsm8.Add(new get_ws_sorgu_model8()
                     {
@@ -1148,7 +1148,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_mola(komutlar).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, komutlar)).Rows)
                 {
                     lsm19.Add(new get_ws_sorgu_model19()
                     {
@@ -1213,7 +1213,7 @@ namespace ws_otomat_uygulama
                 komutlar = komutlar.Replace("{dogrulama}", dogrulama);
                 komutlar = komutlar.Replace("{vsk}", vsk);
 
-                foreach (DataRow dr in db.GetDataTable_mola(komutlar).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, komutlar)).Rows)
                 {
                     lsm8.Add(new get_ws_sorgu_model8()
                     {
@@ -1267,7 +1267,7 @@ namespace ws_otomat_uygulama
                 komutlar = komutlar.Replace("{dogrulama}", dogrulama);
                 komutlar = komutlar.Replace("{vsk}", vsk);
 
-                foreach (DataRow dr in db.GetDataTable_mola(komutlar).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, komutlar)).Rows)
                 {
                     lsm8.Add(new get_ws_sorgu_model8()
                     {
@@ -1320,7 +1320,7 @@ namespace ws_otomat_uygulama
                 komutlar = komutlar.Replace("{dogrulama}", dogrulama);
                 komutlar = komutlar.Replace("{vsk}", vsk);
 
-                foreach (DataRow dr in db.GetDataTable_mola(komutlar).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, komutlar)).Rows)
                 {
                     lsm19.Add(new get_ws_sorgu_model19()
                     {

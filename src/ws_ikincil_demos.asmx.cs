@@ -106,7 +106,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1_demo> liste = new List<get_ws_sorgu_model1_demo>();
             liste.Clear();
-            foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model1_demo() { veri1 = dr[0].ToString() });
             }
@@ -120,7 +120,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model2_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
                 }
@@ -138,7 +138,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model3_demo> liste = new List<get_ws_sorgu_model3_demo>();
             liste.Clear();
-            foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model3_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString() });
             }
@@ -150,7 +150,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model4_demo> liste = new List<get_ws_sorgu_model4_demo>();
             liste.Clear();
-            foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model4_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
             }
@@ -162,7 +162,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model5_demo> liste = new List<get_ws_sorgu_model5_demo>();
             liste.Clear();
-            foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model5_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() });
             }
@@ -176,7 +176,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model6_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() , veri6 = dr[5].ToString() });
                 }
@@ -195,7 +195,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model7_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
                 }
@@ -214,7 +214,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + sql_kacis(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + sql_kacis(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model8_demo() { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }

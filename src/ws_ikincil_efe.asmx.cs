@@ -346,7 +346,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> online_json = new List<get_ws_sorgu_model1>();
             online_json.Clear();
-            foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 online_json.Add(new get_ws_sorgu_model1
                 {
@@ -388,7 +388,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak_kacir(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak_kacir(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -447,7 +447,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak_kacir(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak_kacir(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -490,7 +490,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -533,7 +533,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -583,7 +583,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -627,7 +627,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -672,7 +672,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -705,7 +705,7 @@ END";
             online_json.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model2
                     {
@@ -726,7 +726,7 @@ END";
         {
             List<get_ws_sorgu_model3> online_json = new List<get_ws_sorgu_model3>();
             online_json.Clear();
-            foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 online_json.Add(new get_ws_sorgu_model3
                 {
@@ -742,7 +742,7 @@ END";
         {
             List<get_ws_sorgu_model4> online_json = new List<get_ws_sorgu_model4>();
             online_json.Clear();
-            foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 online_json.Add(new get_ws_sorgu_model4
                 {
@@ -759,7 +759,7 @@ END";
         {
             List<get_ws_sorgu_model5> online_json = new List<get_ws_sorgu_model5>();
             online_json.Clear();
-            foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 online_json.Add(new get_ws_sorgu_model5
                 {
@@ -779,7 +779,7 @@ END";
             online_json.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model6
                     {
@@ -817,7 +817,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model1
                     {
@@ -866,7 +866,7 @@ END";
             online_json.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model7
                     {
@@ -894,7 +894,7 @@ END";
             online_json.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model8
                     {
@@ -924,7 +924,7 @@ END";
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model8
                     {
@@ -965,7 +965,7 @@ END";
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model19
                     {
@@ -1022,7 +1022,7 @@ BEGIN
 " + alan1 + " UNION " + alan2 + " END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
-                foreach (DataRow dr in db.GetDataTable_efe(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_efe(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     online_json.Add(new get_ws_sorgu_model8
                     {

@@ -351,7 +351,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> models = new List<get_ws_sorgu_model1>();
             models.Clear();
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+            foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
             }
@@ -387,7 +387,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", Tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -443,7 +443,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", Tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -486,7 +486,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -529,7 +529,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -575,7 +575,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -619,7 +619,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -664,7 +664,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -700,7 +700,7 @@ namespace ws_otomat_uygulama
             models.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     models.Add(new get_ws_sorgu_model2 { veri1 = row[0].ToString(), veri2 = row[1].ToString() });
                 }
@@ -721,7 +721,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model3> models = new List<get_ws_sorgu_model3>();
             models.Clear();
-            foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 models.Add(new get_ws_sorgu_model3 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString() });
             }
@@ -736,7 +736,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model4> models = new List<get_ws_sorgu_model4>();
             models.Clear();
-            foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 models.Add(new get_ws_sorgu_model4 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString()});
             }
@@ -751,7 +751,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model5> models = new List<get_ws_sorgu_model5>();
             models.Clear();
-            foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 models.Add(new get_ws_sorgu_model5 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString() });
             }
@@ -768,7 +768,7 @@ namespace ws_otomat_uygulama
             models.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     models.Add(new get_ws_sorgu_model6 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString() });
                 }
@@ -798,7 +798,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -851,7 +851,7 @@ namespace ws_otomat_uygulama
             models.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model7 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString() });
                 }
@@ -874,7 +874,7 @@ namespace ws_otomat_uygulama
             models.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor("select "+alan1+" from "+alan2+",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='"+dogrulama+"' and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+System.Net.Dns.GetHostName()+"' and "+alan3.Replace("11154125"," PERSONELLER ")).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select "+alan1+" from "+alan2+",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='"+dogrulama+"' and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+System.Net.Dns.GetHostName()+"' and "+alan3.Replace("11154125"," PERSONELLER "))).Rows)
                 {
                     models.Add(new get_ws_sorgu_model8 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString() });
                 }
@@ -898,7 +898,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model8 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString() });
                 }
@@ -935,7 +935,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model19 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString(), veri9 = row[8].ToString(), veri10 = row[9].ToString(), veri11 = row[10].ToString(), veri12 = row[11].ToString(), veri13 = row[12].ToString(), veri14 = row[13].ToString(), veri15 = row[14].ToString(), veri16 = row[15].ToString(), veri17 = row[16].ToString(), veri18 = row[17].ToString(), veri19 = row[18].ToString() });
                 }
@@ -975,7 +975,7 @@ namespace ws_otomat_uygulama
                         "BEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
-                foreach (DataRow row in db.GetDataTable_elnonor(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_elnonor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     models.Add(new get_ws_sorgu_model8 { veri1 = row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString() });
                 }

@@ -294,7 +294,7 @@ namespace ws_otomat_uygulama
             dogrulama = tirnak_temizle(dogrulama);
             vsk = tirnak_temizle(vsk);
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model1()
                     {
@@ -327,7 +327,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -380,7 +380,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -429,7 +429,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -477,7 +477,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -528,7 +528,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -577,7 +577,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -628,7 +628,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
                 {
-                    foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                    foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                     {
                         getmodel.Add(new get_ws_sorgu_model1()
                         {
@@ -669,7 +669,7 @@ namespace ws_otomat_uygulama
             vsk = tirnak_temizle(vsk);
             try
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model2()
                     {
@@ -695,7 +695,7 @@ namespace ws_otomat_uygulama
             dogrulama = tirnak_temizle(dogrulama);
             vsk = tirnak_temizle(vsk);
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model3()
                     {
@@ -716,7 +716,7 @@ namespace ws_otomat_uygulama
             dogrulama = tirnak_temizle(dogrulama);
             vsk = tirnak_temizle(vsk);
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model4()
                     {
@@ -738,7 +738,7 @@ namespace ws_otomat_uygulama
             dogrulama = tirnak_temizle(dogrulama);
             vsk = tirnak_temizle(vsk);
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model5()
                     {
@@ -762,7 +762,7 @@ namespace ws_otomat_uygulama
             vsk = tirnak_temizle(vsk);
             try
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model6()
                     {
@@ -794,7 +794,7 @@ namespace ws_otomat_uygulama
             vsk = tirnak_temizle(vsk);
             try
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model7()
                     {
@@ -827,7 +827,7 @@ namespace ws_otomat_uygulama
             vsk = tirnak_temizle(vsk);
             try
             {
-                foreach (DataRow dr in db.GetDataTable_esc("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model8()
                     {
@@ -865,7 +865,7 @@ namespace ws_otomat_uygulama
             {
                 
 
-                foreach (DataRow dr in db.GetDataTable_esc(k_a).Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, k_a)).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model8()
                     {
@@ -918,7 +918,7 @@ namespace ws_otomat_uygulama
             {
 
 
-                foreach (DataRow dr in db.GetDataTable_esc(k_a).Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, k_a)).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model19()
                     {
@@ -982,7 +982,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
-                foreach (DataRow dr in db.GetDataTable_esc(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_esc(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     getmodel.Add(new get_ws_sorgu_model8()
                     {

@@ -435,7 +435,7 @@ namespace ws_otomat_uygulama
 
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach(DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+            foreach(DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 ws_get_veri.Add(new get_ws_sorgu_model1
                 {
@@ -470,7 +470,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", (vsk ?? "").Replace("'", "''"));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -518,7 +518,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", (vsk ?? "").Replace("'", "''"));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -559,7 +559,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -599,7 +599,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -642,7 +642,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -682,7 +682,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -723,7 +723,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model1
                     {
@@ -760,7 +760,7 @@ namespace ws_otomat_uygulama
                 String sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
 
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model2
                     {
@@ -791,7 +791,7 @@ namespace ws_otomat_uygulama
 
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+            foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 ws_get_veri.Add(new get_ws_sorgu_model3
                 {
@@ -816,7 +816,7 @@ namespace ws_otomat_uygulama
 
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+            foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 ws_get_veri.Add(new get_ws_sorgu_model4
                 {
@@ -842,7 +842,7 @@ namespace ws_otomat_uygulama
 
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+            foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 ws_get_veri.Add(new get_ws_sorgu_model5
                 {
@@ -871,7 +871,7 @@ namespace ws_otomat_uygulama
             {
                 string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
                 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model6
                     {
@@ -909,7 +909,7 @@ namespace ws_otomat_uygulama
             {
                 string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3;
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model7
                     {
@@ -948,7 +948,7 @@ namespace ws_otomat_uygulama
             {
                 string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125"," PERSONELLER ");
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model8
                     {
@@ -987,7 +987,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model8
                     {
@@ -1031,7 +1031,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model19
                     {
@@ -1088,7 +1088,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
-                foreach (DataRow getrow in db.GetDataTable_galretor(sorgu).Rows)
+                foreach (DataRow getrow in db.GetDataTable_galretor(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_get_veri.Add(new get_ws_sorgu_model8
                     {

@@ -246,7 +246,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> ws_ws_login = new List<get_ws_sorgu_model1>();
             ws_ws_login.Clear();
-            foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
             }
@@ -290,7 +290,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -348,7 +348,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -391,7 +391,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -433,7 +433,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -482,7 +482,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -525,7 +525,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -570,7 +570,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString(), });
                 }
@@ -602,7 +602,7 @@ END";
             ws_ws_login.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model2 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
                 }
@@ -621,7 +621,7 @@ END";
         {
             List<get_ws_sorgu_model3> ws_ws_login = new List<get_ws_sorgu_model3>();
             ws_ws_login.Clear();
-            foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ws_ws_login.Add(new get_ws_sorgu_model3 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString() });
             }
@@ -634,7 +634,7 @@ END";
         {
             List<get_ws_sorgu_model4> ws_ws_login = new List<get_ws_sorgu_model4>();
             ws_ws_login.Clear();
-            foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ws_ws_login.Add(new get_ws_sorgu_model4 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
             }
@@ -647,7 +647,7 @@ END";
         {
             List<get_ws_sorgu_model5> ws_ws_login = new List<get_ws_sorgu_model5>();
             ws_ws_login.Clear();
-            foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 ws_ws_login.Add(new get_ws_sorgu_model5 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() });
             }
@@ -662,7 +662,7 @@ END";
             ws_ws_login.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model6 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString() });
                 }
@@ -683,7 +683,7 @@ END";
             ws_ws_login.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model7 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
                 }
@@ -704,7 +704,7 @@ END";
             ws_ws_login.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -725,7 +725,7 @@ END";
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -756,7 +756,7 @@ END";
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model19 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString(), veri9 = dr[8].ToString(), veri10 = dr[9].ToString(), veri11 = dr[10].ToString(), veri12 = dr[11].ToString(), veri13 = dr[12].ToString(), veri14 = dr[13].ToString(), veri15 = dr[14].ToString(), veri16 = dr[15].ToString(), veri17 = dr[16].ToString(), veri18 = dr[17].ToString(), veri19 = dr[18].ToString() });
                 }
@@ -792,7 +792,7 @@ BEGIN
 " + alan1 + " UNION " + alan2 + " END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
-                foreach (DataRow dr in db.GetDataTable_kantin(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_kantin(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     ws_ws_login.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }

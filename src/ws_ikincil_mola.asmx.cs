@@ -242,7 +242,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> modelim = new List<get_ws_sorgu_model1>();
             modelim.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
             }
@@ -269,7 +269,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", TirnakKacir(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -316,7 +316,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", TirnakKacir(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -358,7 +358,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -401,7 +401,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -449,7 +449,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -492,7 +492,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -538,7 +538,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
@@ -576,7 +576,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     modelim.Add(new get_ws_sorgu_model2 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
                 }
@@ -598,7 +598,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> modelim = new List<get_ws_sorgu_model3>();
             modelim.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 modelim.Add(new get_ws_sorgu_model3 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString() });
             }
@@ -613,7 +613,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> modelim = new List<get_ws_sorgu_model4>();
             modelim.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 modelim.Add(new get_ws_sorgu_model4 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
             }
@@ -628,7 +628,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model5> modelim = new List<get_ws_sorgu_model5>();
             modelim.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 modelim.Add(new get_ws_sorgu_model5 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() });
             }
@@ -646,7 +646,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     modelim.Add(new get_ws_sorgu_model6 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString() });
                 }
@@ -672,7 +672,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     modelim.Add(new get_ws_sorgu_model7 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
                 }
@@ -699,7 +699,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     modelim.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -725,7 +725,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
@@ -763,7 +763,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     modelim.Add(new get_ws_sorgu_model19 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString(), veri9 = dr[8].ToString(), veri10 = dr[9].ToString(), veri11 = dr[10].ToString(), veri12 = dr[11].ToString(), veri13 = dr[12].ToString(), veri14 = dr[13].ToString(), veri15 = dr[14].ToString(), veri16 = dr[15].ToString(), veri17 = dr[16].ToString(), veri18 = dr[17].ToString(), veri19 = dr[18].ToString() });
                 }
@@ -802,7 +802,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
 
-                foreach (DataRow dr in db.GetDataTable_mola(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_mola(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
 
                     modelim.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });

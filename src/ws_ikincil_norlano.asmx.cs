@@ -266,7 +266,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> liste = new List<get_ws_sorgu_model1>();
             liste.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
             }
@@ -317,7 +317,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -383,7 +383,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -427,7 +427,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -471,7 +471,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -526,7 +526,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -571,7 +571,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -617,7 +617,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -647,7 +647,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + (alan3.Replace("11154125", " PERSONELLER ")) + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + (alan3.Replace("11154125", " PERSONELLER ")) + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model2 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
                 }
@@ -668,7 +668,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> liste = new List<get_ws_sorgu_model3>();
             liste.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model3 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString() });
             }
@@ -682,7 +682,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> liste = new List<get_ws_sorgu_model4>();
             liste.Clear();
 
-            foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model4 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
             }
@@ -695,7 +695,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model5> liste = new List<get_ws_sorgu_model5>();
             liste.Clear();
-            foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 liste.Add(new get_ws_sorgu_model5 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString() });
             }
@@ -709,7 +709,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + (alan3.Replace("11154125", " PERSONELLER ")) + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + (alan3.Replace("11154125", " PERSONELLER ")) + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model6 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString() });
                 }
@@ -744,7 +744,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -832,7 +832,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3 + "").Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3 + "")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model7 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
                 }
@@ -853,7 +853,7 @@ namespace ws_otomat_uygulama
             liste.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + (alan3.Replace("11154125", " PERSONELLER ")) + "").Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + (alan3.Replace("11154125", " PERSONELLER ")) + "")).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -876,7 +876,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -910,7 +910,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model19 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString(), veri9 = dr[8].ToString(), veri10 = dr[9].ToString(), veri11 = dr[10].ToString(), veri12 = dr[11].ToString(), veri13 = dr[12].ToString(), veri14 = dr[13].ToString(), veri15 = dr[14].ToString(), veri16 = dr[15].ToString(), veri17 = dr[16].ToString(), veri18 = dr[17].ToString(), veri19 = dr[18].ToString() });
                 }
@@ -950,7 +950,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
-                foreach (DataRow dr in db.GetDataTable_norlano(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_norlano(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     liste.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }

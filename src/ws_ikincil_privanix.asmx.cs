@@ -342,7 +342,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> list = new List<get_ws_sorgu_model1>();
             list.Clear();
-            DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow item in dt.Rows)
             {
                 list.Add(new get_ws_sorgu_model1
@@ -371,7 +371,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -411,7 +411,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -460,7 +460,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -494,7 +494,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -528,7 +528,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -565,7 +565,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -600,7 +600,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -636,7 +636,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model1
                     {
@@ -664,7 +664,7 @@ namespace ws_otomat_uygulama
             list.Clear();
             try
             {                
-                DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where "+alan3.Replace("11154125"," PERSONELLER ")+" and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'");
+                DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where "+alan3.Replace("11154125"," PERSONELLER ")+" and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'"));
                 foreach (DataRow item in dt.Rows)
                 {
                     list.Add(new get_ws_sorgu_model2
@@ -687,7 +687,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model3> list = new List<get_ws_sorgu_model3>();
             list.Clear();
-            DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow item in dt.Rows)
             {
                 list.Add(new get_ws_sorgu_model3
@@ -705,7 +705,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model4> list = new List<get_ws_sorgu_model4>();
             list.Clear();
-            DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow item in dt.Rows)
             {
                 list.Add(new get_ws_sorgu_model4
@@ -724,7 +724,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model5> list = new List<get_ws_sorgu_model5>();
             list.Clear();
-            DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'");
+            DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'"));
             foreach (DataRow item in dt.Rows)
             {
                 list.Add(new get_ws_sorgu_model5
@@ -745,7 +745,7 @@ namespace ws_otomat_uygulama
             list.Clear();
             try
             {
-                DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'");
+                DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'"));
                 foreach (DataRow item in dt.Rows)
                 {
                     list.Add(new get_ws_sorgu_model6
@@ -774,7 +774,7 @@ namespace ws_otomat_uygulama
             list.Clear();
             try
             {
-                DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3);
+                DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3));
                 foreach (DataRow item in dt.Rows)
                 {
                     list.Add(new get_ws_sorgu_model7
@@ -804,7 +804,7 @@ namespace ws_otomat_uygulama
             list.Clear();
             try
             {
-                DataTable dt = db.GetDataTable_privanix("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "));
+                DataTable dt = db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")));
                 foreach (DataRow item in dt.Rows)
                 {
                     list.Add(new get_ws_sorgu_model8
@@ -912,7 +912,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model19
                     {
@@ -963,7 +963,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
-                foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_privanix(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     list.Add(new get_ws_sorgu_model8
                     {

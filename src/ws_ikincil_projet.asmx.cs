@@ -197,7 +197,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
           
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -438,7 +438,7 @@ namespace ws_otomat_uygulama
             query.Clear();
 
             string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+            foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
             {
                 query.Add(new get_ws_sorgu_model1
                 {
@@ -471,7 +471,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -517,7 +517,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", Tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -559,7 +559,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -600,7 +600,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -644,7 +644,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -686,7 +686,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -730,7 +730,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_projet(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model1
                     {
@@ -764,7 +764,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
-                foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model2
                     {
@@ -792,7 +792,7 @@ namespace ws_otomat_uygulama
             query.Clear();
 
             string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+            foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
             {
                 query.Add(new get_ws_sorgu_model3
                 {
@@ -814,7 +814,7 @@ namespace ws_otomat_uygulama
             query.Clear();
 
             string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+            foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
             {
                 query.Add(new get_ws_sorgu_model4
                 {
@@ -836,7 +836,7 @@ namespace ws_otomat_uygulama
 
             query.Clear();
             string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+            foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
             {
                 query.Add(new get_ws_sorgu_model5
                 {
@@ -861,7 +861,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'";
-                foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model6
                     {
@@ -895,7 +895,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3;
-                foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model7
                     {
@@ -931,7 +931,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string query2 = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
-                foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model8
                     {
@@ -969,7 +969,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow row in db.GetDataTable_projet(query1).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query1)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model8
                     {
@@ -1014,7 +1014,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow row in db.GetDataTable_projet(query1).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query1)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model19
                     {
@@ -1072,7 +1072,7 @@ namespace ws_otomat_uygulama
                 query2 = query2.Replace("{dogrulama}", dogrulama);
                 sorgu = query2 = query2.Replace("{vsk}", vsk);
 
-                foreach (DataRow row in db.GetDataTable_projet(query2).Rows)
+                foreach (DataRow row in db.GetDataTable_projet(Fonksiyon.telefon_kontrollu(dogrulama, vsk, query2)).Rows)
                 {
                     query.Add(new get_ws_sorgu_model8
                     {

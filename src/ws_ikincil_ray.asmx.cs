@@ -263,7 +263,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> model = new List<get_ws_sorgu_model1> { };
             model.Clear();
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
             }
@@ -290,7 +290,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", temizle(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -329,7 +329,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", temizle(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -363,7 +363,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -397,7 +397,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -434,7 +434,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -469,7 +469,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -505,7 +505,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -532,7 +532,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model2 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString() });
                 }
@@ -551,7 +551,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> model = new List<get_ws_sorgu_model3> { };
             model.Clear();
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 model.Add(new get_ws_sorgu_model3 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString() });
             }
@@ -564,7 +564,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> model = new List<get_ws_sorgu_model4> { };
             model.Clear();
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 model.Add(new get_ws_sorgu_model4 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString() });
             }
@@ -577,7 +577,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model5> model = new List<get_ws_sorgu_model5> { };
             model.Clear();
             sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+            foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
             {
                 model.Add(new get_ws_sorgu_model5 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5=dr[4].ToString() });
             }
@@ -592,7 +592,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='"+dogrulama+"' and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+Dns.GetHostName()+"'";
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model6 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString() });
                 }
@@ -620,7 +620,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model1 { veri1 = dr[0].ToString() });
                 }
@@ -661,7 +661,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='"+dogrulama+"' and android_aktif_versiyon.versiyon_kodu='"+vsk+"' and device_name='"+Dns.GetHostName()+"' and "+alan3+"";
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model7 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString() });
                 }
@@ -682,7 +682,7 @@ namespace ws_otomat_uygulama
             try
             {
                 sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -704,7 +704,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }
@@ -730,7 +730,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model19 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString(), veri9 = dr[8].ToString(), veri10 = dr[9].ToString(), veri11 = dr[10].ToString(), veri12 = dr[11].ToString(), veri13 = dr[12].ToString(), veri14 = dr[13].ToString(), veri15 = dr[14].ToString(), veri16 = dr[15].ToString(), veri17 = dr[16].ToString(), veri18 = dr[17].ToString(), veri19 = dr[18].ToString() });
                 }
@@ -762,7 +762,7 @@ namespace ws_otomat_uygulama
 
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 
-                foreach (DataRow dr in db.GetDataTable_ray(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_ray(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     model.Add(new get_ws_sorgu_model8 { veri1 = dr[0].ToString(), veri2 = dr[1].ToString(), veri3 = dr[2].ToString(), veri4 = dr[3].ToString(), veri5 = dr[4].ToString(), veri6 = dr[5].ToString(), veri7 = dr[6].ToString(), veri8 = dr[7].ToString() });
                 }

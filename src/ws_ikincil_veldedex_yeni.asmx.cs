@@ -256,7 +256,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> lst = new List<get_ws_sorgu_model1>();
             lst.Clear();
 
-            foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 lst.Add(new get_ws_sorgu_model1
                 {
@@ -299,7 +299,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -358,7 +358,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -401,7 +401,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -445,7 +445,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -496,7 +496,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -541,7 +541,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -587,7 +587,7 @@ END";
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model1
                     {
@@ -622,7 +622,7 @@ END";
 
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model2
                     {
@@ -645,7 +645,7 @@ END";
         {
             List<get_ws_sorgu_model3> lst = new List<get_ws_sorgu_model3>();
             lst.Clear();
-            foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 lst.Add(new get_ws_sorgu_model3
                 {
@@ -662,7 +662,7 @@ END";
         {
             List<get_ws_sorgu_model4> lst = new List<get_ws_sorgu_model4>();
             lst.Clear();
-            foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 lst.Add(new get_ws_sorgu_model4
                 {
@@ -680,7 +680,7 @@ END";
         {
             List<get_ws_sorgu_model5> lst = new List<get_ws_sorgu_model5>();
             lst.Clear();
-            foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 lst.Add(new get_ws_sorgu_model5
                 {
@@ -701,7 +701,7 @@ END";
 
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model6
                     {
@@ -729,7 +729,7 @@ END";
             lst.Clear();
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model7
                     {
@@ -758,7 +758,7 @@ END";
             lst.Clear();
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model8
                     {
@@ -791,7 +791,7 @@ END";
 
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model8
                     {
@@ -835,7 +835,7 @@ END";
 
             try
             {
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model19
                     {
@@ -893,7 +893,7 @@ BEGIN
 " + alan1+" UNION "+alan2+" END";
 				sorgu=sorgu.Replace("{dogrulama}",dogrulama);
                 sorgu=sorgu.Replace("{vsk}",vsk);
-                foreach (DataRow item in db.GetDataTable_veldedex_yeni(sorgu).Rows)
+                foreach (DataRow item in db.GetDataTable_veldedex_yeni(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     lst.Add(new get_ws_sorgu_model8
                     {

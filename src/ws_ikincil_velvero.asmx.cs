@@ -292,7 +292,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> get_verilerim = new List<get_ws_sorgu_model1>();
             get_verilerim.Clear();
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
-            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
             {
                 get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
             }
@@ -319,7 +319,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -360,7 +360,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -397,7 +397,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -433,7 +433,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -474,7 +474,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -511,7 +511,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -549,7 +549,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -581,7 +581,7 @@ namespace ws_otomat_uygulama
             {
                 string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
 
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model2 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString() });
                 }
@@ -605,7 +605,7 @@ namespace ws_otomat_uygulama
             get_verilerim.Clear();
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
             {
                 get_verilerim.Add(new get_ws_sorgu_model3 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString() });
             }
@@ -620,7 +620,7 @@ namespace ws_otomat_uygulama
             get_verilerim.Clear();
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
             {
                 get_verilerim.Add(new get_ws_sorgu_model4 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString() });
             }
@@ -635,7 +635,7 @@ namespace ws_otomat_uygulama
             get_verilerim.Clear();
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'";
 
-            foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+            foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
             {
                 get_verilerim.Add(new get_ws_sorgu_model5 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString() });
             }
@@ -652,7 +652,7 @@ namespace ws_otomat_uygulama
             {
                 string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'";
 
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model6 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString() });
                 }
@@ -683,7 +683,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
-                foreach (DataRow satir in db.GetDataTable_velvero(sorgu).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model1 { veri1 = satir[0].ToString() });
                 }
@@ -730,7 +730,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3;
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model7 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString() });
                 }
@@ -754,7 +754,7 @@ namespace ws_otomat_uygulama
             try
             {
                 string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
                 }
@@ -778,7 +778,7 @@ namespace ws_otomat_uygulama
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
                 }
@@ -810,7 +810,7 @@ namespace ws_otomat_uygulama
             string ck = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
                 }
@@ -847,7 +847,7 @@ namespace ws_otomat_uygulama
                 ck = ck.Replace("{dogrulama}", dogrulama);
                 ck = ck.Replace("{vsk}", vsk);
 
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
                 }
@@ -883,7 +883,7 @@ namespace ws_otomat_uygulama
                 ck = ck.Replace("{dogrulama}", dogrulama);
                 ck = ck.Replace("{vsk}", vsk);
 
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model8 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString() });
                 }
@@ -919,7 +919,7 @@ namespace ws_otomat_uygulama
                 ck = ck.Replace("{dogrulama}", dogrulama);
                 ck = ck.Replace("{vsk}", vsk);
 
-                foreach (DataRow satir in db.GetDataTable_velvero(ck).Rows)
+                foreach (DataRow satir in db.GetDataTable_velvero(Fonksiyon.telefon_kontrollu(dogrulama, vsk, ck)).Rows)
                 {
                     get_verilerim.Add(new get_ws_sorgu_model19 { veri1 = satir[0].ToString(), veri2 = satir[1].ToString(), veri3 = satir[2].ToString(), veri4 = satir[3].ToString(), veri5 = satir[4].ToString(), veri6 = satir[5].ToString(), veri7 = satir[6].ToString(), veri8 = satir[7].ToString(), veri9 = satir[8].ToString(), veri10 = satir[9].ToString(), veri11 = satir[10].ToString(), veri12 = satir[11].ToString(), veri13 = satir[12].ToString(), veri14 = satir[13].ToString(), veri15 = satir[14].ToString(), veri16 = satir[15].ToString(), veri17 = satir[16].ToString(), veri18 = satir[17].ToString(), veri19 = satir[18].ToString() });
                 }

@@ -351,7 +351,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> item = new List<get_ws_sorgu_model1>();
             item.Clear();
 
-            foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 item.Add(new get_ws_sorgu_model1()
                 {
@@ -384,7 +384,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", SqlMetin(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -427,7 +427,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", SqlMetin(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -465,7 +465,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -502,7 +502,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -542,7 +542,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -581,7 +581,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -620,7 +620,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -650,7 +650,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='"+ Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='"+ Dns.GetHostName() + "'")).Rows)
                 {
                     item.Add(new get_ws_sorgu_model2()
                     {
@@ -676,7 +676,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> item = new List<get_ws_sorgu_model3>();
             item.Clear();
 
-            foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 item.Add(new get_ws_sorgu_model3()
                 {
@@ -696,7 +696,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> item = new List<get_ws_sorgu_model4>();
             item.Clear();
 
-            foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 item.Add(new get_ws_sorgu_model4()
                 {
@@ -718,7 +718,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model5> item = new List<get_ws_sorgu_model5>();
             item.Clear();
 
-            foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 item.Add(new get_ws_sorgu_model5()
                 {
@@ -740,7 +740,7 @@ namespace ws_otomat_uygulama
             item.Clear();
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     item.Add(new get_ws_sorgu_model6()
                     {
@@ -777,7 +777,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model1()
                     {
@@ -822,7 +822,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model7()
                     {
@@ -854,7 +854,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     item.Add(new get_ws_sorgu_model8()
                     {
@@ -889,7 +889,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model8()
                     {
@@ -928,7 +928,7 @@ namespace ws_otomat_uygulama
             string sorgu = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model19()
                     {
@@ -982,7 +982,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model8()
                     {
@@ -1024,7 +1024,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model8()
                     {
@@ -1067,7 +1067,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{vsk}", vsk);
 
 
-                foreach (DataRow row in db.GetDataTable_zalnemex(sorgu).Rows)
+                foreach (DataRow row in db.GetDataTable_zalnemex(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     item.Add(new get_ws_sorgu_model19()
                     {

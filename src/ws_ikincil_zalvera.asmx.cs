@@ -243,7 +243,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model1> vList = new List<get_ws_sorgu_model1>();
             vList.Clear();
 
-            foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'").Rows)
+            foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'")).Rows)
             {
                 vList.Add(new get_ws_sorgu_model1 { veri1=row[0].ToString() });
             }
@@ -288,7 +288,7 @@ namespace ws_otomat_uygulama
                 sorgu=sorgu.Replace("{p_id}",long.Parse(p_id).ToString());
                 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -350,7 +350,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -405,7 +405,7 @@ namespace ws_otomat_uygulama
                 sorgu=sorgu.Replace("{p_id}",p_id);
                 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -453,7 +453,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -510,7 +510,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -562,7 +562,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -616,7 +616,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{p_id}", p_id);
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sorgu).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model1 { veri1 = row[0].ToString() });
                 }
@@ -656,7 +656,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model2 { veri1=row[0].ToString(), veri2 = row[1].ToString() });
                 }
@@ -684,7 +684,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model3> vList = new List<get_ws_sorgu_model3>();
             vList.Clear();
 
-            foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'").Rows)
+            foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'")).Rows)
             {
                 vList.Add(new get_ws_sorgu_model3 { veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString() });
             }
@@ -700,7 +700,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model4> vList = new List<get_ws_sorgu_model4>();
             vList.Clear();
 
-            foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'").Rows)
+            foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'")).Rows)
             {
                 vList.Add(new get_ws_sorgu_model4 { veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString() });
             }
@@ -715,7 +715,7 @@ namespace ws_otomat_uygulama
             List<get_ws_sorgu_model5> vList = new List<get_ws_sorgu_model5>();
             vList.Clear();
 
-            foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'").Rows)
+            foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "'")).Rows)
             {
                 vList.Add(new get_ws_sorgu_model5 {veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString() });
             }
@@ -733,7 +733,7 @@ namespace ws_otomat_uygulama
             try
             {
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'").Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "'")).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model6 { veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString() });
                 }
@@ -759,7 +759,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model7 {veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString() });
                 }
@@ -785,7 +785,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + tirnak(dogrulama) + "' and android_aktif_versiyon.versiyon_kodu='" + tirnak(vsk) + "' and device_name='" + System.Net.Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model8 { veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString() });
                 }
@@ -813,7 +813,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sira).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sira)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model8 {veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString()});
                 }
@@ -854,7 +854,7 @@ namespace ws_otomat_uygulama
 
             try
             {
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(sira).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sira)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model19 {veri1=row[0].ToString(), veri2 = row[1].ToString(), veri3 = row[2].ToString(), veri4 = row[3].ToString(), veri5 = row[4].ToString(), veri6 = row[5].ToString(), veri7 = row[6].ToString(), veri8 = row[7].ToString(), veri9 = row[8].ToString(), veri10 = row[9].ToString(), veri11 = row[10].ToString(), veri12 = row[11].ToString(), veri13 = row[12].ToString(), veri14 = row[13].ToString(), veri15 = row[14].ToString(), veri16 = row[15].ToString(), veri17 = row[16].ToString(), veri18 = row[17].ToString(), veri19= row[18].ToString() });
                 }
@@ -902,7 +902,7 @@ namespace ws_otomat_uygulama
 
 
 
-                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(proc_birlesme).Rows)
+                foreach (System.Data.DataRow row in db.GetDataTable_zalvera(Fonksiyon.telefon_kontrollu(dogrulama, vsk, proc_birlesme)).Rows)
                 {
                     vList.Add(new get_ws_sorgu_model8 { veri1 = row[0].ToString(),veri2 = row[1].ToString(),veri3 = row[2].ToString() ,veri4 = row[3].ToString() , veri5 = row[4].ToString() , veri6 = row[5].ToString() , veri7 = row[6].ToString() , veri8 = row[7].ToString()});
                 }

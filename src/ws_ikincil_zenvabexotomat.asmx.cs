@@ -350,7 +350,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model1> get_dict = new List<get_ws_sorgu_model1>();
             get_dict.Clear();
-            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 get_dict.Add(new get_ws_sorgu_model1()
                 {
@@ -378,7 +378,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", TirnakKacis(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", TirnakKacis(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -416,7 +416,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", TirnakKacis(dogrulama));
                 sorgu = sorgu.Replace("{vsk}", TirnakKacis(vsk));
                 sorgu = sorgu.Replace("{p_id}", long.Parse(p_id).ToString());
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -449,7 +449,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -482,7 +482,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -518,7 +518,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -552,7 +552,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -587,7 +587,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{p_id}", p_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -614,7 +614,7 @@ namespace ws_otomat_uygulama
             get_dict.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model2()
                     {
@@ -636,7 +636,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model3> get_dict = new List<get_ws_sorgu_model3>();
             get_dict.Clear();
-            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 get_dict.Add(new get_ws_sorgu_model3()
                 {
@@ -653,7 +653,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model4> get_dict = new List<get_ws_sorgu_model4>();
             get_dict.Clear();
-            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 get_dict.Add(new get_ws_sorgu_model4()
                 {
@@ -671,7 +671,7 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model5> get_dict = new List<get_ws_sorgu_model5>();
             get_dict.Clear();
-            foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'").Rows)
+            foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon where " + alan3 + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "'")).Rows)
             {
                 get_dict.Add(new get_ws_sorgu_model5()
                 {
@@ -692,7 +692,7 @@ namespace ws_otomat_uygulama
             get_dict.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'").Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where " + alan3.Replace("11154125", " PERSONELLER ") + " and ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "'")).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model6()
                     {
@@ -726,7 +726,7 @@ namespace ws_otomat_uygulama
                 sorgu = sorgu.Replace("{dogrulama}", dogrulama);
                 sorgu = sorgu.Replace("{vsk}", vsk);
                 sorgu = sorgu.Replace("{uye_id}", uye_id);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sorgu).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sorgu)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model1()
                     {
@@ -768,7 +768,7 @@ namespace ws_otomat_uygulama
             get_dict.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model7()
                     {
@@ -797,7 +797,7 @@ namespace ws_otomat_uygulama
             get_dict.Clear();
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat("select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ")).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "))).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model8()
                     {
@@ -828,7 +828,7 @@ namespace ws_otomat_uygulama
             string sql = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sql)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model8()
                     {
@@ -863,7 +863,7 @@ namespace ws_otomat_uygulama
             string sql = "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
             try
             {
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sql)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model19()
                     {
@@ -912,7 +912,7 @@ namespace ws_otomat_uygulama
                 string sql = "IF EXISTS(SELECT 1 FROM telefonlar, android_aktif_versiyon, log_yet_cihaz WHERE ph_bilgi = '{dogrulama}' and android_aktif_versiyon.versiyon_kodu = '{vsk}' and device_name = 'sunucu01.example') \r\n\r\nBEGIN\r\n" + alan1 + " UNION " + alan2 + " END";
                 sql = sql.Replace("{dogrulama}", dogrulama);
                 sorgu = sql = sql.Replace("{vsk}", vsk);
-                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(sql).Rows)
+                foreach (DataRow dr in db.GetDataTable_zenvabexotomat(Fonksiyon.telefon_kontrollu(dogrulama, vsk, sql)).Rows)
                 {
                     get_dict.Add(new get_ws_sorgu_model8()
                     {

@@ -81,11 +81,12 @@ public class IkincilTests
     {
         Seed(D);
         Db.Exec(D, "delete from urunler where u_id in (201,202); insert into urunler(u_id,u_adi,u_alis_fiyat) values(201,'i7_su',2.50); insert into urunler(u_id,u_adi,u_alis_fiyat) values(202,'i7_cay',4.00)");
-        (string, string)[] Q(string phone) => [("alan1", "urunler.u_id,u_adi,u_alis_fiyat"), ("alan2", "urunler"), ("alan3", "urunler.u_id in (201,202)"), ("dogrulama", phone), ("vsk", Vsk)];
+        (string, string)[] Q(string phone, string kosul = "urunler.u_id in (201,202)") => [("alan1", "urunler.u_id,u_adi,u_alis_fiyat"), ("alan2", "urunler"), ("alan3", kosul), ("dogrulama", phone), ("vsk", Vsk)];
 
         var rows = Json(await Host.Call(S, "get_ws_sorgu3", Q(Phone))).OrderBy(r => r["veri1"]).ToList();
         Assert.Equal(["201 i7_su 2.50", "202 i7_cay 4.00"], rows.Select(r => $"{r["veri1"]} {r["veri2"]} {r["veri3"]}"));
         Assert.Equal("[]", await Host.Call(S, "get_ws_sorgu3", Q("i7_yok")));
+        Assert.Equal("[]", await Host.Call(S, "get_ws_sorgu3", Q("i7_yok", "urunler.u_id=201 or urunler.u_id=202")));
 
         var joined = Json(await Host.Call(S, "get_ws_birlesmis_sorgu8",
             ("alan1", "select u_id,u_adi,'a','b','c','d','e','f' from urunler where u_id=201"),
