@@ -1488,6 +1488,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
+                baglanti.Close();
                 if (p_id == "")
                 {
                     p_id = "0";
@@ -1566,6 +1567,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
+                baglanti.Close();
                 if (p_id == "")
                 {
                     p_id = "0";
@@ -1675,6 +1677,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception)
             {
+                baglanti.Close();
                 if (p_id == "")
                 {
                     p_id = "0";

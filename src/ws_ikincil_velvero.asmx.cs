@@ -976,6 +976,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
+                baglanti.Close();
                 if (p_id == "")
                 { p_id = "0"; }
 
@@ -1021,6 +1022,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
+                baglanti.Close();
                 if (p_id == "")
                 { p_id = "0"; }
 
@@ -1070,6 +1072,7 @@ namespace ws_otomat_uygulama
             }
             catch (Exception hata)
             {
+                baglanti.Close();
                 if (p_id == "")
                 { p_id = "0"; }
 
