@@ -126,6 +126,7 @@ namespace ws_otomat_uygulama
         {
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string strsql = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string strsql1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id} and vend_pass='{pass}')
@@ -141,7 +142,7 @@ END";
                 strsql1 = strsql1.Replace("{cihaz_id}", dev_id);
                 strsql1 = strsql1.Replace("{pass}", pass);
                 strsql1 = strsql1.Replace("{dev_id}", dev_id);
-                strsql1 = strsql1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strsql1 = strsql1.Replace("{veri}", veri.Replace("/ust", "'"));
                 strsql1 = strsql1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strsql1 = strsql1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strsql1 = strsql1.Replace("/ust", "'");
@@ -155,7 +156,7 @@ END";
                 strsql = strsql.Replace("{cihaz_id}", dev_id);
                 strsql = strsql.Replace("{pass}", pass);
                 strsql = strsql.Replace("{dev_id}", dev_id);
-                strsql = strsql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strsql = strsql.Replace("{veri}", veri.Replace("/ust", "'"));
                 strsql = strsql.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strsql = strsql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strsql = strsql.Replace("/ust", "'");

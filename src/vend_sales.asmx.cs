@@ -176,6 +176,7 @@ end),'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToS
             getirilen.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string sqlsorgu0 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string sqlsorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -194,7 +195,7 @@ END";
                 sqlsorgu = sqlsorgu.Replace("{cihaz_id}", dev_id);
                 sqlsorgu = sqlsorgu.Replace("{pass}", pass);
                 sqlsorgu = sqlsorgu.Replace("{dev_id}", dev_id);
-                sqlsorgu = sqlsorgu.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sqlsorgu = sqlsorgu.Replace("{veri}", veri.Replace("/ust", "'"));
                 sqlsorgu = sqlsorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sqlsorgu = sqlsorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 sqlsorgu = sqlsorgu.Replace("/ust", "'");
@@ -208,7 +209,7 @@ END";
                 sqlsorgu0 = sqlsorgu0.Replace("{cihaz_id}", dev_id);
                 sqlsorgu0 = sqlsorgu0.Replace("{pass}", pass);
                 sqlsorgu0 = sqlsorgu0.Replace("{dev_id}", dev_id);
-                sqlsorgu0 = sqlsorgu0.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust","'"));
+                sqlsorgu0 = sqlsorgu0.Replace("{veri}", veri.Replace("/ust","'"));
                 sqlsorgu0 = sqlsorgu0.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sqlsorgu0 = sqlsorgu0.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 sqlsorgu0 = sqlsorgu0.Replace("/ust", "'");

@@ -206,6 +206,7 @@ END";
 
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				dev_id = SqlNumber(dev_id);
 				pass = SqlText(pass);
 
@@ -227,7 +228,7 @@ END";
 				lsql3 = lsql3.Replace("{cihaz_id}", dev_id);
 				lsql3 = lsql3.Replace("{pass}", pass);
 				lsql3 = lsql3.Replace("{dev_id}", dev_id);
-				lsql3 = lsql3.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust","'"));
+				lsql3 = lsql3.Replace("{veri}", veri.Replace("/ust","'"));
 				lsql3 = lsql3.Replace("{c1}","(convert(decimal(18, 2), ");
 				lsql3 = lsql3.Replace("{c2}",") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
 				lsql3 = lsql3.Replace("/ust", "'");
@@ -248,7 +249,7 @@ END";
 				lsql = lsql.Replace("{cihaz_id}", dev_id);
 				lsql = lsql.Replace("{pass}", pass);
 				lsql = lsql.Replace("{dev_id}", dev_id);
-				lsql = lsql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql = lsql.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql = lsql.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql = lsql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
 				lsql = lsql.Replace("/ust", "'");
@@ -287,6 +288,7 @@ END";
 
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				mac_adres = SqlText(mac_adres);
 				dev_id = SqlNumber(dev_id);
 				pass = SqlText(pass);
@@ -338,7 +340,7 @@ END";
 				lsql3 = lsql3.Replace("{cihaz_id}", dev_id);
 				lsql3 = lsql3.Replace("{pass}", pass);
 				lsql3 = lsql3.Replace("{dev_id}", dev_id);
-				lsql3 = lsql3.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql3 = lsql3.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql3 = lsql3.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql3 = lsql3.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql3 = lsql3.Replace("/ust", "'");
@@ -354,7 +356,7 @@ END";
 				lsql = lsql.Replace("{cihaz_id}", dev_id);
 				lsql = lsql.Replace("{pass}", pass);
 				lsql = lsql.Replace("{dev_id}", dev_id);
-				lsql = lsql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql = lsql.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql = lsql.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql = lsql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql = lsql.Replace("/ust", "'");
@@ -427,6 +429,7 @@ END";
 
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				mac_adres = SqlText(mac_adres);
 				dev_id = SqlNumber(dev_id);
 				pass = SqlText(pass);
@@ -475,7 +478,7 @@ END";
 				lsql3 = lsql3.Replace("{cihaz_id}", dev_id);
 				lsql3 = lsql3.Replace("{pass}", pass);
 				lsql3 = lsql3.Replace("{dev_id}", dev_id);
-				lsql3 = lsql3.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql3 = lsql3.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql3 = lsql3.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql3 = lsql3.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql3 = lsql3.Replace("/ust", "'");
@@ -491,7 +494,7 @@ END";
 				lsql = lsql.Replace("{cihaz_id}", dev_id);
 				lsql = lsql.Replace("{pass}", pass);
 				lsql = lsql.Replace("{dev_id}", dev_id);
-				lsql = lsql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql = lsql.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql = lsql.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql = lsql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql = lsql.Replace("/ust", "'");
@@ -526,6 +529,7 @@ END";
 
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				mac_adres = SqlText(mac_adres);
 				dev_id = SqlNumber(dev_id);
 				pass = SqlText(pass);
@@ -580,7 +584,7 @@ END";
 				lsql3 = lsql3.Replace("{cihaz_id}", dev_id);
 				lsql3 = lsql3.Replace("{pass}", pass);
 				lsql3 = lsql3.Replace("{dev_id}", dev_id);
-				lsql3 = lsql3.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql3 = lsql3.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql3 = lsql3.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql3 = lsql3.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql3 = lsql3.Replace("/ust", "'");
@@ -596,7 +600,7 @@ END";
 				lsql = lsql.Replace("{cihaz_id}", dev_id);
 				lsql = lsql.Replace("{pass}", pass);
 				lsql = lsql.Replace("{dev_id}", dev_id);
-				lsql = lsql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				lsql = lsql.Replace("{veri}", veri.Replace("/ust", "'"));
 				lsql = lsql.Replace("{c1}", "(convert(decimal(18, 2), ");
 				lsql = lsql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				lsql = lsql.Replace("/ust", "'");

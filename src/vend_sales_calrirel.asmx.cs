@@ -181,6 +181,7 @@ values('" + dev_id + "'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id 
             sorgula.Clear();
             try
             {
+veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
@@ -201,7 +202,7 @@ END";
                 query = query.Replace("{cihaz_id}", dev_id);
                 query = query.Replace("{pass}", pass);
                 query = query.Replace("{dev_id}", dev_id);
-                query = query.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust","'"));
+                query = query.Replace("{veri}", veri.Replace("/ust","'"));
                 query = query.Replace("{c1}", "(convert(decimal(18, 2), ");
                 query = query.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 query = query.Replace("/ust", "'");
@@ -218,7 +219,7 @@ END";
                 query1 = query1.Replace("{cihaz_id}", dev_id);
                 query1 = query1.Replace("{pass}", pass);
                 query1 = query1.Replace("{dev_id}", dev_id);
-                query1 = query1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                query1 = query1.Replace("{veri}", veri.Replace("/ust", "'"));
                 query1 = query1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 query1 = query1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 query1 = query1.Replace("/ust", "'");
@@ -255,6 +256,7 @@ END";
             sorgula.Clear();
             try
             {
+veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query = @"select 'OK'";
@@ -262,7 +264,7 @@ END";
                 query = query.Replace("{cihaz_id}", dev_id);
                 query = query.Replace("{pass}", pass);
                 query = query.Replace("{dev_id}", dev_id);
-                query = query.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                query = query.Replace("{veri}", veri.Replace("/ust", "'"));
                 query = query.Replace("{c1}", "(convert(decimal(18, 2), ");
                 query = query.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 query = query.Replace("/ust", "'");
@@ -298,6 +300,7 @@ END";
             sorgula.Clear();
             try
             {
+veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
@@ -318,7 +321,7 @@ END";
                 query = query.Replace("{cihaz_id}", dev_id);
                 query = query.Replace("{pass}", pass);
                 query = query.Replace("{dev_id}", dev_id);
-                query = query.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                query = query.Replace("{veri}", veri.Replace("/ust", "'"));
                 query = query.Replace("{c1}", "(convert(decimal(18, 2), ");
                 query = query.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 query = query.Replace("/ust", "'");
@@ -335,7 +338,7 @@ END";
                 query1 = query1.Replace("{cihaz_id}", dev_id);
                 query1 = query1.Replace("{pass}", pass);
                 query1 = query1.Replace("{dev_id}", dev_id);
-                query1 = query1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                query1 = query1.Replace("{veri}", veri.Replace("/ust", "'"));
                 query1 = query1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 query1 = query1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 query1 = query1.Replace("/ust", "'");

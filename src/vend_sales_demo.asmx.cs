@@ -176,6 +176,7 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string sql1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string sql =
@@ -194,7 +195,7 @@ namespace ws_otomat_uygulama
                 sql = sql.Replace("{cihaz_id}", dev_id);
                 sql = sql.Replace("{pass}", pass);
                 sql = sql.Replace("{dev_id}", dev_id);
-                sql = sql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sql = sql.Replace("{veri}", veri.Replace("/ust", "'"));
                 sql = sql.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sql = sql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 sql = sql.Replace("/ust", "'");
@@ -209,7 +210,7 @@ namespace ws_otomat_uygulama
                 sql1 = sql1.Replace("{cihaz_id}", dev_id);
                 sql1 = sql1.Replace("{pass}", pass);
                 sql1 = sql1.Replace("{dev_id}", dev_id);
-                sql1 = sql1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sql1 = sql1.Replace("{veri}", veri.Replace("/ust", "'"));
                 sql1 = sql1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sql1 = sql1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 sql1 = sql1.Replace("/ust", "'");
@@ -241,6 +242,7 @@ namespace ws_otomat_uygulama
             liste_ws_getSorgu.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string sql1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 
                 string sql =
@@ -259,7 +261,7 @@ namespace ws_otomat_uygulama
                 sql = sql.Replace("{cihaz_id}", dev_id);
                 sql = sql.Replace("{pass}", pass);
                 sql = sql.Replace("{dev_id}", dev_id);
-                sql = sql.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sql = sql.Replace("{veri}", veri.Replace("/ust", "'"));
                 sql = sql.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sql = sql.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 sql = sql.Replace("/ust", "'");
@@ -274,7 +276,7 @@ namespace ws_otomat_uygulama
                 sql1 = sql1.Replace("{cihaz_id}", dev_id);
                 sql1 = sql1.Replace("{pass}", pass);
                 sql1 = sql1.Replace("{dev_id}", dev_id);
-                sql1 = sql1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sql1 = sql1.Replace("{veri}", veri.Replace("/ust", "'"));
                 sql1 = sql1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 sql1 = sql1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 sql1 = sql1.Replace("/ust", "'");

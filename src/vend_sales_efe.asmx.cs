@@ -156,6 +156,7 @@ END");
             list.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string strCommands = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string strCommands1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -172,7 +173,7 @@ END";
                 strCommands1 = strCommands1.Replace("{cihaz_id}", dev_id);
                 strCommands1 = strCommands1.Replace("{pass}", pass);
                 strCommands1 = strCommands1.Replace("{dev_id}", dev_id);
-                strCommands1 = strCommands1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strCommands1 = strCommands1.Replace("{veri}", veri.Replace("/ust", "'"));
                 strCommands1 = strCommands1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strCommands1 = strCommands1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strCommands1 = strCommands1.Replace("/ust", "'");
@@ -186,7 +187,7 @@ END";
                 strCommands = strCommands.Replace("{cihaz_id}", dev_id);
                 strCommands = strCommands.Replace("{pass}", pass);
                 strCommands = strCommands.Replace("{dev_id}", dev_id);
-                strCommands = strCommands.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strCommands = strCommands.Replace("{veri}", veri.Replace("/ust", "'"));
                 strCommands = strCommands.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strCommands = strCommands.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strCommands = strCommands.Replace("/ust", "'");
@@ -459,6 +460,7 @@ SELECT 'HATA' END");
             list.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string strCommands = "";
                 string strCommands1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -475,7 +477,7 @@ END";
                 strCommands1 = strCommands1.Replace("{cihaz_id}", dev_id);
                 strCommands1 = strCommands1.Replace("{pass}", pass);
                 strCommands1 = strCommands1.Replace("{dev_id}", dev_id);
-                strCommands1 = strCommands1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strCommands1 = strCommands1.Replace("{veri}", veri.Replace("/ust", "'"));
                 strCommands1 = strCommands1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strCommands1 = strCommands1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 strCommands1 = strCommands1.Replace("/ust", "'");

@@ -125,6 +125,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            veri = Fonksiyon.satis_verisi(veri);
             string CmdString = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
             string CmdString2 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\n"+
                                 "BEGIN\r\n"+
@@ -141,7 +142,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString2 = CmdString2.Replace("{pass}", pass);
             CmdString2 = CmdString2.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString2 = CmdString2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+            CmdString2 = CmdString2.Replace("{veri}", veri.Replace("/ust", "'"));
             CmdString2 = CmdString2.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString2 = CmdString2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
             CmdString2 = CmdString2.Replace("/ust", "'");
@@ -156,7 +157,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString = CmdString.Replace("{pass}", pass);
             CmdString = CmdString.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString = CmdString.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+            CmdString = CmdString.Replace("{veri}", veri.Replace("/ust", "'"));
             CmdString = CmdString.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString = CmdString.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
             CmdString = CmdString.Replace("/ust", "'");
@@ -185,13 +186,14 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            veri = Fonksiyon.satis_verisi(veri);
             string CmdString = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
             string CmdString2 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
             CmdString2 = CmdString2.Replace("{cihaz_id}", dev_id);
             CmdString2 = CmdString2.Replace("{pass}", pass);
             CmdString2 = CmdString2.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString2 = CmdString2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+            CmdString2 = CmdString2.Replace("{veri}", veri.Replace("/ust", "'"));
             CmdString2 = CmdString2.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString2 = CmdString2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
             CmdString2 = CmdString2.Replace("/ust", "'");
@@ -207,7 +209,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
             CmdString = CmdString.Replace("{pass}", pass);
             CmdString = CmdString.Replace("{dev_id}", dev_id);
             //ustu ' simgesiymiş bunu .start() ile gönderemiyoruz, replace ile değiştiriyoruz tekrar aşağıda
-            CmdString = CmdString.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+            CmdString = CmdString.Replace("{veri}", veri.Replace("/ust", "'"));
             CmdString = CmdString.Replace("{c1}", "(convert(decimal(18, 2), ");
             CmdString = CmdString.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
             CmdString = CmdString.Replace("/ust", "'");

@@ -148,6 +148,7 @@ values('" + dev_id + "'," + sales_id + @",0,0,(case when ISNULL((select c_tip_id
             details.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string queryy = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string queryy2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -164,7 +165,7 @@ END";
                 queryy2 = queryy2.Replace("{cihaz_id}", dev_id);
                 queryy2 = queryy2.Replace("{pass}", pass);
                 queryy2 = queryy2.Replace("{dev_id}", dev_id);
-                queryy2 = queryy2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust","'"));
+                queryy2 = queryy2.Replace("{veri}", veri.Replace("/ust","'"));
                 queryy2 = queryy2.Replace("{c1}", "(convert(decimal(18, 2), ");
                 queryy2 = queryy2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 queryy2 = queryy2.Replace("/ust", "'");
@@ -178,7 +179,7 @@ END";
                 queryy = queryy.Replace("{cihaz_id}", dev_id);
                 queryy = queryy.Replace("{pass}", pass);
                 queryy = queryy.Replace("{dev_id}", dev_id);
-                queryy = queryy.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                queryy = queryy.Replace("{veri}", veri.Replace("/ust", "'"));
                 queryy = queryy.Replace("{c1}", "(convert(decimal(18, 2), ");
                 queryy = queryy.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 queryy = queryy.Replace("/ust", "'");
@@ -204,6 +205,7 @@ END";
             details.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string queryy2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 
@@ -218,7 +220,7 @@ END";
                 queryy2 = queryy2.Replace("{cihaz_id}", dev_id);
                 queryy2 = queryy2.Replace("{pass}", pass);
                 queryy2 = queryy2.Replace("{dev_id}", dev_id);
-                queryy2 = queryy2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                queryy2 = queryy2.Replace("{veri}", veri.Replace("/ust", "'"));
                 queryy2 = queryy2.Replace("{c1}", "(convert(decimal(18, 2), ");
                 queryy2 = queryy2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 queryy2 = queryy2.Replace("/ust", "'");

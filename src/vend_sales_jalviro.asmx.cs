@@ -144,19 +144,20 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string strQuery1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\nselect 'BHATA'\r\nEND";
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
                 strQuery = strQuery.Replace("{dev_id}", dev_id);
-                strQuery = strQuery.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strQuery = strQuery.Replace("{veri}", veri.Replace("/ust", "'"));
                 strQuery = strQuery.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery = strQuery.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strQuery = strQuery.Replace("/ust", "'");
                 strQuery1 = strQuery1.Replace("{cihaz_id}", dev_id);
                 strQuery1 = strQuery1.Replace("{pass}", pass);
                 strQuery1 = strQuery1.Replace("{dev_id}", dev_id);
-                strQuery1 = strQuery1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strQuery1 = strQuery1.Replace("{veri}", veri.Replace("/ust", "'"));
                 strQuery1 = strQuery1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery1 = strQuery1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strQuery1 = strQuery1.Replace("/ust", "'");
@@ -191,12 +192,13 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string strQuery1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\ndelete from otomat_satis where satis_id in (\r\nSelect MAX(satis_id) as ID\r\nFrom otomat_satis where kart_id!=0\r\nGroup By oto_id,kart_id,tarih,saat,sira Having Count (oto_id) > 1\r\n)\r\n\r\nupdate otomat_satis set sat_u_fiyat=0.45 where  oto_id in (select cihaz_id from cihazlar where c_tip_id=1) and sat_u_fiyat=0.50\r\n\r\nUPDATE uyeler \r\nSET bakiye = bakiye-Osatis.sat_u_fiyat, \r\n    puan = puan+Osatis.sat_u_fiyat\r\nFROM (\r\n    SELECT sum(sat_u_fiyat) as sat_u_fiyat,kart_id\r\n    FROM otomat_satis where kart_id!=0 and satis_tipi=0 group by kart_id) AS Osatis\r\nWHERE \r\n    uyeler.uye_id= Osatis.kart_id\r\n\r\n\tupdate otomat_satis set satis_tipi=1 where kart_id!=0 and satis_tipi=0\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
                 strQuery = strQuery.Replace("{cihaz_id}", dev_id);
                 strQuery = strQuery.Replace("{pass}", pass);
                 strQuery = strQuery.Replace("{dev_id}", dev_id);
-                strQuery = strQuery.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                strQuery = strQuery.Replace("{veri}", veri.Replace("/ust", "'"));
                 strQuery = strQuery.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strQuery = strQuery.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 strQuery = strQuery.Replace("/ust", "'");

@@ -176,6 +176,7 @@ END";
 
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 var q_qcr = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
 
@@ -194,7 +195,7 @@ END";
                 q_qcr1 = q_qcr1.Replace("{cihaz_id}", dev_id);
                 q_qcr1 = q_qcr1.Replace("{pass}", pass);
                 q_qcr1 = q_qcr1.Replace("{dev_id}", dev_id);
-                q_qcr1 = q_qcr1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                q_qcr1 = q_qcr1.Replace("{veri}", veri.Replace("/ust", "'"));
                 q_qcr1 = q_qcr1.Replace("{c1}", @"(convert(decimal(18, 2), ");
                 q_qcr1 = q_qcr1.Replace("{c2}", @") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 q_qcr1 = q_qcr1.Replace("/ust", "'");
@@ -210,7 +211,7 @@ END";
                 q_qcr = q_qcr.Replace("{cihaz_id}", dev_id);
                 q_qcr = q_qcr.Replace("{pass}", pass);
                 q_qcr = q_qcr.Replace("{dev_id}", dev_id);
-                q_qcr = q_qcr.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                q_qcr = q_qcr.Replace("{veri}", veri.Replace("/ust", "'"));
                 q_qcr = q_qcr.Replace("{c1}", @"(convert(decimal(18, 2), ");
                 q_qcr = q_qcr.Replace("{c2}", @") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 q_qcr = q_qcr.Replace("/ust", "'");
@@ -256,6 +257,7 @@ END";
 
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 var q_qcr = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 
 
@@ -286,7 +288,7 @@ END";
                 q_qcr1 = q_qcr1.Replace("{cihaz_id}", dev_id);
                 q_qcr1 = q_qcr1.Replace("{pass}", pass);
                 q_qcr1 = q_qcr1.Replace("{dev_id}", dev_id);
-                q_qcr1 = q_qcr1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                q_qcr1 = q_qcr1.Replace("{veri}", veri.Replace("/ust", "'"));
                 q_qcr1 = q_qcr1.Replace("{c1}", @"(convert(decimal(18, 2), ");
                 q_qcr1 = q_qcr1.Replace("{c2}", @") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 q_qcr1 = q_qcr1.Replace("/ust", "'");
@@ -302,7 +304,7 @@ END";
                 q_qcr = q_qcr.Replace("{cihaz_id}", dev_id);
                 q_qcr = q_qcr.Replace("{pass}", pass);
                 q_qcr = q_qcr.Replace("{dev_id}", dev_id);
-                q_qcr = q_qcr.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                q_qcr = q_qcr.Replace("{veri}", veri.Replace("/ust", "'"));
                 q_qcr = q_qcr.Replace("{c1}", @"(convert(decimal(18, 2), ");
                 q_qcr = q_qcr.Replace("{c2}", @") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 q_qcr = q_qcr.Replace("/ust", "'");

@@ -164,6 +164,7 @@ END";
             ws_lsit.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string qry = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string qry2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -181,7 +182,7 @@ END";
                 qry2 = qry2.Replace("{cihaz_id}", dev_id);
                 qry2 = qry2.Replace("{pass}", pass);
                 qry2 = qry2.Replace("{dev_id}", dev_id);
-                qry2 = qry2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                qry2 = qry2.Replace("{veri}", veri.Replace("/ust", "'"));
                 qry2 = qry2.Replace("{c1}", "(convert(decimal(18, 2), ");
                 qry2 = qry2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 qry2 = qry2.Replace("/ust", "'");
@@ -194,7 +195,7 @@ END";
                 qry = qry.Replace("{cihaz_id}", dev_id);
                 qry = qry.Replace("{pass}", pass);
                 qry = qry.Replace("{dev_id}", dev_id);
-                qry = qry.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                qry = qry.Replace("{veri}", veri.Replace("/ust", "'"));
                 qry = qry.Replace("{c1}", "(convert(decimal(18, 2), ");
                 qry = qry.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 qry = qry.Replace("/ust", "'");
@@ -257,12 +258,13 @@ END";
             ws_lsit.Clear();
             try
             {
+				veri = Fonksiyon.satis_verisi(veri);
 				string qry2 = @"select 'OK'";
 
                  qry2 = qry2.Replace("{cihaz_id}", dev_id);
                 qry2 = qry2.Replace("{pass}", pass);
                 qry2 = qry2.Replace("{dev_id}", dev_id);
-                qry2 = qry2.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                qry2 = qry2.Replace("{veri}", veri.Replace("/ust", "'"));
                 qry2 = qry2.Replace("{c1}", "(convert(decimal(18, 2), ");
                 qry2 = qry2.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 qry2 = qry2.Replace("/ust", "'");

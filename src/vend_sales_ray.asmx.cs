@@ -155,6 +155,7 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -174,7 +175,7 @@ END";
 				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
 				sorgu = sorgu.Replace("{pass}", pass);
 				sorgu = sorgu.Replace("{dev_id}", dev_id);
-				sorgu = sorgu.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				sorgu = sorgu.Replace("{veri}", veri.Replace("/ust", "'"));
 				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
 				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
 				sorgu = sorgu.Replace("/ust", "'");
@@ -189,7 +190,7 @@ END";
 				sorgu1 = sorgu1.Replace("{cihaz_id}", dev_id);
 				sorgu1 = sorgu1.Replace("{pass}", pass);
 				sorgu1 = sorgu1.Replace("{dev_id}", dev_id);
-				sorgu1 = sorgu1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				sorgu1 = sorgu1.Replace("{veri}", veri.Replace("/ust", "'"));
 				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
 				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
 				sorgu1 = sorgu1.Replace("/ust", "'");
@@ -222,6 +223,7 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -240,7 +242,7 @@ END";
 				sorgu = sorgu.Replace("{cihaz_id}", dev_id);
 				sorgu = sorgu.Replace("{pass}", pass);
 				sorgu = sorgu.Replace("{dev_id}", dev_id);
-				sorgu = sorgu.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				sorgu = sorgu.Replace("{veri}", veri.Replace("/ust", "'"));
 				sorgu = sorgu.Replace("{c1}", "(convert(decimal(18, 2), ");
 				sorgu = sorgu.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				sorgu = sorgu.Replace("/ust", "'");
@@ -255,7 +257,7 @@ END";
 				sorgu1 = sorgu1.Replace("{cihaz_id}", dev_id);
 				sorgu1 = sorgu1.Replace("{pass}", pass);
 				sorgu1 = sorgu1.Replace("{dev_id}", dev_id);
-				sorgu1 = sorgu1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				sorgu1 = sorgu1.Replace("{veri}", veri.Replace("/ust", "'"));
 				sorgu1 = sorgu1.Replace("{c1}", "(convert(decimal(18, 2), ");
 				sorgu1 = sorgu1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				sorgu1 = sorgu1.Replace("/ust", "'");

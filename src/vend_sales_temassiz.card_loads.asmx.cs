@@ -455,6 +455,7 @@ SELECT 'HATA' END";
             getdata.Clear();
             try
             {
+                veri = Fonksiyon.satis_verisi(veri);
                 string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 
@@ -472,7 +473,7 @@ END";
                 sorgu = sorgu.Replace("{cihaz_id}", Sayi(dev_id));
                 sorgu = sorgu.Replace("{pass}", pass);
                 sorgu = sorgu.Replace("{dev_id}", dev_id);
-                sorgu = sorgu.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+                sorgu = sorgu.Replace("{veri}", veri.Replace("/ust", "'"));
                 sorgu = sorgu.Replace("{c1}", @"(convert(decimal(18, 2), ");
                 sorgu = sorgu.Replace("{c2}", @") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
                 sorgu = sorgu.Replace("/ust", "'");

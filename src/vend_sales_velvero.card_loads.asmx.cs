@@ -217,11 +217,12 @@ namespace ws_otomat_uygulama
 			string str;
 			try
 			{
+				veri = Fonksiyon.satis_verisi(veri);
 				string str1 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\n\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,kart_no,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace',convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108),'{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
 				str1 = str1.Replace("{cihaz_id}", Number(dev_id));
 				str1 = str1.Replace("{pass}", pass);
 				str1 = str1.Replace("{dev_id}", Number(dev_id));
-				str1 = str1.Replace("{veri}", Fonksiyon.satis_verisi(veri).Replace("/ust", "'"));
+				str1 = str1.Replace("{veri}", veri.Replace("/ust", "'"));
 				str1 = str1.Replace("{c1}", "(convert(decimal(18, 2), ");
 				str1 = str1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust,/ust{mac_adres}/ust");
 				str1 = str1.Replace("/ust", "'");
