@@ -181,7 +181,7 @@ values('" + dev_id + "'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id 
             sorgula.Clear();
             try
             {
-veri = Fonksiyon.satis_verisi(veri);
+                veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
@@ -256,7 +256,7 @@ END";
             sorgula.Clear();
             try
             {
-veri = Fonksiyon.satis_verisi(veri);
+                veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query = @"select 'OK'";
@@ -300,7 +300,7 @@ veri = Fonksiyon.satis_verisi(veri);
             sorgula.Clear();
             try
             {
-veri = Fonksiyon.satis_verisi(veri);
+                veri = Fonksiyon.satis_verisi(veri);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
