@@ -57,10 +57,10 @@ namespace ws_otomat_uygulama
         }
 
         [WebMethod]
-        public string productSelection_auto() {
+        public string productSelection_auto(string apiKey) {
 
+            if (apiKey != "YOUR_API_KEY") { return "badSession"; }
             string devID = "1020";
-            string apiKey = "YOUR_API_KEY";
             Random rnd = new Random();
 
             int artir = 1;

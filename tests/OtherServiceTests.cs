@@ -37,6 +37,7 @@ public class OtherServiceTests
         Assert.Equal("ÜRÜN VERİLMEDİ", await notGiven);
         Assert.Equal(["0", "0"], Db.Rows(Projet, "select satis_durum from telemetri_ayar where cihaz_id in (500,501)").Select(r => r[0]));
         Assert.Equal("badSession", await Select("12", "500", "o9_key"));
+        Assert.Equal("badSession", await Host.Call("remoteService", "productSelection_auto", ("apiKey", "o9_key")));
         Assert.Equal("devID_err", await Select("12", "o9_dev"));
     }
 
