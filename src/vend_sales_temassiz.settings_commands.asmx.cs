@@ -132,8 +132,8 @@ select
 '0{16}'+
 'vend_sales_temassiz.asmx{17}'+
 '0'+'{18}'+
-'{devToken}'+'{19}'+
-'{authToken}'
+'HATA'+'{19}'+
+'HATA'
 ),'{vsk}')
 
 select
@@ -155,8 +155,8 @@ select
 '0{16}'+
 'vend_sales_temassiz.asmx{17}'+
 '0'+'{18}'+
-'{devToken}'+'{19}'+
-'{authToken}'
+'HATA'+'{19}'+
+'HATA'
 
 
 END";

@@ -366,8 +366,8 @@ select
 '0{16}'+
 'vend_sales_velvero.asmx{17}'+
 '0'+'{18}'+
-'{devToken}'+'{19}'+
-'{authToken}'
+'HATA'+'{19}'+
+'HATA'
 ),'{vsk}')
 
 select
@@ -389,8 +389,8 @@ select
 '0{16}'+
 'vend_sales_velvero.asmx{17}'+
 '0'+'{18}'+
-'{devToken}'+'{19}'+
-'{authToken}'
+'HATA'+'{19}'+
+'HATA'
 
 
 END";
