@@ -127,6 +127,8 @@ namespace ws_otomat_uygulama
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                dev_id = Sayi(dev_id);
+                pass = Tirnak(pass);
                 string strsql = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string strsql1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id} and vend_pass='{pass}')
@@ -140,12 +142,12 @@ insert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_s
 select 'BHATA'
 END";
                 strsql1 = strsql1.Replace("{cihaz_id}", dev_id);
-                strsql1 = strsql1.Replace("{pass}", pass);
                 strsql1 = strsql1.Replace("{dev_id}", dev_id);
                 strsql1 = strsql1.Replace("{veri}", veri.Replace("/ust", "'"));
                 strsql1 = strsql1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strsql1 = strsql1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");
                 strsql1 = strsql1.Replace("/ust", "'");
+                strsql1 = strsql1.Replace("{pass}", pass);
                 strsql1 = strsql1.Replace("{veri1}", veri);
                 strsql1 = strsql1.Replace("{c1}", "(convert(decimal(18, 2), ");
                 strsql1 = strsql1.Replace("{c2}", ") / 100),0,/ust{ip_adres}/ust,/ust{kay_tarih}/ust,/ust{kay_saat}/ust");

@@ -177,6 +177,7 @@ end),'" + HttpContext.Current.Request.UserHostAddress + "','" + DateTime.Now.ToS
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                dev_id = Sayi(dev_id);
                 string sqlsorgu0 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string sqlsorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})

@@ -182,6 +182,7 @@ values('" + dev_id + "'," + sales_id + ",0,0,(case when ISNULL((select c_tip_id 
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                dev_id = Sayi(dev_id);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
@@ -301,6 +302,8 @@ END";
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
 
 
                 string query1 = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
@@ -654,6 +657,8 @@ END";
             sorgula.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                mac = Tirnak(mac);
                 string query = @"IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 
@@ -866,6 +871,8 @@ END";
             sorgula.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string query = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
 select top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc
@@ -897,6 +904,9 @@ END";
             sorgula.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
                 string query = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN
 update telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)

@@ -177,6 +177,7 @@ namespace ws_otomat_uygulama
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                dev_id = Sayi(dev_id);
                 string sql1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
                 string sql =
@@ -243,6 +244,8 @@ namespace ws_otomat_uygulama
             try
             {
                 veri = Fonksiyon.satis_verisi(veri);
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
                 string sql1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 
                 string sql =

@@ -156,6 +156,7 @@ END");
             list.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string strCommands = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string strCommands1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -214,6 +215,8 @@ END";
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 string strCommands = "";
                 strCommands = (@"declare @cihazid nvarchar(20)
 declare @kartno nvarchar(20)
@@ -254,6 +257,8 @@ end");
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 string strCommands = "";
                 strCommands = (@"declare @cihazid nvarchar(20)
 declare @kartno nvarchar(20)
@@ -294,6 +299,8 @@ end");
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 string strCommands = "";
                 strCommands = (@"declare @cihazid nvarchar(20)
 declare @kartno nvarchar(20)
@@ -334,6 +341,8 @@ end");
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 if (kartid.Substring(0, 1) == "0") { kartid = kartid.Substring(1, kartid.Length - 1); }
                 if (kartid.Substring(0, 1) == "0") { kartid = kartid.Substring(1, kartid.Length - 1); }
                 if (kartid.Substring(0, 1) == "0") { kartid = kartid.Substring(1, kartid.Length - 1); }
@@ -377,6 +386,7 @@ end");
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
                 string strCommands = "";
                 strCommands = (@"IF EXISTS(select 1 from uyeler where cardhex like '{kartid}')
 BEGIN
@@ -402,6 +412,7 @@ SELECT 'HATA' END");
             list.Clear();
             try
             {
+                kartid = Tirnak(kartid);
                 string strCommands = "";
                 strCommands = (@"IF EXISTS(select 1 from uyeler where cardhex like '{kartid}')
 BEGIN
@@ -460,6 +471,8 @@ SELECT 'HATA' END");
             list.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string strCommands = "";
                 string strCommands1 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -504,6 +517,10 @@ END";
             list.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
                 string strCommands = (@"IF EXISTS(select 1 from telemetri_durum where cihaz_id={cihaz_id} and mac_adres='{mac_adres}')
 BEGIN
 SELECT komut from telemetri_durum where cihaz_id={cihaz_id} and mac_adres='{mac_adres}'
@@ -1163,6 +1180,8 @@ END");
             list.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string strCommands = "";
                 strCommands = (@"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
@@ -1192,6 +1211,9 @@ END");
             list.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
                 string strCommands = "";
                 strCommands = (@"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN

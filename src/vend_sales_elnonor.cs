@@ -125,6 +125,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            dev_id = Sayi(dev_id);
             veri = Fonksiyon.satis_verisi(veri);
             string CmdString = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
             string CmdString2 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\n"+
@@ -186,6 +187,8 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac_adres = Tirnak(mac_adres);
+            dev_id = Sayi(dev_id);
             veri = Fonksiyon.satis_verisi(veri);
             string CmdString = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
             string CmdString2 = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
@@ -474,6 +477,8 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
             string CmdString = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)\r\nBEGIN\r\nselect top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc\r\nupdate telemetri_komut set durum=1,tam_tarih='port' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and durum=0 and komut!='2' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
             CmdString = CmdString.Replace("{mac}", mac);
             CmdString = CmdString.Replace("{pass}", pass);
@@ -494,6 +499,9 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            mac = Tirnak(mac);
+            pass = Tirnak(pass);
+            reply = Tirnak(reply);
             string CmdString = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
             CmdString = CmdString.Replace("{reply}", reply);
             CmdString = CmdString.Replace("{mac}", mac);
@@ -732,6 +740,7 @@ public class vend_sales_elnonor : System.Web.Services.WebService
         lst.Clear();
         try
         {
+            kartid = Tirnak(kartid);
             string CmdString = "IF EXISTS(select 1 from uyeler where kartid='{kartid}')\r\nBEGIN\r\n\r\n\r\ninsert into log_kart_sorgu values('{kartid}','{tarih}','{saat}',1)\r\n\r\nSELECT CONVERT(NVARCHAR(20),convert(decimal(18,0),bakiye*100))+','+CONVERT(NVARCHAR(20),yetki_id)+','+ISNULL(convert(nvarchar(20),uye_id),'0')+','+ISNULL(convert(nvarchar(20),uye_email),'0') from uyeler where kartid='{kartid}'\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into log_kart_sorgu values('{kartid}','{tarih}','{saat}',0)\r\nSELECT 'HATA' END";
             CmdString = CmdString.Replace("{kartid}", kartid);
             CmdString = CmdString.Replace("{tarih}", System.DateTime.Now.ToString("dd.MM.yyyy"));

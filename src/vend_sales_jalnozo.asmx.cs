@@ -148,6 +148,7 @@ values('" + dev_id + "'," + sales_id + @",0,0,(case when ISNULL((select c_tip_id
             details.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string queryy = @"insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string queryy2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -205,6 +206,8 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string queryy2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -298,6 +301,15 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string queryy = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
@@ -344,6 +356,10 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
                 string queryy = @"";
                 if (mac_adres == "2C:F4:32:3C:C2:C8" || mac_adres == "3C:61:05:E4:62:3B" || mac_adres == "3C:61:05:E4:D1:71" || mac_adres == "3C:61:05:E4:DA:53" || mac_adres == "58:BF:25:DB:08:54" || mac_adres == "84:CC:A8:B1:5E:85" || mac_adres == "84:CC:A8:B1:77:9F" || mac_adres == "DC:4F:22:7E:3B:08" || mac_adres == "E8:DB:84:A4:4F:3B" || mac_adres == "E8:DB:84:E5:FF:28" || mac_adres == "E8:DB:84:E6:01:27" || mac_adres == "E8:DB:84:E6:02:0B")
                 {
@@ -402,6 +418,15 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Tirnak(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Tirnak(sira);
+                tl = Sayi(tl);
                 string queryy = @"
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},0,'{tarih}','{saat}','{sira}',{tl},0,'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')
 update uyeler set bakiye=bakiye-{tl} where uye_id={cardId}";
@@ -435,6 +460,16 @@ update uyeler set bakiye=bakiye-{tl} where uye_id={cardId}";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
+                yukle = Sayi(yukle);
                 string queryy;
                 if (yukle != "0.00")
                 {
@@ -488,6 +523,16 @@ update uyeler set bakiye=bakiye-{tl} where uye_id={cardId}";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
+                yukle = Sayi(yukle);
                 string queryy;
                 if (yukle != "0")
                 {
@@ -558,6 +603,15 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string queryy = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},0,'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')
@@ -771,6 +825,8 @@ END";
             details.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string queryy = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
 select top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc
@@ -798,6 +854,9 @@ END";
             details.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
                 string queryy = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN
 update telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)
@@ -1211,6 +1270,11 @@ END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                mdbdurum = Tirnak(mdbdurum);
                 string queryy = @"";
                 //MDB
                 if (mac_adres == "BC:DD:C2:B5:3A:F3" || mac_adres == "C8:C9:A3:69:E8:AE" || mac_adres == "EC:FA:BC:63:28:CB" || mac_adres == "34:AB:95:24:89:DF" || mac_adres == "C8:C9:A3:69:CB:F4" || mac_adres == "E8:DB:84:E5:CA:EC" || mac_adres == "C8:C9:A3:64:9B:BC" || mac_adres == "34:94:54:61:F2:9F" || mac_adres == "C8:C9:A3:69:E5:46" || mac_adres == "C8:C9:A3:69:CD:6F" || mac_adres == "C8:C9:A3:69:C7:9D" || mac_adres == "58:BF:25:DA:C0:28" || mac_adres == "EC:FA:BC:63:25:78" || mac_adres == "C8:C9:A3:64:9E:F7" || mac_adres == "2C:F4:32:3C:BF:32" || mac_adres == "34:94:54:61:F5:70" || mac_adres == "EC:FA:BC:63:27:A1" || mac_adres == "2C:F4:32:3C:C3:F9" || mac_adres == "DC:4F:22:7E:40:F3" || mac_adres == "E8:DB:84:E5:CA:4F" || mac_adres == "2C:F4:32:3C:BA:A3" || mac_adres == "2C:F4:32:3C:C1:21" || mac_adres == "DC:4F:22:7E:33:29" || mac_adres == "E8:DB:84:A4:4D:88" || mac_adres == "84:F3:EB:C9:C0:82" || mac_adres == "2C:F4:32:3C:BC:A1" || mac_adres == "D8:F1:5B:02:17:DD" || mac_adres == "C8:C9:A3:69:C8:52" || mac_adres == "2C:F4:32:3C:BC:43" || mac_adres == "84:CC:A8:B1:58:DD" || mac_adres == "84:F3:EB:CA:3D:49" || mac_adres == "2C:F4:32:3C:C6:04")
@@ -1272,6 +1336,7 @@ END";
             details.Clear();
             try
             {
+                kartid = Tirnak(kartid);
                 string queryy = @"IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 SELECT (case when bakiye<0 or bakiye=0 then '0' else (CONVERT(NVARCHAR(20),convert(decimal(18,0),bakiye*100))) end)+'{01}'+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where cardhex like '%{kartid}'
@@ -1311,6 +1376,15 @@ SELECT 'HATA' END";
             details.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
                 string queryy = @"";
                 if(dev_id=="1061")
                 {
@@ -1687,6 +1761,8 @@ END";
             details.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                mac = Tirnak(mac);
                 string queryy = @"";
                 if (mac == "C8:C9:A3:69:E9:35")
                 {
@@ -1764,6 +1840,8 @@ END";
             details.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 string queryy = @"declare @cihazid nvarchar(20)
 declare @kartno nvarchar(20)
 declare @sonuc nvarchar(20)
@@ -1801,6 +1879,8 @@ end";
             details.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                cihaz_id = Tirnak(cihaz_id);
                 string queryy = @"declare @cihazid nvarchar(20)
 declare @kartno nvarchar(20)
 declare @sonuc nvarchar(20)
@@ -1838,6 +1918,9 @@ end";
             details.Clear();
             try
             {
+                uyeid = Sayi(uyeid);
+                yuklenen = Sayi(yuklenen);
+                cihaz_id = Sayi(cihaz_id);
                 string queryy = @"IF EXISTS(select 1 from uyeler where uye_id={uyeid})
 BEGIN
 insert into log_bakiye(uye_id,eklenen,amount,tarih,saat,yontem,cihaz_id) values({uyeid},{yuklenen}/100,(select bakiye from uyeler where uye_id={uyeid}),convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108),'OTOMAT_YUKLEME_BUTON',{cihaz_id})
@@ -1867,6 +1950,8 @@ SELECT 'HATA' END";
             details.Clear();
             try
             {
+                uyeid = Sayi(uyeid);
+                yuklenen = Sayi(yuklenen);
                 string queryy = @"IF EXISTS(select 1 from uyeler where uye_id={uyeid})
 BEGIN
 insert into log_bakiye(uye_id,eklenen,tarih,saat,yontem) values({uyeid},{yuklenen}/100,'{kay_tarih}','{kay_saat}','OTOMAT_YUKLEME_BUTON')

@@ -127,6 +127,16 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
+                gLat = Tirnak(gLat);
+                gLng = Tirnak(gLng);
+                gdogruluk = Tirnak(gdogruluk);
+                ggLat = Tirnak(ggLat);
+                ggLng = Tirnak(ggLng);
+                ggdogruluk = Tirnak(ggdogruluk);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                mac = Tirnak(mac);
                 string strQuery = "insert into cihaz_konumlari(cihaz_id,mac_adres,glat,glng,gdogruluk,gglat,gglng,ggdogruluk,tarih,saat,srvTarih,srvSaat,ipadres) OUTPUT 'OK' \r\n\r\nvalues(" + dev_id + ",'" + mac + "','" + gLat + "','" + gLng + "','" + gdogruluk + "','" + ggLat + "','" + ggLng + "','" + ggdogruluk + "','" + tarih + "','" + saat + "','" + DateTime.Now.ToString("dd.MM.yyyy") + "','" + DateTime.Now.ToString("HH:mm:ss") + "','" + System.Web.HttpContext.Current.Request.UserHostAddress + "')";
                 db.cmd_jalviro(strQuery);
                 return "OK";
@@ -144,6 +154,7 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string strQuery1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')\r\nselect 'BHATA'\r\nEND";
@@ -192,6 +203,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string strQuery1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
                 string strQuery = "IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})\r\nBEGIN\r\ninsert into otomat_satis_log values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\ninsert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' VALUES {veri}\r\n\r\n\r\ndelete from otomat_satis where satis_id in (\r\nSelect MAX(satis_id) as ID\r\nFrom otomat_satis where kart_id!=0\r\nGroup By oto_id,kart_id,tarih,saat,sira Having Count (oto_id) > 1\r\n)\r\n\r\nupdate otomat_satis set sat_u_fiyat=0.45 where  oto_id in (select cihaz_id from cihazlar where c_tip_id=1) and sat_u_fiyat=0.50\r\n\r\nUPDATE uyeler \r\nSET bakiye = bakiye-Osatis.sat_u_fiyat, \r\n    puan = puan+Osatis.sat_u_fiyat\r\nFROM (\r\n    SELECT sum(sat_u_fiyat) as sat_u_fiyat,kart_id\r\n    FROM otomat_satis where kart_id!=0 and satis_tipi=0 group by kart_id) AS Osatis\r\nWHERE \r\n    uyeler.uye_id= Osatis.kart_id\r\n\r\n\tupdate otomat_satis set satis_tipi=1 where kart_id!=0 and satis_tipi=0\r\n\r\nEND\r\nELSE\r\nBEGIN\r\ninsert into otomat_satis_log values('HATA:{veri1}.replace','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')\r\nselect 'BHATA'\r\nEND";
@@ -430,6 +443,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string strQuery = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)\r\nBEGIN\r\nselect top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc\r\nupdate telemetri_komut set durum=1,tam_tarih='port' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and durum=0 and komut!='2' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
                 strQuery = strQuery.Replace("{mac}", mac);
                 strQuery = strQuery.Replace("{pass}", pass);
@@ -450,6 +465,9 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
                 string strQuery = "IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')\r\nBEGIN\r\nupdate telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT '0'\r\nEND";
                 strQuery = strQuery.Replace("{reply}", reply);
                 strQuery = strQuery.Replace("{mac}", mac);
@@ -548,6 +566,8 @@ namespace ws_otomat_uygulama
             table.Clear();
             try
             {
+                kartid = Tirnak(kartid);
+                mac = Tirnak(mac);
                 string strQuery = "IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')\r\nBEGIN\r\nSELECT(case when bakiye < 0 or bakiye = 0 then '0' else \r\n(case when(select c_tip_id from telemetri_ayar, cihazlar where cihazlar.cihaz_id = telemetri_ayar.cihaz_id and telemetri_ayar.mac_adres = '{macadres}') = 1 and bakiye = 0.45 then '50' else (CONVERT(NVARCHAR(20), convert(decimal(18, 0), bakiye * 100))) end)\r\nend)+'{01}' + ISNULL(convert(nvarchar(20), uye_id), '0') from uyeler where cardhex like '%{kartid}'\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
                 strQuery = strQuery.Replace("{kartid}", kartid);
                 strQuery = strQuery.Replace("{macadres}", mac);

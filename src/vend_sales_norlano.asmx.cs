@@ -176,6 +176,7 @@ END";
 
             try
             {
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 var q_qcr = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 
@@ -257,6 +258,8 @@ END";
 
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 var q_qcr = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 
@@ -429,6 +432,15 @@ END";
 
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
                 string q_qcr = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -497,6 +509,15 @@ END";
 
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                cardId = Sayi(cardId);
+                saleType = Sayi(saleType);
+                dev_id = Sayi(dev_id);
+                sales_id = Sayi(sales_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
+                sira = Sayi(sira);
+                tl = Sayi(tl);
 
                 string q_qcr = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -749,6 +770,8 @@ END";
 
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
 
                 string q_getcommand = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
@@ -786,6 +809,9 @@ END";
 
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
 
                 string q_getcommand = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN

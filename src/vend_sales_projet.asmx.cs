@@ -164,6 +164,7 @@ END";
             ws_lsit.Clear();
             try
             {
+                dev_id = Sayi(dev_id);
                 veri = Fonksiyon.satis_verisi(veri);
                 string qry = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
                 string qry2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -224,6 +225,10 @@ END";
             ws_lsit.Clear();
             try
             {
+                mac_adres = Tirnak(mac_adres);
+                dev_id = Sayi(dev_id);
+                tarih = Tirnak(tarih);
+                saat = Tirnak(saat);
                 string qry = @"IF EXISTS(select 1 from telemetri_durum where cihaz_id={cihaz_id} and mac_adres='{mac_adres}')
 BEGIN
 SELECT komut from telemetri_durum where cihaz_id={cihaz_id} and mac_adres='{mac_adres}'
@@ -348,6 +353,16 @@ END";
 			ws_lsit.Clear();
 			try
 			{
+				mac_adres = Tirnak(mac_adres);
+				cardId = Sayi(cardId);
+				saleType = Sayi(saleType);
+				dev_id = Sayi(dev_id);
+				pass = Tirnak(pass);
+				sales_id = Sayi(sales_id);
+				tarih = Tirnak(tarih);
+				saat = Tirnak(saat);
+				sira = Sayi(sira);
+				tl = Sayi(tl);
 
 				string qry2 = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
@@ -396,6 +411,8 @@ END";
 			ws_lsit.Clear();
 			try
 			{
+				mac_adres = Tirnak(mac_adres);
+				saleType = Sayi(saleType);
 
 				string qry2 = @"update telemetri_ayar set satis_durum=" + saleType + " OUTPUT 'OK' where mac_adres='{mac_adres}'";
 				qry2 = qry2.Replace("{mac_adres}", mac_adres);
@@ -416,6 +433,15 @@ END";
 			ws_lsit.Clear();
 			try
 			{
+				mac_adres = Tirnak(mac_adres);
+				cardId = Sayi(cardId);
+				saleType = Sayi(saleType);
+				dev_id = Sayi(dev_id);
+				sales_id = Sayi(sales_id);
+				tarih = Tirnak(tarih);
+				saat = Tirnak(saat);
+				sira = Sayi(sira);
+				tl = Sayi(tl);
 
 				string qry2 = @"
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},0,'{ip_adres}','{kay_tarih}','{kay_saat}','{mac_adres}')
@@ -631,6 +657,8 @@ END";
             ws_lsit.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
                 string qry = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
 select top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc
@@ -662,6 +690,9 @@ END";
             ws_lsit.Clear();
             try
             {
+                mac = Tirnak(mac);
+                pass = Tirnak(pass);
+                reply = Tirnak(reply);
                 string qry = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN
 update telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)
@@ -970,6 +1001,8 @@ insert into rf_kartlar(kart_hex,kart_dec,y_id,bakiye,adi_soyadi) values('" + kar
 			ws_lsit.Clear();
 			try
 			{
+				kartid = Tirnak(kartid);
+				mac = Tirnak(mac);
 				string qry = @"IF EXISTS(select 1 from uyeler where cardhex like '%{kartid}')
 BEGIN
 SELECT(case when bakiye < 0 or bakiye = 0 then '0' else 

@@ -155,6 +155,7 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				dev_id = Sayi(dev_id);
 				veri = Fonksiyon.satis_verisi(veri);
 				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','YOK')";
 				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -223,6 +224,8 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				mac_adres = Tirnak(mac_adres);
+				dev_id = Sayi(dev_id);
 				veri = Fonksiyon.satis_verisi(veri);
 				string sorgu1 = "insert into otomat_satis_log OUTPUT 'OK' values('{veri1}','{kay_tarih}','{kay_saat}','{ip_adres}','{mac_adres}')";
 				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
@@ -350,6 +353,15 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				mac_adres = Tirnak(mac_adres);
+				cardId = Sayi(cardId);
+				saleType = Sayi(saleType);
+				dev_id = Sayi(dev_id);
+				sales_id = Sayi(sales_id);
+				tarih = Tirnak(tarih);
+				saat = Tirnak(saat);
+				sira = Sayi(sira);
+				tl = Sayi(tl);
 				string sorgu = @"IF EXISTS(select 1 from cihazlar where cihaz_id={cihaz_id})
 BEGIN
 insert into otomat_satis(oto_id,kayit_id,satis_tipi,kart_id,u_id,tarih,saat,sira,sat_u_fiyat,sat_u_alis_fiyat,ip_adres,kay_tarih,kay_saat,mac_adres) OUTPUT 'OK' values('{dev_id}',{sales_id},{saleType},{cardId},(case when ISNULL((select c_tip_id from cihazlar where cihaz_id={dev_id}),9)=0 then ISNULL((select u_id from cihaz_depo where cihaz_id={dev_id} and sira='{sira}'),0) else ISNULL((select ic_id from icecek_grup_tanim where ic_grup_id=(select ic_grup_id from cihazlar where cihaz_id={dev_id}) and sira={sira}),0) end),'{tarih}','{saat}','{sira}',{tl},
@@ -570,6 +582,8 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				mac = Tirnak(mac);
+				pass = Tirnak(pass);
 				string sorgu = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0)
 BEGIN
 select top 1 komut from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 order by tel_kom_id asc
@@ -599,6 +613,9 @@ END";
 			sorguSonuc.Clear();
 			try
 			{
+				mac = Tirnak(mac);
+				pass = Tirnak(pass);
+				reply = Tirnak(reply);
 				string sorgu = @"IF EXISTS(select 1 from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}')
 BEGIN
 update telemetri_komut set durum=2,tam_tarih='armut' OUTPUT 'OK' where tel_kom_id=(select top 1 tel_kom_id from telemetri_komut where telemetri_mac='{mac}' and tel_pass='{pass}' and durum=0 and komut='{reply}' order by tel_kom_id asc)

@@ -165,7 +165,7 @@ CONVERT(NVARCHAR(20), convert(decimal(18, 0), (case when bakiye < 0 then 0 else 
                     from uyeler where cardhex = '{kartid}' and uye_durum = 1),'HATA')";
 
                 sorgu = sorgu.Replace("{kartid}", Metin(kartid));
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{cihaz_id}", Metin(cihaz_id));
                 string sonuc = db.GetDataTable_temassiz(sorgu).Rows[0][0].ToString();
                 return sonuc;
 
@@ -189,7 +189,7 @@ CONVERT(NVARCHAR(20), convert(decimal(18, 0), (case when bakiye < 0 then 0 else 
                 string sorgu = @"select ISNULL((SELECT top 1 CONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye<0 then 0 else bakiye end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where cardhex='{kartid}' and uye_durum=1),'HATA')";
 
                 sorgu = sorgu.Replace("{kartid}", Metin(kartid));
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{cihaz_id}", Metin(cihaz_id));
                 string sonuc = db.GetDataTable_temassiz(sorgu).Rows[0][0].ToString();
                 return sonuc;
 
@@ -211,7 +211,7 @@ CONVERT(NVARCHAR(20), convert(decimal(18, 0), (case when bakiye < 0 then 0 else 
                 string sorgu = @"select ISNULL((SELECT top 1 CONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye<0 then 0 else bakiye end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where cardhex like '%{kartid}' and uye_durum=1),'HATA')";
 
                 sorgu = sorgu.Replace("{kartid}", Metin(kartid));
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{cihaz_id}", Metin(cihaz_id));
                 string sonuc = db.GetDataTable_temassiz(sorgu).Rows[0][0].ToString();
                 return sonuc;
 
@@ -239,7 +239,7 @@ BEGIN
 insert into uyeler_elnonor(uye_email,cardhex,uye_durum,kay_tarih,kay_saat,bakiye) OUTPUT 'TANIMLANDI' values('MAVİ YAKA ELNONOR','{kartid}',1,convert(nvarchar(20),getdate(),104),convert(nvarchar(20),getdate(),108),1) END";
 
                 sorgu = sorgu.Replace("{kartid}", Metin(kartid));
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{cihaz_id}", Metin(cihaz_id));
                 string sonuc = db.GetDataTable_temassiz(sorgu).Rows[0][0].ToString();
                 return sonuc;
 
@@ -262,7 +262,7 @@ insert into uyeler_elnonor(uye_email,cardhex,uye_durum,kay_tarih,kay_saat,bakiye
                 string sorgu = @"select ISNULL((SELECT top 1 CONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye<0 then 0 else bakiye end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where cardhex='{kartid}' and uye_durum=1),'HATA')";
 
                 sorgu = sorgu.Replace("{kartid}", Metin(kartid));
-                sorgu = sorgu.Replace("{cihaz_id}", cihaz_id);
+                sorgu = sorgu.Replace("{cihaz_id}", Metin(cihaz_id));
                 string sonuc = db.GetDataTable_temassiz(sorgu).Rows[0][0].ToString();
                 return sonuc;
 

@@ -81,7 +81,7 @@ namespace ws_otomat_uygulama
 			{
 				string str1 = (cihaz_id == "121" ? "select '0'" : "IF EXISTS(select 1 from uyeler where cardhex like '{kartid}' and uye_durum=1)\r\nBEGIN\r\nSELECT CONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye<0 then 0 else bakiye end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where uye_durum=1 and cardhex like '{kartid}'\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END");
 				str1 = str1.Replace("{kartid}", Quote(kartid));
-				str1 = str1.Replace("{cihaz_id}", cihaz_id);
+				str1 = str1.Replace("{cihaz_id}", Quote(cihaz_id));
 				str = this.db.GetDataTable_velvero(str1).Rows[0][0].ToString();
 			}
 			catch (Exception exception)
@@ -99,7 +99,7 @@ namespace ws_otomat_uygulama
 			{
 				string str1 = "IF EXISTS(select 1 from uyeler where cardhex like '{kartid}' and uye_durum=1)\r\nBEGIN\r\nSELECT \r\nCASE when\r\nCONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye2<0 then 0 else bakiye2 end) *100))>0\r\nthen\r\nCONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye2<0 then 0 else bakiye2 end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0')\r\nelse 'HATA' END\r\nfrom uyeler where uye_durum=1 and cardhex like '{kartid}'\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
 				str1 = str1.Replace("{kartid}", Quote(kartid));
-				str1 = str1.Replace("{cihaz_id}", cihaz_id);
+				str1 = str1.Replace("{cihaz_id}", Quote(cihaz_id));
 				str = this.db.GetDataTable_velvero(str1).Rows[0][0].ToString();
 			}
 			catch (Exception exception)
@@ -117,7 +117,7 @@ namespace ws_otomat_uygulama
 			{
 				string str1 = "IF EXISTS(select 1 from uyeler where uye_durum=1 and cardhex like '{kartid}')\r\nBEGIN\r\nSELECT CONVERT(NVARCHAR(20),convert(decimal(18,0),(case when bakiye<0 then 0 else bakiye end) *100))+','+ISNULL(convert(nvarchar(20),uye_id),'0') from uyeler where uye_durum=1 and cardhex like '{kartid}'\r\nEND\r\nELSE\r\nBEGIN\r\nSELECT 'HATA' END";
 				str1 = str1.Replace("{kartid}", Quote(kartid));
-				str1 = str1.Replace("{cihaz_id}", cihaz_id);
+				str1 = str1.Replace("{cihaz_id}", Quote(cihaz_id));
 				str = this.db.GetDataTable_velvero(str1).Rows[0][0].ToString();
 			}
 			catch (Exception exception)

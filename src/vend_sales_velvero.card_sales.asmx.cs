@@ -121,36 +121,36 @@ END";
 
                 }
 
-                cmdt = cmdt.Replace("{cihaz_id}", dev_id);
-                cmdt = cmdt.Replace("{pass}", pass);
-                cmdt = cmdt.Replace("{dev_id}", dev_id);
-                cmdt = cmdt.Replace("{sales_id}", sales_id);
-                cmdt = cmdt.Replace("{yuklenen}", yukle);
-                cmdt = cmdt.Replace("{saleType}", saleType);
-                cmdt = cmdt.Replace("{cardId}", cardId);
-                cmdt = cmdt.Replace("{cardId1}", cardId);
+                cmdt = cmdt.Replace("{cihaz_id}", Number(dev_id));
+                cmdt = cmdt.Replace("{pass}", Quote(pass));
+                cmdt = cmdt.Replace("{dev_id}", Number(dev_id));
+                cmdt = cmdt.Replace("{sales_id}", Number(sales_id));
+                cmdt = cmdt.Replace("{yuklenen}", Number(yukle));
+                cmdt = cmdt.Replace("{saleType}", Number(saleType));
+                cmdt = cmdt.Replace("{cardId}", Number(cardId));
+                cmdt = cmdt.Replace("{cardId1}", Number(cardId));
                 if (siraeksi == "1")
                 {
                     cmdt = cmdt.Replace("{sira}", (Convert.ToInt32(sira) - 1).ToString());
                 }
                 else
                 {
-                    cmdt = cmdt.Replace("{sira}", sira);
+                    cmdt = cmdt.Replace("{sira}", Number(sira));
                 }
-                cmdt = cmdt.Replace("{tarih}", tarih);
-                cmdt = cmdt.Replace("{saat}", saat);
+                cmdt = cmdt.Replace("{tarih}", Quote(tarih));
+                cmdt = cmdt.Replace("{saat}", Quote(saat));
                 if (dev_id == "1081"&&sira=="74")
                 {
                     cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), 350) / 100)");
                 }
                 else
                 {
-                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), "+tl+") / 100)");
+                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), "+Number(tl)+") / 100)");
                 }
                 cmdt = cmdt.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
                 cmdt = cmdt.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
                 cmdt = cmdt.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
-                cmdt = cmdt.Replace("{mac_adres}", mac_adres);
+                cmdt = cmdt.Replace("{mac_adres}", Quote(mac_adres));
 
                 System.Data.DataTable dt3 = new System.Data.DataTable();
                 dt3 = db.GetDataTable_velvero(cmdt);
@@ -186,27 +186,27 @@ update uyeler set bakiye=bakiye-{tl} where uye_id={cardId}";
 
                 cmdt = cmdt.Replace("{cihaz_id}", dev_id);
                 cmdt = cmdt.Replace("{pass}", pass);
-                cmdt = cmdt.Replace("{dev_id}", dev_id);
-                cmdt = cmdt.Replace("{sales_id}", sales_id);
-                cmdt = cmdt.Replace("{yuklenen}", yukle);
-                cmdt = cmdt.Replace("{saleType}", saleType);
-                cmdt = cmdt.Replace("{cardId}", cardId);
+                cmdt = cmdt.Replace("{dev_id}", Number(dev_id));
+                cmdt = cmdt.Replace("{sales_id}", Number(sales_id));
+                cmdt = cmdt.Replace("{yuklenen}", Number(yukle));
+                cmdt = cmdt.Replace("{saleType}", Number(saleType));
+                cmdt = cmdt.Replace("{cardId}", Number(cardId));
                 cmdt = cmdt.Replace("{cardId1}", cardId);
-                cmdt = cmdt.Replace("{sira}", sira);
-                cmdt = cmdt.Replace("{tarih}", tarih);
-                cmdt = cmdt.Replace("{saat}", saat);
+                cmdt = cmdt.Replace("{sira}", Number(sira));
+                cmdt = cmdt.Replace("{tarih}", Quote(tarih));
+                cmdt = cmdt.Replace("{saat}", Quote(saat));
                 if (dev_id == "1081" && sira == "74")
                 {
                     cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), 350) / 100)");
                 }
                 else
                 {
-                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), " + tl + ") / 100)");
+                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), " + Number(tl) + ") / 100)");
                 }
                 cmdt = cmdt.Replace("{ip_adres}", yukle);
                 cmdt = cmdt.Replace("{kay_tarih}", "'+convert(nvarchar(20),getdate(),104)+'");
                 cmdt = cmdt.Replace("{kay_saat}", "'+convert(nvarchar(20),getdate(),108)+'");
-                cmdt = cmdt.Replace("{mac_adres}", mac_adres);
+                cmdt = cmdt.Replace("{mac_adres}", Quote(mac_adres));
 
                 System.Data.DataTable dt3 = new System.Data.DataTable();
                 dt3 = db.GetDataTable_velvero(cmdt);
@@ -267,14 +267,14 @@ select 'BHATA'
 END";
                 }
 
-                cmdt = cmdt.Replace("{cihaz_id}", dev_id);
-                cmdt = cmdt.Replace("{pass}", pass);
-                cmdt = cmdt.Replace("{dev_id}", dev_id);
-                cmdt = cmdt.Replace("{sales_id}", sales_id);
+                cmdt = cmdt.Replace("{cihaz_id}", Number(dev_id));
+                cmdt = cmdt.Replace("{pass}", Quote(pass));
+                cmdt = cmdt.Replace("{dev_id}", Number(dev_id));
+                cmdt = cmdt.Replace("{sales_id}", Number(sales_id));
                 cmdt = cmdt.Replace("{yuklenen}", yukle);
-                cmdt = cmdt.Replace("{saleType}", saleType);
-                cmdt = cmdt.Replace("{cardId}", cardId);
-                cmdt = cmdt.Replace("{cardId1}", cardId);
+                cmdt = cmdt.Replace("{saleType}", Number(saleType));
+                cmdt = cmdt.Replace("{cardId}", Number(cardId));
+                cmdt = cmdt.Replace("{cardId1}", Number(cardId));
                 if (siraeksi == "1")
                 {
                     cmdt = cmdt.Replace("{sira}", (Convert.ToInt32(sira) - 1).ToString());
@@ -282,23 +282,23 @@ END";
                 }
                 else
                 {
-                    cmdt = cmdt.Replace("{sira}", sira);
+                    cmdt = cmdt.Replace("{sira}", Number(sira));
 
                 }
-                cmdt = cmdt.Replace("{tarih}", tarih);
-                cmdt = cmdt.Replace("{saat}", saat);
+                cmdt = cmdt.Replace("{tarih}", Quote(tarih));
+                cmdt = cmdt.Replace("{saat}", Quote(saat));
                 if (dev_id == "1081" && sira == "74")
                 {
                     cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), 350) / 100)");
                 }
                 else
                 {
-                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), " + tl + ") / 100)");
+                    cmdt = cmdt.Replace("{tl}", "(convert(decimal(18, 2), " + Number(tl) + ") / 100)");
                 }
                 cmdt = cmdt.Replace("{ip_adres}", HttpContext.Current.Request.UserHostAddress);
                 cmdt = cmdt.Replace("{kay_tarih}", DateTime.Now.ToString("dd.MM.yyyy"));
                 cmdt = cmdt.Replace("{kay_saat}", DateTime.Now.ToString("HH:mm:ss"));
-                cmdt = cmdt.Replace("{mac_adres}", mac_adres);
+                cmdt = cmdt.Replace("{mac_adres}", Quote(mac_adres));
 
                 System.Data.DataTable dt3 = new System.Data.DataTable();
                 dt3 = db.GetDataTable_velvero(cmdt);

@@ -59,8 +59,10 @@ public class VendSalesTests
         Assert.Equal("OK", await Host.Call("vend_sales", "addSaleP", ("dev_id", "300"), ("pass", "x"), ("veri", veri)));
         Assert.Equal("[{\"veri1\":\"OK\"}]", await Host.Call("vend_sales", "record_json", Sale("300", "5", "11", "3.00")));
         Assert.Equal("BHATA", await Host.Call("vend_sales", "addSale", [("cardId", "0"), ("saleType", "0"), ("pass", "x"), .. Sale("399", "6", "11", "150")]));
+        Db.Exec("dbmacgalotomat", "update cihazlar set vend_pass='p''300' where cihaz_id=300");
+        Assert.Equal("OK", await Host.Call("venDService", "addSaleP", ("dev_id", "300"), ("pass", "p'300"), ("veri", $"(300,6,0,0,300,/ust{Today}/ust,/ust12:33:00/ust,/ust11/ust,{{c1}}120{{c2}})")));
 
-        Assert.Equal(["300 1 300 11 1.50 2.50", "301 2 301 12 2.00 1.50", "300 3 300 11 2.50 0.00", "300 4 300 11 1.00 0.00", "300 5  11 3.00 "],
+        Assert.Equal(["300 1 300 11 1.50 2.50", "301 2 301 12 2.00 1.50", "300 3 300 11 2.50 0.00", "300 4 300 11 1.00 0.00", "300 5  11 3.00 ", "300 6 300 11 1.20 0.00"],
             Sales("dbmacgalotomat", "300,301,399").Select(r => string.Join(" ", r.Take(6))));
         Assert.Equal("2", Db.Scalar("dbmacgalotomat", "select count(*) from otomat_satis_log where veri like '(300,3,%' and mac_adres='YOK'"));
     }
@@ -189,9 +191,9 @@ public class VendSalesTests
 public class VendSalesPaymentTests
 {
     [Theory]
-    [InlineData("vend_sales_temassiz", "TKI_chk_settings", "dbtemassiz")]
-    [InlineData("vend_sales_velvero", "OBTETRA_chk_settings", "dbbtc")]
-    public async Task Payment_settings_append_the_device_token_to_the_settings(string service, string method, string db)
+    [InlineData("vend_sales_temassiz", "TKI_chk_settings", "dbtemassiz", "84:cc:a8:af:d5:00")]
+    [InlineData("vend_sales_velvero", "OBTETRA_chk_settings", "dbbtc", "40:91:51:50:33:DC")]
+    public async Task Payment_settings_append_the_device_token_to_the_settings_of_the_right_password_only(string service, string method, string db, string loginMac)
     {
         Db.Exec(db, @"delete from telemetri_ayar where tel_id=312; delete from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:97');
             insert into telemetri_ayar(tel_id,cihaz_id,mac_adres,tel_pass,firmware_vsk,gonder_update,tel_durum,bid,da,mpmi,card_durum,ap_durum,service_ip1,service_ip2,serviceName)
@@ -199,6 +201,7 @@ public class VendSalesPaymentTests
         var s = await Host.Call(service, method, ("mac", "aa:bb:cc:08:00:12"), ("pass", "p312"), ("vsk", "5"));
         Assert.Matches(@"^1\{01\}2\{02\}.*312\{15\}7\{16\}svc12\{17\}p312\{18\}dev-[^{]+\{19\}HATA$", s);
         Assert.StartsWith("-1{01}", await Host.Call(service, method, ("mac", "aa:bb:cc:08:00:97"), ("pass", "p312"), ("vsk", "5")));
+        Assert.EndsWith("{17}0{18}HATA{19}HATA", await Host.Call(service, method, ("mac", loginMac), ("pass", "yanlis"), ("vsk", "5")));
         Assert.Equal(["312", "0"], Db.Rows(db, "select tel_id from telemetri_ayar_log where mac_adres in ('aa:bb:cc:08:00:12','aa:bb:cc:08:00:97') order by id").Select(r => r[0]));
     }
 }
