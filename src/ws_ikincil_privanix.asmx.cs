@@ -870,9 +870,9 @@ namespace ws_otomat_uygulama
         {
             List<get_ws_sorgu_model8> list = new List<get_ws_sorgu_model8>();
             list.Clear();
-            string sorgu = "IF not EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='appserver.example') \r\nBEGIN \r\ninsert into telefonlar values('remoteme','{dogrulama}')\r\nEND\r\n\r\nselect " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER ");
-            sorgu = sorgu.Replace("{dogrulama}", dogrulama);
-            sorgu = sorgu.Replace("{vsk}", vsk);
+            string sorgu = "IF not EXISTS(SELECT 1 FROM telefonlar,android_aktif_versiyon,log_yet_cihaz WHERE ph_bilgi='{dogrulama}' and android_aktif_versiyon.versiyon_kodu='{vsk}' and device_name='appserver.example') \r\nBEGIN \r\ninsert into telefonlar values('remoteme','{dogrulama}')\r\nEND\r\n\r\n" + Fonksiyon.telefon_kontrollu(dogrulama, vsk, "select " + alan1 + " from " + alan2 + ",telefonlar,android_aktif_versiyon,log_yet_cihaz where ph_bilgi='" + dogrulama + "' and android_aktif_versiyon.versiyon_kodu='" + vsk + "' and device_name='" + Dns.GetHostName() + "' and " + alan3.Replace("11154125", " PERSONELLER "));
+            sorgu = sorgu.Replace("{dogrulama}", tirnak(dogrulama));
+            sorgu = sorgu.Replace("{vsk}", tirnak(vsk));
             try
             {
                 foreach (DataRow item in db.GetDataTable_privanix(sorgu).Rows)

@@ -97,6 +97,20 @@ public class IkincilTests
     }
 
     [Fact]
+    public async Task The_remote_query_registers_a_new_phone_and_runs_for_a_known_version_only()
+    {
+        const string s = "ws_ikincil_privanix", d = "db_privanix";
+        Seed(d);
+        Db.Exec(d, "delete from urunler where u_id in (201,202); insert into urunler(u_id,u_adi) values(201,'i7_su'); insert into urunler(u_id,u_adi) values(202,'i7_cay')");
+        (string, string)[] Q(string vsk, string kosul) =>
+            [("alan1", "urunler.u_id,u_adi,1,2,3,4,5,6"), ("alan2", "urunler"), ("alan3", kosul), ("dogrulama", "i7_uzak"), ("vsk", vsk), ("p_id", "201")];
+
+        Assert.Equal("i7_su", Assert.Single(Json(await Host.Call(s, "al_ws_sorgu8", Q(Vsk, "urunler.u_id=201"))))["veri2"]);
+        Assert.Contains("remoteme", Db.Rows(d, "select tel_adi from telefonlar where ph_bilgi='i7_uzak'").Select(r => r[0]));
+        Assert.Equal("[]", await Host.Call(s, "al_ws_sorgu8", Q("i7_eski", "urunler.u_id=201 or urunler.u_id=202")));
+    }
+
+    [Fact]
     public async Task Writes_change_the_rows_and_answer_OK_and_change_nothing_for_an_unknown_phone()
     {
         Seed(D);
